@@ -1,0 +1,35 @@
+using UnityEngine;
+
+/// <summary>
+/// Starts analytics once per run. SessionStarted is static, so this component placed in later
+/// scenes does nothing.
+/// </summary>
+public class FlurryStartSession : MonoBehaviour {
+	
+	//Choose if you want to use the normal BUILD API key or the DEVTEST BUILD API key
+	public bool useDevTestAPIVersion = false;
+	
+	//For building purposes
+	public string flurryAPIKey = string.Empty;
+	
+	//For DevTest reporting
+	public string flurryAPIKeyDevTestVersion = string.Empty;
+
+	// Use this for initialization
+	void Start () {
+		//Check if we are on a iPhone and that we havent started any session yet
+		if( !FlurryAnalyticsBinding.SessionStarted && Application.platform == RuntimePlatform.IPhonePlayer && !(Application.isEditor) && flurryAPIKey != string.Empty){
+			//Set this to true since we are going to start the flurry session
+			FlurryAnalyticsBinding.SessionStarted = true;
+			
+			//Check if this is a DEVTEST BUILD instead of a RELEASE BUILD
+			if(useDevTestAPIVersion){
+				// The empty check above covers flurryAPIKey only. With the dev-test flag set, the
+				// dev key is sent as it stands.
+				FlurryAnalyticsBinding.StartSession(flurryAPIKeyDevTestVersion);	
+			} else {
+				FlurryAnalyticsBinding.StartSession(flurryAPIKey);
+			}
+		}
+	}
+}

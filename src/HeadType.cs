@@ -1,0 +1,8 @@
+/// <summary>
+/// Nothing means no head item is worn.
+/// </summary>
+public enum HeadType
+{
+  Nothing,
+  Pumpkin,
+}

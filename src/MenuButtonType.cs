@@ -1,0 +1,22 @@
+/// <summary>
+/// This is the action a menu button runs; Nothing means the button does nothing.
+/// </summary>
+public enum MenuButtonType
+{
+  GotoMenuSection,
+  GotoLevelSelect,
+  LoadLevel,
+  LoadLevelGotoPack,
+  LoadNextLevel,
+  ReloadLevel,
+  Quit,
+  CheckData,
+  LoadLevelCinematic,
+  GoBackToMainMenu,
+  ShowTutorial,
+  GotoMenuStore,
+  AttemptPurchase,
+  GotoRateURL,
+  Nothing,
+  OpenURL,
+}

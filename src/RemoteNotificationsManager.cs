@@ -1,0 +1,10 @@
+using UnityEngine;
+using System.Collections;
+
+public class RemoteNotificationsManager : MonoBehaviour
+{
+	public IEnumerator SendToken(string token)
+	{
+		yield return null;	
+	}
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// This sets what fires a trigger: a collision, a finished monitor, or another object.
+/// </summary>
+public enum TriggerType
+{
+  CollisionTrigger,
+  MonitorComplete,
+  ExecutedByOthers,
+}
