@@ -3,12 +3,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.IO;
 
-public enum LevelDecoType
-{
-	Eden,
-	Elite
-}
-
 /// <summary>
 /// Builds one grid of level slots per pack from levelList, marking locks and earned medals, then
 /// hides itself by zero scale.

@@ -1,13 +1,6 @@
 using UnityEngine;
 using System.Collections;
 
-public enum DefaultImageAndText
-{
-	IPAD,
-	IPHONE,
-}
-
-
 public class TutorialText : MonoBehaviour
 {
 	public float waitTimeBeforeShowing = 0f;
@@ -46,7 +39,7 @@ public class TutorialText : MonoBehaviour
 
 		if(Application.isEditor)
 		{
-			if(defaultText == DefaultImageAndText.IPAD)
+			if(defaultText == DefaultImageAndText.iPad)
 			{
 				myTextMesh.text = TextiPad;
 			}
