@@ -8,4 +8,5 @@ public enum EnemyType
   Patrol360,
   Follow,
   Stationary,
+  StandardEnemy = GravityBased,
 }

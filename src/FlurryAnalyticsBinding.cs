@@ -47,7 +47,7 @@ public static class FlurryAnalyticsBinding
 		}
 	}
 
-	public static void LogEvent( string eventName, bool timed){
+	public static void LogEvent( string eventName, bool timed = false){
 		if (Application.platform == RuntimePlatform.IPhonePlayer) 
 		{
 			Debug.Log("Setting event: " + eventName);
@@ -59,7 +59,7 @@ public static class FlurryAnalyticsBinding
 	/// paramsSize is passed through unchecked and should equal parameters.Count, since the native
 	/// side reads both arrays by that size.
 	/// </summary>
-	public static void LogEventWithParameters( string eventName, int paramsSize, Dictionary<string,string> parameters, bool timed )
+	public static void LogEventWithParameters( string eventName, int paramsSize, Dictionary<string,string> parameters, bool timed = false )
 	{
 		
 		if (Application.platform == RuntimePlatform.IPhonePlayer) 

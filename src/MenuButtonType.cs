@@ -3,7 +3,7 @@
 /// </summary>
 public enum MenuButtonType
 {
-  GotoMenuSection,
+  GotoRoot,
   GotoLevelSelect,
   LoadLevel,
   LoadLevelGotoPack,

@@ -3,7 +3,7 @@
 /// </summary>
 public enum PlayerArea
 {
-  Area1,
+  Playroom,
   Area2,
   Area3,
   Area4,

@@ -3,7 +3,7 @@
 /// </summary>
 public enum TriggerType
 {
-  CollisionTrigger,
+  OnTriggerEnter,
   MonitorComplete,
   ExecutedByOthers,
 }

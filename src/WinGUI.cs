@@ -81,7 +81,7 @@ public class WinGUI : MonoBehaviour
 	public void Start ()
 	{
 		foreach (PickableItem item in FindObjectsOfType (typeof(PickableItem))) {
-			if (item.ItemType == PickableItemType.Coin) {
+			if (item.ItemType == ItemType.Coin) {
 				allCoins++;
 			}
 		}

@@ -1,42 +1,54 @@
-// Stand-in for the Unity engine: objects, components, lifecycle (skeleton, filled by the core work).
+// Stand-in for the Unity engine: attributes, small enums and the yield instructions of coroutines.
 using System;
-using System.Collections;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Object { }
-    public class Component : Object { }
-    public class Behaviour : Component { }
-    public class MonoBehaviour : Behaviour { }
-    public sealed class GameObject : Object { }
-    public partial class Transform : Component, IEnumerable { public IEnumerator GetEnumerator() { yield break; } }
-    public class YieldInstruction { }
-    public sealed class WaitForSeconds : YieldInstruction { }
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class Coroutine : YieldInstruction { }
-    public class AsyncOperation : YieldInstruction { }
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-    public enum Space { World, Self }
-    public static class Time { }
-    public static class Application { }
-    public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, IPhonePlayer, Android }
-    public static class PlayerPrefs { }
-    public static class Input { }
-    public struct Touch { }
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-    public enum KeyCode { None }
-    public static class Resources { }
-    public static class SystemInfo { }
-    public class TextAsset : Object { }
-    public static class Debug { }
-    public static class Random { }
-    public struct LayerMask { }
-    public static class iPhone { }
-    public static class SleepTimeout { }
-    public sealed class SerializeField : Attribute { }
-    public sealed class HideInInspector : Attribute { }
-    public sealed class ExecuteInEditMode : Attribute { }
-    public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
-    public sealed class RequireComponent : Attribute { public RequireComponent(Type type) { } }
+	public class YieldInstruction { }
+
+	public sealed class WaitForSeconds : YieldInstruction
+	{
+		internal readonly float seconds;
+		public WaitForSeconds(float seconds) { this.seconds = seconds; }
+	}
+
+	public sealed class WaitForEndOfFrame : YieldInstruction { }
+
+	// A running coroutine; yielding it waits until it has finished.
+	public sealed class Coroutine : YieldInstruction
+	{
+		internal MonoBehaviour owner;
+		internal string methodName;
+		internal readonly System.Collections.Generic.Stack<System.Collections.IEnumerator> stack = new System.Collections.Generic.Stack<System.Collections.IEnumerator>();
+		internal bool done;
+		internal int mode;          // what it waits for: see Engine.StepCoroutine
+		internal int readyFrame;
+		internal double readyTime;
+		internal object waitOn;
+		internal Coroutine() { }
+	}
+
+	// Scene loads (LoadLevelAsync) and unloads; done once the work has happened.
+	public class AsyncOperation : YieldInstruction
+	{
+		internal bool done;
+		public bool isDone { get { return done; } }
+		public float progress { get { return done ? 1f : 0f; } }
+		public bool allowSceneActivation { get; set; } = true;
+	}
+
+	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
+	public enum Space { World, Self }
+
+	public sealed class SerializeField : Attribute { }
+	public sealed class HideInInspector : Attribute { }
+	public sealed class ExecuteInEditMode : Attribute { }
+	public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
+
+	// AddComponent adds the required component first when the object lacks it.
+	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
+	public sealed class RequireComponent : Attribute
+	{
+		internal readonly Type required;
+		public RequireComponent(Type type) { required = type; }
+	}
 }
