@@ -105,7 +105,7 @@ public class OnlineService : MonoBehaviour, IOnlineService
 			callback(true, 0);
 		} else {
 			// The error starts with the HTTP status, e.g. "404 Not Found"; none means no answer.
-			Match status = Regex.Match(www.error, @"\b\d{3}\b");
+			Match status = Regex.Match(www.error, @"^\d{3}\b");
 			callback(false, status.Success ? int.Parse(status.Value) : -1);
 		}
 	}

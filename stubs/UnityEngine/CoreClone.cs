@@ -5,6 +5,8 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 
+#pragma warning disable SYSLIB0050 // the Serializable/NonSerialized marks are read only to choose what to copy
+
 namespace UnityEngine
 {
 	public partial class Object
@@ -80,7 +82,7 @@ namespace UnityEngine
 			{
 				foreach (FieldInfo f in t.GetFields(Fields))
 				{
-					if (f.IsNotSerialized) continue;
+					if ((f.Attributes & FieldAttributes.NotSerialized) != 0) continue;
 					object v = f.GetValue(src);
 					if (KeepsOwn(v)) continue;
 					f.SetValue(dst, CopyValue(v, map));
@@ -123,7 +125,7 @@ namespace UnityEngine
 				return copy;
 			}
 			// The project's own serializable classes are copied as values too.
-			if (t.IsSerializable && t.Assembly != typeof(object).Assembly && t.IsClass)
+			if ((t.Attributes & TypeAttributes.Serializable) != 0 && t.Assembly != typeof(object).Assembly && t.IsClass)
 			{
 				object copy = RuntimeHelpers.GetUninitializedObject(t);
 				map[v] = copy;

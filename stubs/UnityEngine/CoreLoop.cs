@@ -74,8 +74,6 @@ namespace UnityEngine
 		static bool inEndOfFrame;
 		static bool running;
 		static double fixedAccumulator;
-		static MethodInfo simulate;
-		static bool simulateLooked;
 
 		// ---- loop API ----
 
@@ -125,6 +123,8 @@ namespace UnityEngine
 			Time.Reset();
 			Input.Reset();
 			Application.ResetState();
+			Physics.ResetState();
+			Random.seed = 12345;
 		}
 
 		public static void Pause(bool paused) { SendToAll("OnApplicationPause", paused); }
@@ -175,14 +175,8 @@ namespace UnityEngine
 
 		static void Simulate(float step)
 		{
-			if (!simulateLooked)
-			{
-				simulate = typeof(Physics).GetMethod("Simulate", BindingFlags.Public | BindingFlags.Static, null, new[] { typeof(float) }, null);
-				simulateLooked = true;
-			}
-			if (simulate == null) return;
-			try { simulate.Invoke(null, new object[] { step }); }
-			catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
+			try { Physics.Simulate(step); }
+			catch (Exception e) { Debug.LogException(e); }
 		}
 
 		static void EndOfFrame()

@@ -25,7 +25,7 @@ namespace UnityEngine
 		}
 		static float Ratio(float a, float b) { return b == 0f ? a : a / b; }
 
-		partial void PlaceWorld(Vector3 p, Quaternion r) { position = p; rotation = r; }
+		partial void PlaceWorld(Vector3 position, Quaternion rotation) { this.position = position; this.rotation = rotation; }
 		partial void PlaceAsWorld(Transform other) { position = other.position; rotation = other.rotation; }
 	}
 }

@@ -35,8 +35,6 @@ namespace UnityEngine
     {
         public Vector3 point;
         public Vector3 normal;          // points from the other collider toward this one
-        public Collider thisCollider;
-        public Collider otherCollider;
     }
 
     // What a collider receives in OnCollisionEnter/Stay/Exit: the other side of the pair.
@@ -53,9 +51,8 @@ namespace UnityEngine
 
     public static class Physics
     {
-        public const int IgnoreRaycastLayer = 1 << 2;
-        public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-        public const int AllLayers = ~0;
+        // Every layer but Ignore Raycast (layer 2).
+        public const int DefaultRaycastLayers = ~(1 << 2);
 
         static Vector3 s_gravity = new Vector3(0f, -9.81f, 0f);
         public static Vector3 gravity { get { return s_gravity; } set { s_gravity = value; } }
@@ -65,19 +62,13 @@ namespace UnityEngine
 
         // ---- Raycasts ----
 
-        public static bool Raycast(Ray ray) { RaycastHit h; return Cast(ray.origin, ray.direction, out h, Mathf.Infinity, DefaultRaycastLayers); }
         public static bool Raycast(Ray ray, float distance) { RaycastHit h; return Cast(ray.origin, ray.direction, out h, distance, DefaultRaycastLayers); }
-        public static bool Raycast(Ray ray, float distance, int layerMask) { RaycastHit h; return Cast(ray.origin, ray.direction, out h, distance, layerMask); }
         public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Cast(ray.origin, ray.direction, out hitInfo, Mathf.Infinity, DefaultRaycastLayers); }
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) { return Cast(ray.origin, ray.direction, out hitInfo, distance, DefaultRaycastLayers); }
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask) { return Cast(ray.origin, ray.direction, out hitInfo, distance, layerMask); }
-        public static bool Raycast(Vector3 origin, Vector3 direction) { RaycastHit h; return Cast(origin, direction, out h, Mathf.Infinity, DefaultRaycastLayers); }
-        public static bool Raycast(Vector3 origin, Vector3 direction, float distance) { RaycastHit h; return Cast(origin, direction, out h, distance, DefaultRaycastLayers); }
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo) { return Cast(origin, direction, out hitInfo, Mathf.Infinity, DefaultRaycastLayers); }
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance) { return Cast(origin, direction, out hitInfo, distance, DefaultRaycastLayers); }
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance, int layerMask) { return Cast(origin, direction, out hitInfo, distance, layerMask); }
 
-        public static bool Linecast(Vector3 start, Vector3 end) { RaycastHit h; return Linecast(start, end, out h, DefaultRaycastLayers); }
         public static bool Linecast(Vector3 start, Vector3 end, int layerMask) { RaycastHit h; return Linecast(start, end, out h, layerMask); }
         public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo) { return Linecast(start, end, out hitInfo, DefaultRaycastLayers); }
         public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask)
@@ -124,17 +115,6 @@ namespace UnityEngine
             return list;
         }
 
-        // ---- Ignored pairs ----
-
-        static readonly HashSet<PairKey> s_ignored = new HashSet<PairKey>();
-
-        public static void IgnoreCollision(Collider collider1, Collider collider2) { IgnoreCollision(collider1, collider2, true); }
-        public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore)
-        {
-            var k = new PairKey(collider1, collider2);
-            if (ignore) s_ignored.Add(k); else s_ignored.Remove(k);
-        }
-
         // ---- Simulation ----
 
         // Pairs that touched at the end of the last step, with whether they were trigger pairs.
@@ -150,11 +130,10 @@ namespace UnityEngine
             public float impulse;
         }
 
-        // Forget every pair (the loop calls this when all objects are dropped).
+        // Forgets every touching pair and restores the default gravity (for Engine.Reset).
         public static void ResetState()
         {
             s_touching.Clear();
-            s_ignored.Clear();
             s_stepContacts.Clear();
             s_gravity = new Vector3(0f, -9.81f, 0f);
         }
@@ -190,27 +169,38 @@ namespace UnityEngine
                 MoveBody(rb, own, step, colliders, bodyOf, shapes);
             }
 
-            // Overlaps: every pair with at least one rigidbody.
+            // Overlaps: every pair with at least one rigidbody (each body collider against all others).
+            int count = colliders.Count;
+            var rbs = new Rigidbody[count];
+            var shp = new PhysShape[count];
+            var lo = new Vector3[count];
+            var hi = new Vector3[count];
+            for (int i = 0; i < count; i++)
+            {
+                rbs[i] = bodyOf[colliders[i]];
+                shp[i] = shapes[colliders[i]];
+                shp[i].Aabb(out lo[i], out hi[i]);
+            }
             var now = new Dictionary<PairKey, bool>();
             var events = new List<System.Action>();
-            for (int i = 0; i < colliders.Count; i++)
+            for (int i = 0; i < count; i++)
             {
+                Rigidbody ra = rbs[i];
+                if (ra == null) continue;
                 Collider a = colliders[i];
-                Rigidbody ra = bodyOf[a];
-                for (int j = i + 1; j < colliders.Count; j++)
+                for (int j = 0; j < count; j++)
                 {
+                    Rigidbody rbb = rbs[j];
+                    if (j == i || (rbb != null && j < i) || (object)ra == (object)rbb) continue;
+                    if (lo[i].x - ContactSkin > hi[j].x || lo[j].x - ContactSkin > hi[i].x
+                        || lo[i].y - ContactSkin > hi[j].y || lo[j].y - ContactSkin > hi[i].y
+                        || lo[i].z - ContactSkin > hi[j].z || lo[j].z - ContactSkin > hi[i].z) continue;
                     Collider b = colliders[j];
-                    Rigidbody rbb = bodyOf[b];
-                    if (ra == null && rbb == null) continue;
-                    if ((object)ra == (object)rbb) continue;
                     bool trigger = a.isTrigger || b.isTrigger;
                     if (!trigger && !IsDynamic(ra) && !IsDynamic(rbb)) continue;
                     var key = new PairKey(a, b);
-                    if (s_ignored.Contains(key)) continue;
-                    PhysShape sa = shapes[a], sb = shapes[b];
-                    if (!PhysShape.BoundsNear(sa, sb, ContactSkin)) continue;
                     Vector3 n, p; float depth;
-                    PhysShape.Penetration(sa, sb, out n, out depth, out p);
+                    PhysShape.Penetration(shp[i], shp[j], out n, out depth, out p);
                     bool touching = trigger ? depth > 0f : depth > -ContactSkin;
                     if (!touching) continue;
                     now[key] = trigger;
@@ -260,9 +250,9 @@ namespace UnityEngine
                 p = rec.point;
             }
             var ca = new Collision { collider = b, rigidbody = rb, relativeVelocity = va - vb, impactForceSum = n * impulse,
-                contacts = new[] { new ContactPoint { point = p, normal = n, thisCollider = a, otherCollider = b } } };
+                contacts = new[] { new ContactPoint { point = p, normal = n } } };
             var cb = new Collision { collider = a, rigidbody = ra, relativeVelocity = vb - va, impactForceSum = -n * impulse,
-                contacts = new[] { new ContactPoint { point = p, normal = -n, thisCollider = b, otherCollider = a } } };
+                contacts = new[] { new ContactPoint { point = p, normal = -n } } };
             return () => { Send(a, msg, ca); Send(b, msg, cb); };
         }
 
@@ -308,7 +298,6 @@ namespace UnityEngine
                     {
                         if (o.isTrigger || (object)bodyOf[o] == (object)rb || seen.Contains(o)) continue;
                         if (!PhysShape.BoundsNear(s, shapes[o], dist + ContactSkin)) continue;
-                        if (s_ignored.Contains(new PairKey(c, o))) continue;
                         near.Add(o);
                         seen.Add(o);
                     }

@@ -20,7 +20,6 @@ namespace UnityEngine
         float m_orthographicSize = 5f;
         float m_fieldOfView = 60f;
         float m_nearClipPlane = 0.3f;
-        float m_farClipPlane = 1000f;
         RenderTexture m_targetTexture;
 
         public bool orthographic { get { return m_orthographic; } set { m_orthographic = value; } }
@@ -29,7 +28,6 @@ namespace UnityEngine
         // Vertical field of view in degrees (perspective cameras).
         public float fieldOfView { get { return m_fieldOfView; } set { m_fieldOfView = value; } }
         public float nearClipPlane { get { return m_nearClipPlane; } set { m_nearClipPlane = value; } }
-        public float farClipPlane { get { return m_farClipPlane; } set { m_farClipPlane = value; } }
         public RenderTexture targetTexture { get { return m_targetTexture; } set { m_targetTexture = value; } }
 
         public int pixelWidth { get { return Screen.width; } }
