@@ -65,7 +65,7 @@ public class GalleryTexture : MonoBehaviour {
 			currentTextureNumber = 0;
 		
 		// Images past index 34 are gated on the medal count of Level080 rather than a lock.
-		if(currentTextureNumber > 34 && StatsManager.GetNumberOfMedalsLevel("Level080") != 0)
+		if(currentTextureNumber > 34 && StatsManager.GetNumberOfMedalsLevel("Level080") == 0)
 			currentTextureNumber = 0;
 		
 		SetTexture(currentTextureNumber);
@@ -80,7 +80,7 @@ public class GalleryTexture : MonoBehaviour {
 		
 		// Checks run from the highest gate down so a backward step lands on the last unlocked
 		// image, e.g. with Level031 locked, stepping back from 0 ends at 9.
-		if(currentTextureNumber > 34 && StatsManager.GetNumberOfMedalsLevel("Level080") != 0)
+		if(currentTextureNumber > 34 && StatsManager.GetNumberOfMedalsLevel("Level080") == 0)
 			currentTextureNumber = 34;
 		
 		if(currentTextureNumber > 29 && StatsManager.IsLevelLocked("Level071"))

@@ -85,7 +85,9 @@ public class LevelSlot : MonoBehaviour {
 			StatsManager.SetLevelsListString(levelsListString);
 		}
 		else if (LevelName == "BACK") {
-			SendMessageUpwards("GoBackToMenu");
+			// The selector's scene holds no GameManager (Awake destroys it), so one is made to go back.
+			GameManager manager = ((GameObject) Instantiate(Selector.ManagerPrefab)).GetComponent<GameManager>();
+			manager.StartCoroutine(manager.GoBackToMenu());
 		}
 		else if (Selector.LevelChange) {
 			// Only the first two taps after CHANGE are recorded; later taps do nothing until

@@ -15,6 +15,8 @@ public class WarningGUI : MonoBehaviour
 		
 		// Set after DeleteAll so the new-game flag survives the wipe.
 		StatsManager.SetIsNewGame(true);
+		// Not a first run: the packs' rebuild must not put the settings back to their defaults.
+		StatsManager.SetIsFirstTimePlaying(false);
 		
 		PlayerPrefs.SetInt("MusicON", sMusicOn);
 		PlayerPrefs.SetInt("SoundON", sSoundOn);

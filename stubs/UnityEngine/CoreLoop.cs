@@ -454,7 +454,8 @@ namespace UnityEngine
 				MethodInfo m = FindMethod(mb.GetType(), name, value, hasValue);
 				if (m == null) continue;
 				n++;
-				Invoke(mb, m, Args(m, value));
+				// A message to a method that returns IEnumerator starts it as a coroutine, as in the engine.
+				if (Invoke(mb, m, Args(m, value)) is IEnumerator routine) StartCoroutine(mb, routine, name);
 			}
 			return n;
 		}

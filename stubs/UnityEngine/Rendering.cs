@@ -445,7 +445,10 @@ namespace UnityEngine
     // Immediate-mode GUI: nothing is drawn and nothing is ever pressed.
     public static class GUILayout
     {
-        public static void Label(string text) { }
+        // Stand-in record for tests: the text of every label drawn, in order.
+        public static readonly List<string> Labels = new List<string>();
+
+        public static void Label(string text) { Labels.Add(text); }
         public static bool Button(string text) { return false; }
         public static void BeginHorizontal() { }
         public static void EndHorizontal() { }

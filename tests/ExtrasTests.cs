@@ -1,0 +1,229 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+/// Small helpers for the extras tests: serialized fields, prefabs, objects built before Awake, taps.
+static class ExtrasKit
+{
+	public static void Set(object target, string field, object value)
+	{
+		for (Type t = target.GetType(); t != null; t = t.BaseType)
+		{
+			FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+			if (f != null) { f.SetValue(target, value); return; }
+		}
+		throw new ArgumentException("no field " + field);
+	}
+
+	public static T Get<T>(object target, string field)
+	{
+		return (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(target);
+	}
+
+	// An object whose components get their fields in build before Awake runs.
+	public static GameObject Build(string name, string tag, Action<GameObject> build)
+	{
+		GameObject go = new GameObject(name);
+		if (tag != null) go.tag = tag;
+		go.SetActive(false);
+		build(go);
+		go.SetActive(true);
+		return go;
+	}
+
+	public static GameObject Prefab(string name, string tag, Action<GameObject> build)
+	{
+		GameObject go = new GameObject(name);
+		if (tag != null) go.tag = tag;
+		go.SetActive(false);
+		build(go);
+		Engine.MakePrefab(go);
+		go.SetActive(true);
+		return go;
+	}
+
+	public static GameObject Child(GameObject parent, string name, params Type[] components)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		go.transform.localPosition = Vector3.zero;
+		foreach (Type t in components) go.AddComponent(t);
+		return go;
+	}
+
+	// A tappable quad: a renderer and a box collider of the given size.
+	public static BoxCollider Box(GameObject go, float size)
+	{
+		go.AddComponent<MeshRenderer>();
+		BoxCollider box = go.GetComponent<BoxCollider>() ?? go.AddComponent<BoxCollider>();
+		box.size = new Vector3(size, size, 1f);
+		return box;
+	}
+
+	public static Camera OrthoCamera(Vector3 position, float size)
+	{
+		GameObject go = World.Make("Main Camera", "MainCamera", typeof(Camera));
+		go.transform.position = position;
+		Camera cam = go.GetComponent<Camera>();
+		cam.orthographic = true;
+		cam.orthographicSize = size;
+		return cam;
+	}
+
+	// Screen point of a world point for an unrotated orthographic camera.
+	public static Vector2 ScreenPoint(Camera cam, Vector3 world)
+	{
+		Vector3 d = world - cam.transform.position;
+		return new Vector2((d.x / (cam.orthographicSize * cam.aspect) + 1f) / 2f * cam.pixelWidth,
+			(d.y / cam.orthographicSize + 1f) / 2f * cam.pixelHeight);
+	}
+
+	// A finger goes down on the point for one frame and is lifted the next.
+	public static void Tap(Camera cam, Vector3 world)
+	{
+		Vector2 p = ScreenPoint(cam, world);
+		Input.SetTouches(new Touch { fingerId = 0, position = p, phase = TouchPhase.Began });
+		Engine.RunFrames(1);
+		Input.SetTouches(new Touch { fingerId = 0, position = p, phase = TouchPhase.Ended });
+		Engine.RunFrames(1);
+	}
+
+	public static Texture2D Texture(int width, int height, string name)
+	{
+		Texture2D t = new Texture2D(width, height);
+		t.name = name;
+		return t;
+	}
+
+	public static TextAsset Text(string text) { return new TextAsset(text); }
+}
+
+public class ExtrasTests
+{
+	static string ScreenShotPath { get { return Path.GetFullPath(Path.Combine(Application.dataPath, "..", "SavedScreen.png")); } }
+
+	[Fact]
+	public void KeyKWritesTheScreenAsAPng()
+	{
+		World.Fresh();
+		File.Delete(ScreenShotPath);
+		Camera cam = World.Make("Main Camera", "MainCamera", typeof(Camera), typeof(TakeScreenShot)).GetComponent<Camera>();
+		Engine.RunFrames(2);
+		Assert.False(File.Exists(ScreenShotPath));
+
+		Input.PressKey(KeyCode.K);
+		Engine.RunFrames(1);
+		Input.ReleaseKey(KeyCode.K);
+		byte[] png = File.ReadAllBytes(ScreenShotPath);
+		Assert.Equal(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 }, png[0..8]);
+		Assert.Equal("IHDR", System.Text.Encoding.ASCII.GetString(png, 12, 4));
+		Assert.Equal(4800, (png[16] << 24) | (png[17] << 16) | (png[18] << 8) | png[19]);
+		Assert.Equal(3200, (png[20] << 24) | (png[21] << 16) | (png[22] << 8) | png[23]);
+		Assert.Equal(4800, cam.targetTexture.width);
+
+		// The camera is handed back to the screen a frame later.
+		Engine.RunFrames(1);
+		Assert.Null(cam.targetTexture);
+	}
+
+	[Fact]
+	public void HoldingKTakesOneShotAndOtherKeysNone()
+	{
+		World.Fresh();
+		File.Delete(ScreenShotPath);
+		World.Make("Main Camera", "MainCamera", typeof(Camera), typeof(TakeScreenShot));
+		Input.PressKey(KeyCode.Space);
+		Engine.RunFrames(2);
+		Assert.False(File.Exists(ScreenShotPath));
+
+		Input.PressKey(KeyCode.K);
+		Engine.RunFrames(1);
+		DateTime first = File.GetLastWriteTimeUtc(ScreenShotPath);
+		Engine.RunFrames(3);
+		Assert.Equal(first, File.GetLastWriteTimeUtc(ScreenShotPath));
+	}
+
+	static List<Dictionary<string, string>> Locales(params TextAsset[] files)
+	{
+		LocaleManager locale = null;
+		ExtrasKit.Build("Locale", null, go =>
+		{
+			locale = go.AddComponent<LocaleManager>();
+			ExtrasKit.Set(locale, "localeFiles", new List<TextAsset>(files));
+		});
+		return ExtrasKit.Get<List<Dictionary<string, string>>>(locale, "localeDictionary");
+	}
+
+	[Fact]
+	public void LocaleManagerLoadsTheKeyTextFile()
+	{
+		World.Fresh();
+		List<Dictionary<string, string>> dicts = Locales(World.Data("locale_en.txt"));
+		Assert.Single(dicts);
+		Assert.Equal(6, dicts[0].Count);
+		Assert.Equal("Unlocked!", dicts[0]["Unlocked!"]);
+		Assert.Equal("THE END", dicts[0]["THE END"]);
+	}
+
+	[Fact]
+	public void LocaleFilesKeepTheirOwnDictionaryAndDropTextAfterASecondBar()
+	{
+		World.Fresh();
+		List<Dictionary<string, string>> dicts = Locales(ExtrasKit.Text("GREET|Hello\nBYE|Bye|extra"),
+			ExtrasKit.Text("GREET|Hallo"));
+		Assert.Equal(2, dicts.Count);
+		Assert.Equal("Hello", dicts[0]["GREET"]);
+		Assert.Equal("Bye", dicts[0]["BYE"]);
+		Assert.Equal("Hallo", dicts[1]["GREET"]);
+		Assert.False(dicts[1].ContainsKey("BYE"));
+	}
+
+	[Fact]
+	public void MoveSamplePingPongsTwoUnitsAlongX()
+	{
+		World.Fresh();
+		GameObject go = World.Make("Mover", null, typeof(MoveSample));
+		go.transform.position = new Vector3(1, 5, 0);
+		Engine.RunSeconds(0.1f);
+		Assert.Equal(1f, go.transform.position.x, 3);
+		// Eased in and out: halfway in time is halfway in distance.
+		Engine.RunSeconds(0.5f);
+		Assert.Equal(2f, go.transform.position.x, 1);
+		Engine.RunSeconds(0.5f);
+		Assert.Equal(3f, go.transform.position.x, 2);
+		Engine.RunSeconds(1f);
+		Assert.Equal(1f, go.transform.position.x, 2);
+		Engine.RunSeconds(1f);
+		Assert.Equal(3f, go.transform.position.x, 2);
+		Assert.Equal(5f, go.transform.position.y, 3);
+	}
+
+	[Fact]
+	public void RotateSampleTurnsAQuarterOnXAndBack()
+	{
+		World.Fresh();
+		GameObject go = World.Make("Rotator", null, typeof(RotateSample));
+		Engine.RunSeconds(0.4f);
+		Assert.True(Quaternion.Angle(Quaternion.identity, go.transform.rotation) < 0.5f);
+		Engine.RunSeconds(1f);
+		Assert.True(Quaternion.Angle(Quaternion.Euler(90, 0, 0), go.transform.rotation) < 0.5f);
+		Engine.RunSeconds(1f);
+		Assert.True(Quaternion.Angle(Quaternion.identity, go.transform.rotation) < 0.5f);
+	}
+
+	[Fact]
+	public void SampleInfoDrawsItsLabelsEachFrameAndOpensNothingUnpressed()
+	{
+		World.Fresh();
+		World.Make("Info", null, typeof(SampleInfo));
+		GUILayout.Labels.Clear();
+		Engine.RunFrames(2);
+		Assert.Equal(4, GUILayout.Labels.Count);
+		Assert.StartsWith("iTween can spin, shake, punch, move", GUILayout.Labels[0]);
+		Assert.StartsWith("iTween works with C#", GUILayout.Labels[1]);
+		Assert.Null(Application.LastOpenedURL);
+	}
+}
