@@ -22,8 +22,8 @@ public class ButtonShareFacebook : GeneralButton
 	}
 	
 	/// <summary>
-	/// The loading panel is shown first on every tap, but it is hidden only by Callback, so it
-	/// stays up when init or login does not lead to a post.
+	/// The loading panel is shown first on every tap; it is hidden when init completes or by
+	/// Callback, so it stays up when login does not lead to a post.
 	/// </summary>
 	protected override void OnExecuteMouseButtonUp()
 	{
@@ -148,6 +148,7 @@ public class ButtonShareFacebook : GeneralButton
 	void OnInitComplete()
 	{
     	Debug.Log("FB.Init completed: Is user logged in? " + FB.IsLoggedIn);
+		StartCoroutine(HideLoading(messageLoading));
 	}
 
     private void OnLoggedIn()

@@ -93,7 +93,7 @@ public static class FB
 		return new FBResult("", null, new Texture2D(width, height));
 	}
 
-	// Writes the posted message and image as post_N.txt and post_N.png.
+	// Writes the posted message and image as post_N.txt and post_N.png; a folder that cannot be made answers an error.
 	static FBResult PostPhoto(WWWForm form)
 	{
 		Dictionary<string, string> fields = new Dictionary<string, string>();
@@ -102,7 +102,11 @@ public static class FB
 		form.headers.TryGetValue("Content-Type", out contentType);
 		FormParser.Parse(contentType, form.data, fields, files);
 
-		Directory.CreateDirectory(PostsFolder);
+		try {
+			Directory.CreateDirectory(PostsFolder);
+		} catch (IOException e) {
+			return new FBResult("", "The photo could not be posted: " + e.Message);
+		}
 		int n = 1;
 		while (File.Exists(Path.Combine(PostsFolder, "post_" + n + ".txt"))) n++;
 		string baseName = Path.Combine(PostsFolder, "post_" + n);

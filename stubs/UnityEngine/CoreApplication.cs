@@ -208,6 +208,12 @@ namespace UnityEngine
 			keysNow.Clear();
 			keysNow.UnionWith(keysSet);
 			touchesNow = touchesSet.ToArray();
+			// As on a phone, a touch also drives mouse button 0 and the mouse position.
+			foreach (Touch t in touchesNow)
+			{
+				mouse = t.position;
+				if (t.phase != TouchPhase.Ended && t.phase != TouchPhase.Canceled) buttonsNow[0] = true;
+			}
 			List<Touch> next = new List<Touch>();
 			foreach (Touch t in touchesSet)
 			{

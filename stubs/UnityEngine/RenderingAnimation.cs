@@ -11,6 +11,7 @@ namespace UnityEngine
         internal Animation owner;
         internal float clipLength;
         internal bool enabled;
+        internal float fadeLeft;        // seconds a faded-out clip keeps playing (0: not fading)
 
         public string name;
         public float speed = 1f;
@@ -99,9 +100,19 @@ namespace UnityEngine
             return Start(name);
         }
 
-        // No blending is shown, so a cross-fade switches at once.
-        public void CrossFade(string name) { Play(name); }
-        public void CrossFade(string name, float fadeLength) { Play(name); }
+        // No blending is shown: the new clip starts at once and the clips that were playing keep
+        // playing until the fade length (0.3 s by default) has passed.
+        public void CrossFade(string name) { CrossFade(name, 0.3f); }
+        public void CrossFade(string name, float fadeLength)
+        {
+            Tick();
+            AnimationState target = this[name];
+            foreach (AnimationState s in States())
+                if (s != target && s.enabled && s.fadeLeft <= 0f) s.fadeLeft = Math.Max(fadeLength, 1e-6f);
+            target.enabled = true;
+            target.time = 0f;
+            target.fadeLeft = 0f;
+        }
 
         // Plays the clip once every clip now playing has ended.
         public void CrossFadeQueued(string name)
@@ -115,7 +126,7 @@ namespace UnityEngine
         public void Stop()
         {
             Tick();
-            foreach (AnimationState s in States()) { s.enabled = false; s.time = 0f; }
+            foreach (AnimationState s in States()) { s.enabled = false; s.time = 0f; s.fadeLeft = 0f; }
             queue = new List<string>();
         }
 
@@ -123,9 +134,10 @@ namespace UnityEngine
         {
             AnimationState target = this[name];
             foreach (AnimationState s in States())
-                if (s != target) { s.enabled = false; s.time = 0f; }
+                if (s != target) { s.enabled = false; s.time = 0f; s.fadeLeft = 0f; }
             target.enabled = true;
             target.time = 0f;
+            target.fadeLeft = 0f;
             return true;
         }
 
@@ -173,7 +185,13 @@ namespace UnityEngine
                 if (!s.enabled)
                     continue;
                 s.time += dt * s.speed;
-                if (!Loops(s) && s.speed > 0f && s.time >= s.clipLength)
+                if (s.fadeLeft > 0f && (s.fadeLeft -= dt) <= 0f)
+                {
+                    s.enabled = false;
+                    s.time = 0f;
+                    s.fadeLeft = 0f;
+                }
+                else if (!Loops(s) && s.speed > 0f && s.time >= s.clipLength)
                 {
                     spare = Math.Max(spare, (s.time - s.clipLength) / s.speed);
                     s.enabled = false;
