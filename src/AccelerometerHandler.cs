@@ -132,6 +132,7 @@ public class AccelerometerHandler : MonoBehaviour
 					hideTimer += Time.deltaTime;
 					if(hideTimer >= hideMaxTimer )
 					{
+						StartCoroutine(ShowWarning());
 					}
 				}
 			}
@@ -143,6 +144,7 @@ public class AccelerometerHandler : MonoBehaviour
 					hideTimer -= realTimeDelta;
 					if(hideTimer <= 0f)
 					{
+						StartCoroutine(HideWarning());
 					}
 				}
 			}

@@ -334,4 +334,24 @@ public class PlayLevelTiltTests
 		Assert.Equal(gx, Physics.gravity.x, 2);
 		Assert.Equal(gy, Physics.gravity.y, 2);
 	}
+
+	[Fact]
+	public void FlatDeviceFreezesTheGameBehindTheTiltWarningUntilHeldUpright()
+	{
+		PlayLevel l = PlayLevel.Load();
+		l.Spawn();
+		Renderer warning = GameObject.FindGameObjectWithTag("WarningTexture").renderer;
+		Input.SetAcceleration(new Vector3(0f, -0.3f, -0.95f));
+		Engine.RunSeconds(1f);
+		Assert.False(warning.enabled, "the device must lie flat for 1.25 s first");
+		Engine.RunSeconds(0.5f);
+		Assert.True(warning.enabled);
+		Assert.Equal(0f, Time.timeScale);
+		Assert.Equal(1, PlayerPrefs.GetInt("WarningScreenShownTimes", 0));
+
+		Input.SetAcceleration(new Vector3(0f, -1f, 0f));
+		Engine.RunSeconds(2.5f);
+		Assert.False(warning.enabled);
+		Assert.Equal(1f, Time.timeScale);
+	}
 }
