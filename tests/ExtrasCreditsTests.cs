@@ -13,36 +13,25 @@ public class ExtrasCreditsTests
 	void Scene(TextAsset text)
 	{
 		World.Fresh();
-		cam = ExtrasKit.OrthoCamera(new Vector3(0, 0, -10), 5);
+		cam = World.OrthoCamera(new Vector3(0, 0, -10), 5);
 		title = new Material(Shader.Find("Title"));
 		title.name = "Title";
-		GameObject line = ExtrasKit.Prefab("Credit", "SingleCreditGUI", go =>
+		GameObject line = World.Prefab("Credit", "SingleCreditGUI", go =>
 		{
 			go.AddComponent<MeshRenderer>();
 			go.AddComponent<CreditGUI>().matTitle = title;
 		});
-		ExtrasKit.Build("ExtrasMenu", "MenuSection", go =>
+		World.Build("ExtrasMenu", "MenuSection", go =>
 		{
 			ExtrasGUI extras = go.AddComponent<ExtrasGUI>();
-			startButton = Button(go, "CreditsButton", "StartCredits", new Vector3(-2, -3, 0));
-			GameObject panel = ExtrasKit.Child(go, "Credits");
+			startButton = ExtrasKit.MenuButton(go, "CreditsButton", "StartCredits", new Vector3(-2, -3, 0), 1);
+			GameObject panel = World.Child(go, "Credits");
 			credits = extras.credits = panel.AddComponent<CreditsMenuGUI>();
 			credits.credits = text;
 			credits.creditPrefab = line;
-			backButton = Button(panel, "BackButton", "StopCredits", new Vector3(2, -3, 0));
+			backButton = ExtrasKit.MenuButton(panel, "BackButton", "StopCredits", new Vector3(2, -3, 0), 1);
 		});
 		Engine.RunFrames(1);
-	}
-
-	static GameObject Button(GameObject parent, string name, string message, Vector3 local)
-	{
-		GameObject go = ExtrasKit.Child(parent, name);
-		go.transform.localPosition = local;
-		MenuButton b = go.AddComponent<MenuButton>();
-		ExtrasKit.Box(go, 1);
-		ExtrasKit.Set(b, "type", MenuButtonType.Nothing);
-		ExtrasKit.Set(b, "sendMessageUpwardsFunction", message);
-		return go;
 	}
 
 	static GameObject[] Lines() { return GameObject.FindGameObjectsWithTag("SingleCreditGUI"); }
@@ -67,7 +56,7 @@ public class ExtrasCreditsTests
 	{
 		Scene(World.Data("credits.txt"));
 		float start = Time.time;
-		ExtrasKit.Tap(cam, startButton.transform.position);
+		World.Tap(startButton, cam);
 		var lines = Watch(1.6f);
 		Assert.Single(lines);
 		Assert.Equal("Credits", lines[0].text);
@@ -89,7 +78,7 @@ public class ExtrasCreditsTests
 		Assert.Equal("Credits", again[0].text);
 		Assert.Equal(lines[0].time + 6.2f, again[0].time, 1);
 
-		ExtrasKit.Tap(cam, backButton.transform.position);
+		World.Tap(backButton, cam);
 		Assert.NotEmpty(Lines());
 		Engine.RunSeconds(1f);
 		Assert.Empty(Lines());

@@ -21,48 +21,37 @@ public class ExtrasGalleryTests
 		Social.ReportedProgress.Clear();
 		GameCenterSingleton.Instance.Initialize();
 		foreach (string level in unlocked) StatsManager.SetLevelLocked(level, false);
-		cam = ExtrasKit.OrthoCamera(new Vector3(512, -384, -100), 384);
+		cam = World.OrthoCamera(new Vector3(512, -384, -100), 384);
 
 		Texture2D lockedTex = ExtrasKit.Texture(8, 8, "Locked"), normalTex = ExtrasKit.Texture(8, 8, "Normal");
-		GameObject button = ExtrasKit.Prefab("GalleryButton", null, go =>
+		GameObject button = World.Prefab("GalleryButton", null, go =>
 		{
 			GalleryButton b = go.AddComponent<GalleryButton>();
 			ExtrasKit.Box(go, 80);
-			ExtrasKit.Set(b, "lockedTexture", lockedTex);
-			ExtrasKit.Set(b, "normalTexture", normalTex);
-			ExtrasKit.Child(go, "Number", typeof(MeshRenderer), typeof(TextMesh));
+			World.Set(b, "lockedTexture", lockedTex);
+			World.Set(b, "normalTexture", normalTex);
+			World.Child(go, "Number", null, typeof(MeshRenderer), typeof(TextMesh));
 		});
 
 		images = new Texture2D[41];
 		for (int i = 0; i < images.Length; i++) images[i] = ExtrasKit.Texture(i == 7 ? 2048 : 1024, 768, "Image" + i);
-		view = ExtrasKit.Build("GalleryGUI", "MenuSection", go =>
+		view = World.Build("GalleryGUI", "MenuSection", go =>
 		{
 			go.transform.position = new Vector3(10000, 10000, 0);
-			tex = ExtrasKit.Child(go, "Image", typeof(MeshRenderer), typeof(GalleryTexture)).GetComponent<GalleryTexture>();
+			tex = World.Child(go, "Image", null, typeof(MeshRenderer), typeof(GalleryTexture)).GetComponent<GalleryTexture>();
 			tex.imagesequence = images;
-			ExtrasKit.Set(go.AddComponent<GalleryGUI>(), "galleryTex", tex);
-			nextButton = NavButton(go, "Next", "GotoNextImage", new Vector3(300, -300, 0));
-			prevButton = NavButton(go, "Previous", "GotoPreviousImage", new Vector3(-300, -300, 0));
+			World.Set(go.AddComponent<GalleryGUI>(), "galleryTex", tex);
+			nextButton = ExtrasKit.MenuButton(go, "Next", "GotoNextImage", new Vector3(300, -300, 0), 80);
+			prevButton = ExtrasKit.MenuButton(go, "Previous", "GotoPreviousImage", new Vector3(-300, -300, 0), 80);
 		});
-		ExtrasKit.Build("GalleryMenu", "MenuSection", go =>
+		World.Build("GalleryMenu", "MenuSection", go =>
 		{
 			go.transform.position = Center;
 			menu = go.AddComponent<GalleryMenuGUI>();
-			ExtrasKit.Set(menu, "galleryTex", tex);
-			ExtrasKit.Set(menu, "galleryButton", button);
+			World.Set(menu, "galleryTex", tex);
+			World.Set(menu, "galleryButton", button);
 		});
 		Engine.RunFrames(1);
-	}
-
-	static GameObject NavButton(GameObject parent, string name, string message, Vector3 local)
-	{
-		GameObject go = ExtrasKit.Child(parent, name);
-		go.transform.localPosition = local;
-		MenuButton b = go.AddComponent<MenuButton>();
-		ExtrasKit.Box(go, 80);
-		ExtrasKit.Set(b, "type", MenuButtonType.Nothing);
-		ExtrasKit.Set(b, "sendMessageUpwardsFunction", message);
-		return go;
 	}
 
 	GalleryButton[] Buttons { get { return menu.GetComponentsInChildren<GalleryButton>(); } }
@@ -71,7 +60,7 @@ public class ExtrasGalleryTests
 
 	void Tap(GameObject target)
 	{
-		ExtrasKit.Tap(cam, target.transform.position);
+		World.Tap(target, cam);
 		Engine.RunSeconds(0.6f);   // taps switch every button collider off for 0.55 s
 	}
 

@@ -10,46 +10,46 @@ public class ExtrasLevelOrderTests
 	// The level order tool's scene: camera with the command slots, the selector, and its slot, page and manager prefabs.
 	void BuildScene()
 	{
-		cam = ExtrasKit.OrthoCamera(new Vector3(0, 3, -10), 7);
-		GameObject slot = ExtrasKit.Prefab("LevelSlot", null, go =>
+		cam = World.OrthoCamera(new Vector3(0, 3, -10), 7);
+		GameObject slot = World.Prefab("LevelSlot", null, go =>
 		{
 			ExtrasKit.Box(go, 2);
 			go.AddComponent<LevelSlot>();
-			ExtrasKit.Child(go, "Name", typeof(MeshRenderer), typeof(TextMesh));
+			World.Child(go, "Name", null, typeof(MeshRenderer), typeof(TextMesh));
 		});
-		GameObject page = ExtrasKit.Prefab("LevelPack", null, go => { });
-		GameObject manager = ExtrasKit.Prefab("GameManager", null, go =>
+		GameObject page = World.Prefab("LevelPack", null, go => { });
+		GameObject manager = World.Prefab("GameManager", null, go =>
 		{
 			GameManager gm = go.AddComponent<GameManager>();
-			ExtrasKit.Set(gm, "levels", World.Data("levels.txt"));
-			ExtrasKit.Set(gm, "mainMenuLevel", "MainMenu");
-			ExtrasKit.Set(gm, "isCutscene", true);   // no in-level menus: only the level loading part is used here
-			GameObject plane = ExtrasKit.Child(go, "TransitionTexture", typeof(MeshRenderer), typeof(BoxCollider));
+			World.Set(gm, "levels", World.Data("levels.txt"));
+			World.Set(gm, "mainMenuLevel", "MainMenu");
+			World.Set(gm, "isCutscene", true);   // no in-level menus: only the level loading part is used here
+			GameObject plane = World.Child(go, "TransitionTexture", null, typeof(MeshRenderer), typeof(BoxCollider));
 			plane.tag = "TransitionTexture";
-			GameObject pointer = ExtrasKit.Child(ExtrasKit.Child(go, "TiltRig"), "Pointer");
-			ExtrasKit.Set(pointer.AddComponent<CameraTiltController>(), "mainCamera", cam);
+			GameObject pointer = World.Child(World.Child(go, "TiltRig"), "Pointer");
+			World.Set(pointer.AddComponent<CameraTiltController>(), "mainCamera", cam);
 		});
-		ExtrasKit.Build("LevelSelector", null, go =>
+		World.Build("LevelSelector", null, go =>
 		{
 			LevelSelector selector = go.AddComponent<LevelSelector>();
 			string[] commands = { "PREV", "CHANGE", "SAVE", "LIST", "BACK", "NEXT" };
 			for (int i = 0; i < commands.Length; i++)
 			{
-				GameObject button = ExtrasKit.Child(cam.gameObject, commands[i]);
+				GameObject button = World.Child(cam.gameObject, commands[i]);
 				button.transform.localPosition = new Vector3(-7.5f + 3 * i, -6, 10);
 				ExtrasKit.Box(button, 1);
 				LevelSlot command = button.AddComponent<LevelSlot>();
 				command.LevelName = commands[i];
 				command.Selector = selector;
 			}
-			ExtrasKit.Set(selector, "levelslotPrefab", slot);
-			ExtrasKit.Set(selector, "levelPackPrefab", page);
-			ExtrasKit.Set(selector, "previousButton", cam.transform.Find("PREV").gameObject);
-			ExtrasKit.Set(selector, "nextButton", cam.transform.Find("NEXT").gameObject);
-			ExtrasKit.Set(selector, "changeButton", cam.transform.Find("CHANGE").gameObject);
-			ExtrasKit.Set(selector, "cameraGameObject", cam.gameObject);
-			ExtrasKit.Set(selector, "managerPrefab", manager);
-			ExtrasKit.Set(selector, "levels", World.Data("levels.txt"));
+			World.Set(selector, "levelslotPrefab", slot);
+			World.Set(selector, "levelPackPrefab", page);
+			World.Set(selector, "previousButton", cam.transform.Find("PREV").gameObject);
+			World.Set(selector, "nextButton", cam.transform.Find("NEXT").gameObject);
+			World.Set(selector, "changeButton", cam.transform.Find("CHANGE").gameObject);
+			World.Set(selector, "cameraGameObject", cam.gameObject);
+			World.Set(selector, "managerPrefab", manager);
+			World.Set(selector, "levels", World.Data("levels.txt"));
 		});
 	}
 
@@ -76,7 +76,7 @@ public class ExtrasLevelOrderTests
 
 	void Tap(string name)
 	{
-		ExtrasKit.Tap(cam, Slot(name).transform.position);
+		World.Tap(Slot(name).gameObject, cam);
 	}
 
 	[Fact]

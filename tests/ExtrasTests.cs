@@ -1,59 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-/// Small helpers for the extras tests: serialized fields, prefabs, objects built before Awake, taps.
+/// Small helpers for the extras tests: tappable boxes and menu buttons, textures, text assets.
 static class ExtrasKit
 {
-	public static void Set(object target, string field, object value)
-	{
-		for (Type t = target.GetType(); t != null; t = t.BaseType)
-		{
-			FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			if (f != null) { f.SetValue(target, value); return; }
-		}
-		throw new ArgumentException("no field " + field);
-	}
-
-	public static T Get<T>(object target, string field)
-	{
-		return (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(target);
-	}
-
-	// An object whose components get their fields in build before Awake runs.
-	public static GameObject Build(string name, string tag, Action<GameObject> build)
-	{
-		GameObject go = new GameObject(name);
-		if (tag != null) go.tag = tag;
-		go.SetActive(false);
-		build(go);
-		go.SetActive(true);
-		return go;
-	}
-
-	public static GameObject Prefab(string name, string tag, Action<GameObject> build)
-	{
-		GameObject go = new GameObject(name);
-		if (tag != null) go.tag = tag;
-		go.SetActive(false);
-		build(go);
-		Engine.MakePrefab(go);
-		go.SetActive(true);
-		return go;
-	}
-
-	public static GameObject Child(GameObject parent, string name, params Type[] components)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		go.transform.localPosition = Vector3.zero;
-		foreach (Type t in components) go.AddComponent(t);
-		return go;
-	}
-
 	// A tappable quad: a renderer and a box collider of the given size.
 	public static BoxCollider Box(GameObject go, float size)
 	{
@@ -63,32 +16,15 @@ static class ExtrasKit
 		return box;
 	}
 
-	public static Camera OrthoCamera(Vector3 position, float size)
+	// A menu button that sends the message upwards when tapped.
+	public static GameObject MenuButton(GameObject parent, string name, string message, Vector3 local, float size)
 	{
-		GameObject go = World.Make("Main Camera", "MainCamera", typeof(Camera));
-		go.transform.position = position;
-		Camera cam = go.GetComponent<Camera>();
-		cam.orthographic = true;
-		cam.orthographicSize = size;
-		return cam;
-	}
-
-	// Screen point of a world point for an unrotated orthographic camera.
-	public static Vector2 ScreenPoint(Camera cam, Vector3 world)
-	{
-		Vector3 d = world - cam.transform.position;
-		return new Vector2((d.x / (cam.orthographicSize * cam.aspect) + 1f) / 2f * cam.pixelWidth,
-			(d.y / cam.orthographicSize + 1f) / 2f * cam.pixelHeight);
-	}
-
-	// A finger goes down on the point for one frame and is lifted the next.
-	public static void Tap(Camera cam, Vector3 world)
-	{
-		Vector2 p = ScreenPoint(cam, world);
-		Input.SetTouches(new Touch { fingerId = 0, position = p, phase = TouchPhase.Began });
-		Engine.RunFrames(1);
-		Input.SetTouches(new Touch { fingerId = 0, position = p, phase = TouchPhase.Ended });
-		Engine.RunFrames(1);
+		GameObject go = World.Child(parent, name);
+		go.transform.localPosition = local;
+		MenuButton b = go.AddComponent<MenuButton>();
+		Box(go, size);
+		World.Set(b, "type", MenuButtonType.Nothing, "sendMessageUpwardsFunction", message);
+		return go;
 	}
 
 	public static Texture2D Texture(int width, int height, string name)
@@ -149,12 +85,12 @@ public class ExtrasTests
 	static List<Dictionary<string, string>> Locales(params TextAsset[] files)
 	{
 		LocaleManager locale = null;
-		ExtrasKit.Build("Locale", null, go =>
+		World.Build("Locale", null, go =>
 		{
 			locale = go.AddComponent<LocaleManager>();
-			ExtrasKit.Set(locale, "localeFiles", new List<TextAsset>(files));
+			World.Set(locale, "localeFiles", new List<TextAsset>(files));
 		});
-		return ExtrasKit.Get<List<Dictionary<string, string>>>(locale, "localeDictionary");
+		return World.Get<List<Dictionary<string, string>>>(locale, "localeDictionary");
 	}
 
 	[Fact]

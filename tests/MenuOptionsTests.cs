@@ -4,11 +4,12 @@ using Xunit;
 
 public class MenuOptionsTests
 {
-	static GameObject Prefab(GameObject go)
+	// A menu prefab woken in the scene before it becomes a prefab.
+	static GameObject SectionPrefab(GameObject go)
 	{
 		go.tag = "MenuSection";
 		MenuKit.Activate(go);
-		return Engine.MakePrefab(go);
+		return World.Prefab(go);
 	}
 
 	static GameObject LevelButton(string name, Transform parent, Vector3 local, bool pause = false)
@@ -22,17 +23,17 @@ public class MenuOptionsTests
 	static void RegisterLevel(string level)
 	{
 		Engine.RegisterScene(level, () => {
-			Camera cam = MenuKit.MakeCamera(new Vector3(0, 0, -10), 4.5f);
+			Camera cam = World.OrthoCamera(new Vector3(0, 0, -10), 4.5f);
 			GameObject pause = MenuKit.Obj("PauseGUI", null, Vector3.zero, typeof(PauseGUI));
 			PauseGUI pauseGUI = pause.GetComponent<PauseGUI>();
 			pauseGUI.ContinueButton = LevelButton("ContinueButton", pause.transform, new Vector3(-2, 0, 0)).GetComponent<ButtonGotoMenuSection>();
 			pauseGUI.OptionsButton = LevelButton("OptionsButton", pause.transform, new Vector3(2, 0, 0)).GetComponent<ButtonGotoMenuSection>();
-			MenuKit.Set(pauseGUI, "levelText", MenuKit.Obj("LevelText", pause.transform, Vector3.up, typeof(MeshRenderer), typeof(TextMesh)).GetComponent<TextMesh>());
+			World.Set(pauseGUI, "levelText", MenuKit.Obj("LevelText", pause.transform, Vector3.up, typeof(MeshRenderer), typeof(TextMesh)).GetComponent<TextMesh>());
 			GameObject simple = MenuKit.Obj("PauseSimpleGUI", null, Vector3.zero);
 			LevelButton("PauseMenuButton", simple.transform, Vector3.zero, true);
 			GameObject win = MenuKit.Obj("WinGUI", null, Vector3.zero);
 			GameObject winPanel = MenuKit.Obj("Panel", win.transform, Vector3.zero, typeof(PauseGUI));
-			MenuKit.Set(winPanel.GetComponent<PauseGUI>(), "levelText", MenuKit.Obj("LevelText", winPanel.transform, Vector3.up, typeof(MeshRenderer), typeof(TextMesh)).GetComponent<TextMesh>());
+			World.Set(winPanel.GetComponent<PauseGUI>(), "levelText", MenuKit.Obj("LevelText", winPanel.transform, Vector3.up, typeof(MeshRenderer), typeof(TextMesh)).GetComponent<TextMesh>());
 			GameObject options = MenuKit.Obj("OptionsGameGUI", null, Vector3.zero);
 			LevelButton("BackButton", options.transform, Vector3.zero);
 
@@ -40,15 +41,15 @@ public class MenuOptionsTests
 			GameObject plane = MenuKit.Obj("TransitionTexture", gm.transform, new Vector3(0, 0, -5), typeof(MeshRenderer), typeof(SphereCollider));
 			plane.tag = "TransitionTexture";
 			GameObject rig = MenuKit.Obj("TiltRig", gm.transform, Vector3.zero, typeof(CameraTiltController));
-			MenuKit.Set(rig.GetComponent<CameraTiltController>(), "mainCamera", cam);
+			World.Set(rig.GetComponent<CameraTiltController>(), "mainCamera", cam);
 			GameManager manager = gm.GetComponent<GameManager>();
-			MenuKit.Set(manager, "levels", World.Data("levels.txt"));
-			MenuKit.Set(manager, "mainMenuLevel", "MainMenu");
-			MenuKit.Set(manager, "pauseGUIPrefab", Prefab(pause));
-			MenuKit.Set(manager, "pauseSimpleGUIPrefab", Prefab(simple));
-			MenuKit.Set(manager, "winGUIPrefab", Prefab(win));
-			MenuKit.Set(manager, "optionsGUIPrefab", Prefab(options));
-			MenuKit.Set(manager, "edenBGK", Engine.MakePrefab(new GameObject("EdenBackdrop")));
+			World.Set(manager, "levels", World.Data("levels.txt"));
+			World.Set(manager, "mainMenuLevel", "MainMenu");
+			World.Set(manager, "pauseGUIPrefab", SectionPrefab(pause));
+			World.Set(manager, "pauseSimpleGUIPrefab", SectionPrefab(simple));
+			World.Set(manager, "winGUIPrefab", SectionPrefab(win));
+			World.Set(manager, "optionsGUIPrefab", SectionPrefab(options));
+			World.Set(manager, "edenBGK", World.Prefab("EdenBackdrop"));
 			MenuKit.Activate(gm);
 		});
 	}
@@ -64,13 +65,13 @@ public class MenuOptionsTests
 		Assert.Equal("07", pause.GetComponent<PauseGUI>().ContinueButton.transform.parent.Find("LevelText").GetComponent<TextMesh>().text);
 		Assert.Equal("07", GameObject.Find("WinGUI").GetComponentInChildren<TextMesh>().text);
 
-		MenuKit.Tap(GameObject.Find("PauseMenuButton"));
+		World.Tap(GameObject.Find("PauseMenuButton"));
 		Assert.Equal(0f, Time.timeScale);
 		Assert.True(StatsManager.IsGamePausedInPrefs());
 		Assert.Equal(new Vector3(0, -1.55f, 0), pause.transform.position);
 		Assert.Equal(new Vector3(1000, -1000, 0), GameObject.Find("PauseSimpleGUI").transform.position);
 
-		MenuKit.Tap(pause.GetComponent<PauseGUI>().ContinueButton.gameObject);
+		World.Tap(pause.GetComponent<PauseGUI>().ContinueButton.gameObject);
 		Assert.Equal(1f, Time.timeScale);
 		Assert.Equal(0, PlayerPrefs.GetInt("Paused"));
 		Assert.Equal(new Vector3(1000, -1000, 0), pause.transform.position);
@@ -106,14 +107,14 @@ public class MenuOptionsTests
 		Assert.True(Music("Music2").isPlaying);
 		Assert.Equal(0.75f, Music("Music2").volume, 3);
 
-		MenuKit.Tap(toggle);
+		World.Tap(toggle);
 		Engine.RunSeconds(0.3f);
 		Assert.Equal(0, PlayerPrefs.GetInt("MusicON"));
 		Assert.Same(off, toggle.renderer.material.mainTexture);
 		Assert.Equal("Click", toggle.GetComponent<AudioSource>().LastPlayed);
 		Assert.Equal(0f, Music("Music2").volume);
 
-		MenuKit.Tap(toggle);
+		World.Tap(toggle);
 		Engine.RunSeconds(0.3f);
 		Assert.Equal(1, PlayerPrefs.GetInt("MusicON"));
 		Assert.Same(on, toggle.renderer.material.mainTexture);
@@ -143,9 +144,9 @@ public class MenuOptionsTests
 		Engine.RunSeconds(2.1f);
 		GameObject toggle = m.MainMenu.transform.Find("SoundToggle").gameObject, button = m.MainMenu.transform.Find("Options").gameObject;
 		foreach (int sound in new[] { 0, 1 }) {
-			MenuKit.Tap(toggle);
+			World.Tap(toggle);
 			Engine.RunSeconds(1f);
-			MenuKit.Tap(button);
+			World.Tap(button);
 			Engine.RunSeconds(1f);
 			Assert.Equal(sound, PlayerPrefs.GetInt("SoundON"));
 			Assert.Equal(sound, toggle.GetComponent<AudioSource>()?.PlayCount ?? 0);
@@ -185,11 +186,11 @@ public class MenuOptionsTests
 				"typeParameters", "ThemeMenu", "sendMessageUpwardsFunction", "DeleteAllStats");
 		});
 		Engine.RunSeconds(2.1f);
-		MenuKit.Tap(m.NewGame);
+		World.Tap(m.NewGame);
 		Engine.RunSeconds(1f);
 		Assert.True(MenuKit.Shown(m.WarningMenu));
 
-		MenuKit.Tap(m.WarningMenu.transform.Find("Yes").gameObject);
+		World.Tap(m.WarningMenu.transform.Find("Yes").gameObject);
 		Engine.RunSeconds(1f);
 		Assert.True(MenuKit.Shown(m.ThemeMenu));
 		Assert.True(StatsManager.IsLevelLocked("Level002"));
@@ -220,7 +221,7 @@ public class MenuOptionsTests
 		Engine.RunSeconds(2.1f);
 		PlayerPrefs.SetInt("MusicON", 0);
 		Assert.NotEmpty(Social.ReportedProgress);
-		MenuKit.Tap(m.MainMenu.transform.Find("Erase").gameObject);
+		World.Tap(m.MainMenu.transform.Find("Erase").gameObject);
 		Engine.RunFrames(1);
 		Assert.Equal(builds + 1, MenuKit.Builds);
 		Assert.Equal("MainMenu", Application.loadedLevelName);
@@ -240,7 +241,7 @@ public class MenuOptionsTests
 		MenuKit m = null;
 		for (int i = 1; i <= 7; i++) {
 			m = MenuKit.LoadMainMenu(k => {
-				MenuKit.Set(k.AppRaterMenu.AddComponent<AppRaterGUI>(), "rateAppstoreNumberIOS", "555");
+				World.Set(k.AppRaterMenu.AddComponent<AppRaterGUI>(), "rateAppstoreNumberIOS", "555");
 				MenuKit.Button("Answer", k.AppRaterMenu.transform, new Vector3(300, -200, 0), typeof(MenuButton), "type", MenuButtonType.GotoRoot,
 					"typeParameters", "MainMenu", "sendMessageUpwardsFunction", approve ? "ApproveRater" : "DenyRater");
 			});
@@ -249,7 +250,7 @@ public class MenuOptionsTests
 		}
 		Assert.Equal(new Vector3(2000, -2000, 0), m.MainMenu.transform.position);
 
-		MenuKit.Tap(m.AppRaterMenu.transform.Find("Answer").gameObject);
+		World.Tap(m.AppRaterMenu.transform.Find("Answer").gameObject);
 		Engine.RunSeconds(1f);
 		Assert.Equal(0, PlayerPrefs.GetInt("AppRaterNumber"));
 		Assert.True(MenuKit.Shown(m.MainMenu));

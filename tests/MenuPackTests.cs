@@ -87,7 +87,7 @@ public class MenuPackTests
 		MenuKit.Played(3, "Level002");
 		MenuKit m = MenuKit.LoadMainMenu();
 		Engine.RunSeconds(2.1f);
-		MenuKit.Tap(m.Continue);
+		World.Tap(m.Continue);
 		Engine.RunSeconds(1f);
 		Assert.True(MenuKit.Shown(m.Levels));
 		Assert.Equal(Vector3.zero, m.Pack(0).position);
@@ -95,7 +95,7 @@ public class MenuPackTests
 		Assert.Equal("Pack1", next.GetComponent<ButtonGotoLevelPack>().LevelPackName);
 		Assert.Same(m.EdenBgk, m.Background.renderer.material.mainTexture);
 
-		MenuKit.Tap(next);
+		World.Tap(next);
 		Engine.RunSeconds(0.6f);
 		Assert.Equal(Vector3.zero, m.Pack(1).position);
 		Assert.NotEqual(Vector3.zero, m.Pack(0).position);
@@ -104,7 +104,7 @@ public class MenuPackTests
 		Assert.Equal("Pack2", next.GetComponent<ButtonGotoLevelPack>().LevelPackName);
 		Assert.True(previous.renderer.enabled);
 
-		MenuKit.Tap(previous);
+		World.Tap(previous);
 		Engine.RunSeconds(0.6f);
 		Assert.Equal(Vector3.zero, m.Pack(0).position);
 		Assert.Same(m.EdenBgk, m.Background.renderer.material.mainTexture);
@@ -119,7 +119,7 @@ public class MenuPackTests
 		MenuKit.Played(2, "Level021");
 		MenuKit.Played(1, "Level075");
 		GameObject go = MenuKit.Obj("LevelPackManager", null, Vector3.zero, typeof(LevelPackManager));
-		MenuKit.Set(go.GetComponent<LevelPackManager>(), "levelList", World.Data("levels.txt"));
+		World.Set(go.GetComponent<LevelPackManager>(), "levelList", World.Data("levels.txt"));
 		go.SetActive(true);
 		Assert.Equal(7, LevelPackManager.LevelPacks.Count);
 		Assert.Equal(6, StatsManager.ObtainedMedalsEden);
@@ -149,10 +149,10 @@ public class MenuPackTests
 		Assert.Equal("1", m.Elite.transform.Find("Pack0/Level081").GetComponentInChildren<TextMesh>().text);
 		Assert.True(m.Elite.transform.Find("Pack0/Level082").GetComponent<ButtonDoLevelAction>().Locked);
 
-		MenuKit.Tap(m.LevelsButton);
+		World.Tap(m.LevelsButton);
 		Engine.RunSeconds(1f);
 		Assert.True(MenuKit.Shown(m.ThemeMenu));
-		MenuKit.Tap(m.EliteButton);
+		World.Tap(m.EliteButton);
 		Engine.RunSeconds(1f);
 		Assert.Equal(!allEden, MenuKit.Shown(m.EliteLockedMenu));
 		Assert.Equal(allEden, MenuKit.Shown(m.Elite));
@@ -179,7 +179,7 @@ public class MenuPackTests
 		Assert.Equal("Pack" + pack, PlayerPrefs.GetString("CurrentPack"));
 		Assert.Equal(Vector3.zero, m.Pack(pack).position);
 
-		MenuKit.Tap(m.Slot(pack, level));
+		World.Tap(m.Slot(pack, level));
 		Engine.RunSeconds(1.5f);
 		Assert.Equal(scene != null, m.Transition.renderer.enabled);
 		Assert.Equal("MainMenu", Application.loadedLevelName);
@@ -196,7 +196,7 @@ public class MenuPackTests
 			MenuKit.Button("Intro", k.MainMenu.transform, new Vector3(300, 0, 0), typeof(MenuButton),
 				"type", MenuButtonType.LoadLevel, "typeParameters", "Cutscene_Intro", "levelNumber", 5));
 		Engine.RunSeconds(2.1f);
-		MenuKit.Tap(m.MainMenu.transform.Find("Intro").gameObject);
+		World.Tap(m.MainMenu.transform.Find("Intro").gameObject);
 		Assert.Equal(5, StatsManager.GetCurrentLevel());
 		Assert.False(m.Continue.collider.enabled);
 		Engine.RunSeconds(1.5f);

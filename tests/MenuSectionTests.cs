@@ -1,9 +1,8 @@
 using System;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-/// The main menu scene as the menu jobs need it (placeholder art), and taps through the main camera.
+/// The main menu scene as the menu jobs need it (placeholder art).
 public class MenuKit
 {
 	public static MenuKit Scene;    // the last main menu built
@@ -13,38 +12,6 @@ public class MenuKit
 	public LevelPacksGenerator Packs;
 	public Texture2D EdenBgk = new Texture2D(1, 1), CaveBgk = new Texture2D(1, 1), DarkBgk = new Texture2D(1, 1);
 	public static readonly Vector3 Center = new Vector3(512, -384, 0), Away = new Vector3(10000, 10000, 0);
-
-	// Sets private fields by name: Set(target, "field", value, "field2", value2...).
-	public static void Set(object target, params object[] fields)
-	{
-		for (int i = 0; i < fields.Length; i += 2) {
-			Type t = target.GetType();
-			while (t.GetField((string)fields[i], BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance) == null) t = t.BaseType;
-			t.GetField((string)fields[i], BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, fields[i + 1]);
-		}
-	}
-
-	// An orthographic main camera looking along +z.
-	public static Camera MakeCamera(Vector3 position, float size)
-	{
-		Camera cam = World.Make("Main Camera", "MainCamera", typeof(Camera)).GetComponent<Camera>();
-		cam.transform.position = position;
-		cam.orthographic = true;
-		cam.orthographicSize = size;
-		return cam;
-	}
-
-	// Press and release a finger over the object's position.
-	public static void Tap(GameObject target)
-	{
-		Camera cam = Camera.main;
-		Vector3 d = target.transform.position - cam.transform.position;
-		Vector2 p = new Vector2((d.x / (cam.orthographicSize * cam.aspect) + 1) / 2 * Screen.width, (d.y / cam.orthographicSize + 1) / 2 * Screen.height);
-		Input.SetTouches(new Touch { position = p, phase = TouchPhase.Began });
-		Engine.RunFrames(1);
-		Input.SetTouches(new Touch { position = p, phase = TouchPhase.Ended });
-		Engine.RunFrames(1);
-	}
 
 	// An inactive object (fields can be set before Awake; Activate wakes it).
 	public static GameObject Obj(string name, Transform parent, Vector3 local, params Type[] types)
@@ -68,7 +35,7 @@ public class MenuKit
 	{
 		GameObject go = Obj(name, parent, local, typeof(MeshRenderer), typeof(BoxCollider), type);
 		go.GetComponent<BoxCollider>().size = new Vector3(60, 60, 1);
-		Set(go.GetComponent(type), fields);
+		World.Set(go.GetComponent(type), fields);
 		go.SetActive(true);
 		return go;
 	}
@@ -100,11 +67,11 @@ public class MenuKit
 	void Build()
 	{
 		Builds++;
-		MakeCamera(new Vector3(512, -384, -100), 384);
+		World.OrthoCamera(new Vector3(512, -384, -100), 384);
 		World.Make("AudioManager", null, typeof(AudioManager));
 		Background = World.Make("Background", null, typeof(MeshRenderer));
 		GameObject bgk = Obj("MainMenuBGK", null, Vector3.zero, typeof(MainMenuBGK));
-		Set(bgk.GetComponent<MainMenuBGK>(), "bgk1", Background, "edenBGK", EdenBgk, "caveBGK", CaveBgk, "darkBGK", DarkBgk);
+		World.Set(bgk.GetComponent<MainMenuBGK>(), "bgk1", Background, "edenBGK", EdenBgk, "caveBGK", CaveBgk, "darkBGK", DarkBgk);
 		bgk.SetActive(true);
 		World.Make("TotalScore", "TotalScore", typeof(MeshRenderer), typeof(TextMesh));
 		Transition = World.Make("Transition", "TransitionTexture", typeof(MeshRenderer), typeof(SphereCollider));
@@ -133,14 +100,14 @@ public class MenuKit
 		EliteButton = Obj("ButtonThemeElite", ThemeMenu.transform, new Vector3(0, -200, 0), typeof(MeshRenderer), typeof(BoxCollider),
 			typeof(ButtonGotoMenuSection), typeof(ButtonGotoLevelPack), typeof(ButtonSendMessage), typeof(ButtonThemeElite));
 		EliteButton.GetComponent<BoxCollider>().size = new Vector3(60, 60, 1);
-		Set(EliteButton.GetComponent<ButtonGotoMenuSection>(), "menuSectionToGo", EliteLockedMenu);
-		Set(EliteButton.GetComponent<ButtonGotoLevelPack>(), "levelPackName", "Elite");
+		World.Set(EliteButton.GetComponent<ButtonGotoMenuSection>(), "menuSectionToGo", EliteLockedMenu);
+		World.Set(EliteButton.GetComponent<ButtonGotoLevelPack>(), "levelPackName", "Elite");
 		EliteButton.SetActive(true);
 
 		// Prefabs: a level slot and the need-more-medals screen.
 		GameObject slot = Obj("Slot", null, Vector3.zero, typeof(BoxCollider), typeof(ButtonDoLevelAction));
 		slot.GetComponent<BoxCollider>().size = new Vector3(100, 100, 1);
-		Set(slot.GetComponent<ButtonDoLevelAction>(), "action", LoadLevelAction.LoadSpecificLevel);
+		World.Set(slot.GetComponent<ButtonDoLevelAction>(), "action", LoadLevelAction.LoadSpecificLevel);
 		Obj("Model", slot.transform, Vector3.zero, typeof(MeshRenderer));
 		Obj("LevelNumber", slot.transform, Vector3.zero, typeof(MeshRenderer), typeof(TextMesh));
 		for (int i = 1; i <= 4; i++) Obj("Trophy" + i, slot.transform, Vector3.zero, typeof(MeshRenderer));
@@ -158,7 +125,7 @@ public class MenuKit
 		Elite.SetActive(false);
 		Button("PreviousButton", Elite.transform, new Vector3(-450, 0, 0), typeof(ButtonGotoLevelPack));
 		Button("NextButton", Elite.transform, new Vector3(450, 0, 0), typeof(ButtonGotoLevelPack));
-		Set(Elite.AddComponent<EliteLevelPacksGenerator>(), "levelSlotPrefab", slot, "levelList", World.Data("elite_levels.txt"),
+		World.Set(Elite.AddComponent<EliteLevelPacksGenerator>(), "levelSlotPrefab", slot, "levelList", World.Data("elite_levels.txt"),
 			"specialStarsLevelList", World.Data("special_stars.txt"), "medalsTextures", Textures("medal", 2),
 			"eliteThemeLevelMenuButton", EliteButton.GetComponent<ButtonGotoLevelPack>());
 		Elite.SetActive(true);
@@ -166,7 +133,7 @@ public class MenuKit
 		Levels.SetActive(false);
 		Button("PreviousButton", Levels.transform, new Vector3(-450, 0, 0), typeof(ButtonGotoLevelPack));
 		Button("NextButton", Levels.transform, new Vector3(450, 0, 0), typeof(ButtonGotoLevelPack));
-		Set(Packs = Levels.AddComponent<LevelPacksGenerator>(), "levelSlotPrefab", slot, "levelList", World.Data("levels.txt"),
+		World.Set(Packs = Levels.AddComponent<LevelPacksGenerator>(), "levelSlotPrefab", slot, "levelList", World.Data("levels.txt"),
 			"specialStarsLevelList", World.Data("special_stars.txt"), "packPlayedLevelTexture", Textures("played", 7),
 			"packLockedLevelTexture", Textures("locked", 7), "medalsTextures", Textures("medal", 2), "themeLevelMenuButton", themes,
 			"nagScreenNeedMedalsPrefab", nag, "unlockRemoveAdsStoreSelect", removeAds,
@@ -202,13 +169,13 @@ public class MenuSectionTests
 			MenuKit.Button("Back", k.ThemeMenu.transform, new Vector3(300, -200, 0), typeof(MenuButton),
 				"type", MenuButtonType.GotoRoot, "typeParameters", "MainMenu"));
 		Engine.RunSeconds(2.1f);    // the menu fades in with its buttons off
-		MenuKit.Tap(m.NewGame);
+		World.Tap(m.NewGame);
 		Engine.RunSeconds(1f);
 		Assert.True(MenuKit.Shown(m.ThemeMenu));
 		Assert.Equal(MenuKit.Away, m.MainMenu.transform.position);
 		Assert.Equal(Vector3.zero, m.MainMenu.transform.localScale);
 
-		MenuKit.Tap(m.ThemeMenu.transform.Find("Back").gameObject);
+		World.Tap(m.ThemeMenu.transform.Find("Back").gameObject);
 		Engine.RunSeconds(1f);
 		Assert.True(MenuKit.Shown(m.MainMenu));
 		Assert.Equal(MenuKit.Away, m.ThemeMenu.transform.position);
@@ -232,7 +199,7 @@ public class MenuSectionTests
 		Assert.Equal(!played, m.Continue.GetComponent<ButtonGotoMenuSection>().Locked);
 		Assert.Same(played ? m.WarningMenu : m.ThemeMenu, m.NewGame.GetComponent<ButtonGotoMenuSection>().MenuSectionToGo);
 
-		MenuKit.Tap(m.MainMenu.transform.Find("Check").gameObject);
+		World.Tap(m.MainMenu.transform.Find("Check").gameObject);
 		Engine.RunSeconds(1f);
 		Assert.True(MenuKit.Shown(GameObject.Find(played ? "ContinueMenu" : "NewGameMenu")));
 		Assert.Equal(Vector3.zero, GameObject.Find(played ? "NewGameMenu" : "ContinueMenu").transform.localScale);
@@ -255,13 +222,13 @@ public class MenuSectionTests
 				"typeParameters", "OptionsMenu", "sendMessageUpwardsFunction", "SetAsPreviousMenu");
 		});
 		Engine.RunSeconds(2.1f);
-		MenuKit.Tap(m.MainMenu.transform.Find("Options").gameObject);
+		World.Tap(m.MainMenu.transform.Find("Options").gameObject);
 		Engine.RunSeconds(1f);
 		Assert.True(MenuKit.Shown(GameObject.Find("OptionsMenu")));
 		Assert.Same(m.MainMenu, back.GetComponent<ButtonGotoMenuSection>().MenuSectionToGo);
 		Assert.False(back.GetComponent<ButtonGotoLevelPack>().enabled);
 
-		MenuKit.Tap(back);
+		World.Tap(back);
 		Engine.RunSeconds(1f);
 		Assert.True(MenuKit.Shown(m.MainMenu));
 		Assert.Equal(Vector3.zero, GameObject.Find("OptionsMenu").transform.localScale);
@@ -273,10 +240,10 @@ public class MenuSectionTests
 	public void OpenUrlButtonOpensItsUrl(string url, string opened)
 	{
 		World.Fresh();
-		MenuKit.MakeCamera(new Vector3(0, 0, -10), 100);
+		World.OrthoCamera(new Vector3(0, 0, -10), 100);
 		GameObject button = MenuKit.Button("Site", null, Vector3.zero, typeof(ButtonOpenURL), "url", url);
 		Engine.RunFrames(1);
-		MenuKit.Tap(button);
+		World.Tap(button);
 		Assert.Equal(opened, Application.LastOpenedURL);
 	}
 
@@ -293,14 +260,14 @@ public class MenuSectionTests
 	public void SendMessageButtonReachesItsReceivers(SendMessageType type, int parentCalls, int selfCalls, int childCalls)
 	{
 		World.Fresh();
-		MenuKit.MakeCamera(new Vector3(0, 0, -10), 100);
+		World.OrthoCamera(new Vector3(0, 0, -10), 100);
 		GameObject parent = World.Make("Panel", null, typeof(Receiver));
 		GameObject button = MenuKit.Button("Bell", parent.transform, Vector3.zero, typeof(ButtonSendMessage),
 			"messageType", type, "message", "Ring");
 		button.AddComponent<Receiver>();
 		World.Make("Child", null, typeof(Receiver)).transform.parent = button.transform;
 		Engine.RunFrames(1);
-		MenuKit.Tap(button);
+		World.Tap(button);
 		Assert.Equal(parentCalls, parent.GetComponent<Receiver>().Calls);
 		Assert.Equal(selfCalls, button.GetComponent<Receiver>().Calls);
 		Assert.Equal(childCalls, button.transform.Find("Child").GetComponent<Receiver>().Calls);

@@ -23,33 +23,25 @@ public class PlayAreaButtonTests
 		model.transform.parent = b.transform;
 		model.transform.localPosition = Vector3.zero;
 		GameButton button = b.AddComponent<GameButton>();
-		Play2Kit.Set(button, "buttonType", type);
-		Play2Kit.Set(button, "pressTimer", 0.4f);
-		Play2Kit.Set(button, "objectsToActivate", targets);
-		Play2Kit.Set(button, "buttonKnobPrefab", Play2Kit.Prefab("Knob", typeof(MeshRenderer)));
-		Play2Kit.Set(button, "timerPrefab", Play2Kit.Prefab("Timer", typeof(MeshRenderer)));
+		World.Set(button, "buttonType", type);
+		World.Set(button, "pressTimer", 0.4f);
+		World.Set(button, "objectsToActivate", targets);
+		World.Set(button, "buttonKnobPrefab", World.Prefab("Knob", null, null, typeof(MeshRenderer)));
+		World.Set(button, "timerPrefab", World.Prefab("Timer", null, null, typeof(MeshRenderer)));
 		foreach (string clip in new[] { "buttonPressedSound", "buttonReleasedSound", "buttonTimerSound", "objectActivatedSound" })
-			Play2Kit.Set(button, clip, new AudioClip(clip, 0.2f));
+			World.Set(button, clip, new AudioClip(clip, 0.2f));
 		b.SetActive(true);
 		return button;
-	}
-
-	static GameObject Child(GameObject parent, string name, params System.Type[] components)
-	{
-		GameObject c = World.Make(name, null, components);
-		c.transform.parent = parent.transform;
-		c.transform.localPosition = Vector3.zero;
-		return c;
 	}
 
 	static Barricade MakeBarricade(Vector3 pos)
 	{
 		GameObject g = Play2Kit.Box("Barricade", "Barricade", pos, Vector3.one);
 		g.AddComponent<AudioSource>();
-		GameObject model = Child(g, "Model", typeof(MeshRenderer));
-		Child(model, "SmashTip", typeof(BoxCollider));
+		GameObject model = World.Child(g, "Model", null, typeof(MeshRenderer));
+		World.Child(model, "SmashTip", null, typeof(BoxCollider));
 		Barricade barricade = g.AddComponent<Barricade>();
-		Play2Kit.Set(barricade, "barricadeLoopSound", new AudioClip("gate", 0.5f));
+		World.Set(barricade, "barricadeLoopSound", new AudioClip("gate", 0.5f));
 		return barricade;
 	}
 
@@ -100,7 +92,7 @@ public class PlayAreaButtonTests
 			{
 				// An enemy that may not press buttons.
 				presser = Play2Kit.MakeEnemy(EnemyType.Stationary, Vector3.zero).gameObject;
-				Play2Kit.Set(presser.GetComponent<Enemy>(), "canActivateButtons", false);
+				World.Set(presser.GetComponent<Enemy>(), "canActivateButtons", false);
 				presser.rigidbody.isKinematic = true;
 			}
 			presser.transform.position = new Vector3(5f, 0f, 0f);
@@ -137,10 +129,10 @@ public class PlayAreaButtonTests
 		GameObject s = new GameObject("Smasher");
 		s.SetActive(false);
 		s.transform.position = pos;
-		GameObject model = Child(s, "Model", typeof(BoxCollider), typeof(MeshRenderer));
-		Child(model, "SmashTip", typeof(BoxCollider));
+		GameObject model = World.Child(s, "Model", null, typeof(BoxCollider), typeof(MeshRenderer));
+		World.Child(model, "SmashTip", null, typeof(BoxCollider));
 		Smasher smasher = s.AddComponent<Smasher>();
-		Play2Kit.Set(smasher, "smashHitAudioClip", new[] { new AudioClip("smash", 0.3f) });
+		World.Set(smasher, "smashHitAudioClip", new[] { new AudioClip("smash", 0.3f) });
 		s.SetActive(true);
 		return smasher;
 	}
@@ -154,9 +146,9 @@ public class PlayAreaButtonTests
 		s.transform.position = pos;
 		s.AddComponent<AudioSource>();
 		Saw saw = s.AddComponent<Saw>();
-		Play2Kit.Set(saw, "speed", 2f);
-		Play2Kit.Set(saw, "sawChargeSound", new AudioClip("charge", 0.3f));
-		Play2Kit.Set(saw, "sawLoopSound", new AudioClip("loop", 0.3f));
+		World.Set(saw, "speed", 2f);
+		World.Set(saw, "sawChargeSound", new AudioClip("charge", 0.3f));
+		World.Set(saw, "sawLoopSound", new AudioClip("loop", 0.3f));
 		s.SetActive(true);
 		return saw;
 	}
@@ -168,12 +160,12 @@ public class PlayAreaButtonTests
 		f.transform.position = pos;
 		f.AddComponent<CapsuleCollider>().isTrigger = true;
 		f.AddComponent<AudioSource>();
-		Child(f, "FanParticles", typeof(ParticleEmitter), typeof(ParticleAnimator));
-		Child(f, "Model", typeof(MeshRenderer));
-		Child(f, "Fan_Flat", typeof(MeshRenderer));
+		World.Child(f, "FanParticles", null, typeof(ParticleEmitter), typeof(ParticleAnimator));
+		World.Child(f, "Model", null, typeof(MeshRenderer));
+		World.Child(f, "Fan_Flat", null, typeof(MeshRenderer));
 		Fan fan = f.AddComponent<Fan>();
 		foreach (string clip in new[] { "fanLoopSound", "fanStartSound", "fanStopSound" })
-			Play2Kit.Set(fan, clip, new AudioClip(clip, 0.3f));
+			World.Set(fan, clip, new AudioClip(clip, 0.3f));
 		f.SetActive(true);
 		return fan;
 	}
@@ -182,17 +174,17 @@ public class PlayAreaButtonTests
 	{
 		GameObject end = World.Make("CoilEnd");
 		end.transform.position = pos + new Vector3(3f, 0f, 0f);
-		Child(end, "Point");
-		Child(end, "DrawPoint");
+		World.Child(end, "Point");
+		World.Child(end, "DrawPoint");
 		GameObject c = new GameObject("Coil");
 		c.SetActive(false);
 		c.transform.position = pos;
 		c.AddComponent<AudioSource>().clip = new AudioClip("buzz", 0.5f);
-		Child(c, "Point");
-		Child(c, "DrawPoint");
-		Child(c, "Arc", typeof(LineRenderer));
+		World.Child(c, "Point");
+		World.Child(c, "DrawPoint");
+		World.Child(c, "Arc", null, typeof(LineRenderer));
 		CoilStart coil = c.AddComponent<CoilStart>();
-		Play2Kit.Set(coil, "coilEnd", end);
+		World.Set(coil, "coilEnd", end);
 		c.SetActive(true);
 		return coil;
 	}

@@ -100,7 +100,7 @@ public class PlayAreaDeathTests
 			GameObject scroll = new GameObject("Parallax");
 			scroll.SetActive(false);
 			Component parallax = scroll.AddComponent(Type.GetType("ParallaxScrollRotation, Game"));
-			Play2Kit.Set(parallax, "planes", new GameObject[0]);
+			World.Set(parallax, "planes", new GameObject[0]);
 			scroll.SetActive(true);
 		});
 	}
@@ -138,23 +138,15 @@ public class PlayAreaDeathTests
 		Assert.Equal(1, StatsManager.GetCoinsAmountLevel());
 	}
 
-	/// The head button: HeadSwitcher with a send-message button in front of the camera centre.
+	/// The head button: HeadSwitcher with a send-message button in front of the camera centre, so
+	/// World.Tap(Camera.main.gameObject) (the screen centre) presses it.
 	static GameObject HeadButton()
 	{
 		GameObject b = Play2Kit.Box("HeadButton", null, new Vector3(Camera.main.transform.position.x, Camera.main.transform.position.y, -5f), Vector3.one);
 		b.AddComponent<HeadSwitcher>();
 		ButtonSendMessage send = b.AddComponent<ButtonSendMessage>();
-		Play2Kit.Set(send, "message", "SwitchHead");
+		World.Set(send, "message", "SwitchHead");
 		return b;
-	}
-
-	static void Tap()
-	{
-		Vector2 centre = new Vector2(Screen.width / 2f, Screen.height / 2f);
-		Input.SetTouches(new Touch { position = centre, phase = TouchPhase.Began });
-		Engine.RunFrames(1);
-		Input.SetTouches(new Touch { position = centre, phase = TouchPhase.Ended });
-		Engine.RunFrames(1);
 	}
 
 	[Fact]
@@ -169,7 +161,7 @@ public class PlayAreaDeathTests
 		Engine.RunSeconds(1.2f);
 		Transform head = Play2Kit.Hero().transform.Find("HeadRef");
 		Assert.Equal(1, head.childCount);
-		Tap();
+		World.Tap(Camera.main.gameObject);
 		Assert.Equal(0, head.childCount);
 		Assert.Equal("Nothing", PlayerPrefs.GetString("CurrentHeadType", ""));
 
@@ -184,7 +176,7 @@ public class PlayAreaDeathTests
 		Engine.RunSeconds(1.2f);
 		head = Play2Kit.Hero().transform.Find("HeadRef");
 		Assert.Equal(0, head.childCount);
-		Tap();
+		World.Tap(Camera.main.gameObject);
 		Assert.Equal(1, head.childCount);
 		Assert.Equal("Pumpkin", PlayerPrefs.GetString("CurrentHeadType", ""));
 	}
@@ -195,9 +187,9 @@ public class PlayAreaDeathTests
 		Play2Kit.Load(() => HeadButton());
 		// The fading transition plane takes taps for the level's first second.
 		Engine.RunSeconds(1.2f);
-		Tap();
+		World.Tap(Camera.main.gameObject);
 		Assert.Equal("Pumpkin", PlayerPrefs.GetString("CurrentHeadType", ""));
-		Tap();
+		World.Tap(Camera.main.gameObject);
 		Assert.Equal("Nothing", PlayerPrefs.GetString("CurrentHeadType", ""));
 	}
 }

@@ -10,16 +10,6 @@ public static class Play2Kit
 {
 	public const string Level = "Level001";
 
-	public static void Set(object o, string field, object value)
-	{
-		for (Type t = o.GetType(); t != null; t = t.BaseType)
-		{
-			FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			if (f != null) { f.SetValue(o, value); return; }
-		}
-		throw new ArgumentException(o.GetType().Name + " has no field " + field);
-	}
-
 	/// Loads the level scene: the common objects, then what the test builds. Ends one frame after
 	/// the load, before any Start ran.
 	public static void Load(Action build, string level = Level)
@@ -46,8 +36,8 @@ public static class Play2Kit
 		GameObject gm = new GameObject("GameManager");
 		gm.SetActive(false);
 		GameManager manager = gm.AddComponent<GameManager>();
-		Set(manager, "levels", World.Data("levels.txt"));
-		Set(manager, "isCutscene", true);
+		World.Set(manager, "levels", World.Data("levels.txt"));
+		World.Set(manager, "isCutscene", true);
 		GameObject plane = World.Make("TransitionTexture", "TransitionTexture", typeof(MeshRenderer), typeof(BoxCollider));
 		plane.transform.parent = gm.transform;
 		plane.transform.position = new Vector3(0f, 0f, -5f);
@@ -55,7 +45,7 @@ public static class Play2Kit
 		rig.transform.parent = gm.transform;
 		GameObject tilt = new GameObject("Tilt");
 		tilt.SetActive(false);
-		Set(tilt.AddComponent<CameraTiltController>(), "mainCamera", cam.GetComponent<Camera>());
+		World.Set(tilt.AddComponent<CameraTiltController>(), "mainCamera", cam.GetComponent<Camera>());
 		tilt.transform.parent = rig.transform;
 		tilt.SetActive(true);
 		gm.SetActive(true);
@@ -78,16 +68,6 @@ public static class Play2Kit
 		return f;
 	}
 
-	public static GameObject Prefab(string name, params Type[] components)
-	{
-		GameObject p = new GameObject(name);
-		p.SetActive(false);
-		foreach (Type t in components) p.AddComponent(t);
-		Engine.MakePrefab(p);
-		p.SetActive(true);
-		return p;
-	}
-
 	/// The hero prefab: capsule body 1 unit tall around its origin, model with its animation,
 	/// speech bubble, head anchor, one placeholder clip for every sound.
 	public static GameObject HeroPrefab()
@@ -108,9 +88,9 @@ public static class Play2Kit
 		head.transform.parent = p.transform;
 		head.transform.localPosition = new Vector3(0f, 0.5f, 0f);
 		Player player = p.AddComponent<Player>();
-		Set(player, "speechBubble", bubble);
-		Set(player, "headTranformReference", head.transform);
-		Set(player, "pumpkinHeadPrefab", Prefab("Pumpkin", typeof(MeshRenderer)));
+		World.Set(player, "speechBubble", bubble);
+		World.Set(player, "headTranformReference", head.transform);
+		World.Set(player, "pumpkinHeadPrefab", World.Prefab("Pumpkin", null, null, typeof(MeshRenderer)));
 		foreach (FieldInfo f in typeof(Player).GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
 		{
 			if (f.FieldType == typeof(AudioClip)) f.SetValue(player, new AudioClip(f.Name, 0.3f));
@@ -131,9 +111,9 @@ public static class Play2Kit
 		d.transform.rotation = Quaternion.Euler(-90f, 0f, 0f);
 		World.Make("DoorModel", null, typeof(Animation), typeof(SkinnedMeshRenderer)).transform.parent = d.transform;
 		DoorEntrance door = d.AddComponent<DoorEntrance>();
-		Set(door, "playerGameObjectToSpawn", hero);
-		Set(door, "isPrimary", primary);
-		Set(door, "areaToAssignPlayer", area);
+		World.Set(door, "playerGameObjectToSpawn", hero);
+		World.Set(door, "isPrimary", primary);
+		World.Set(door, "areaToAssignPlayer", area);
 		d.SetActive(true);
 		return door;
 	}
@@ -161,9 +141,9 @@ public static class Play2Kit
 		cap.center = new Vector3(0f, 0.55f, 0f);
 		World.Make("Model", null, typeof(Animation), typeof(MeshRenderer)).transform.parent = e.transform;
 		Enemy enemy = e.AddComponent<Enemy>();
-		Set(enemy, "enemyType", type);
-		Set(enemy, "speed", speed);
-		Set(enemy, "numberOfRespawns", respawns);
+		World.Set(enemy, "enemyType", type);
+		World.Set(enemy, "speed", speed);
+		World.Set(enemy, "numberOfRespawns", respawns);
 		e.SetActive(true);
 		return enemy;
 	}
@@ -309,14 +289,14 @@ public class PlayAreaEnemyTests
 			model.GetComponent<Animation>().AddClip("Encounter4_Entrance_1", 2f);
 			model.GetComponent<Animation>().AddClip("Hurt", 1.5f);
 			Enemy e = b.AddComponent<Enemy>();
-			Play2Kit.Set(e, "enemyType", EnemyType.Stationary);
-			Play2Kit.Set(e, "growlSounds", new[] { new AudioClip("growl", 1f) });
+			World.Set(e, "enemyType", EnemyType.Stationary);
+			World.Set(e, "growlSounds", new[] { new AudioClip("growl", 1f) });
 			boss = b.AddComponent<FinalBoss>();
 			boss.animationString = "Encounter4_Entrance_1";
-			Play2Kit.Set(boss, "stompAudioClip", new[] { new AudioClip("stomp", 0.5f) });
+			World.Set(boss, "stompAudioClip", new[] { new AudioClip("stomp", 0.5f) });
 			b.SetActive(true);
 			DoorEntrance door = Play2Kit.Door(new Vector3(4f, 1f, 0f), Play2Kit.HeroPrefab());
-			Play2Kit.Set(door, "finalBoss", boss);
+			World.Set(door, "finalBoss", boss);
 		}, "Level020");
 		SkinnedMeshRenderer look = boss.GetComponentInChildren<SkinnedMeshRenderer>();
 		Animation anim = boss.GetComponentInChildren<Animation>();

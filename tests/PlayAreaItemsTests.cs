@@ -13,11 +13,11 @@ public class PlayAreaItemsTests
 		GameObject model = Play2Kit.Box("Model", "Item", pos, new Vector3(0.5f, 0.5f, 0.5f), true);
 		model.transform.parent = i.transform;
 		PickableItem item = i.AddComponent<PickableItem>();
-		Play2Kit.Set(item, "itemType", type);
-		Play2Kit.Set(item, "restoreOnDeath", restoreOnDeath);
-		Play2Kit.Set(item, "itemBonusPrefab", Play2Kit.Prefab("Bonus", typeof(MeshRenderer), typeof(ItemBonusNumber)));
-		Play2Kit.Set(item, "grabCoinSound", new AudioClip("coin", 0.2f));
-		Play2Kit.Set(item, "grabStarSound", new AudioClip("star", 0.2f));
+		World.Set(item, "itemType", type);
+		World.Set(item, "restoreOnDeath", restoreOnDeath);
+		World.Set(item, "itemBonusPrefab", World.Prefab("Bonus", null, null, typeof(MeshRenderer), typeof(ItemBonusNumber)));
+		World.Set(item, "grabCoinSound", new AudioClip("coin", 0.2f));
+		World.Set(item, "grabStarSound", new AudioClip("star", 0.2f));
 		i.SetActive(true);
 		return item;
 	}

@@ -15,7 +15,7 @@ public class PlayAreaSceneryTests
 			GameObject p = new GameObject("Parallax");
 			p.SetActive(false);
 			Component parallax = p.AddComponent(Type.GetType("ParallaxScrollRotation, Game"));
-			Play2Kit.Set(parallax, "planes", planes);
+			World.Set(parallax, "planes", planes);
 			p.SetActive(true);
 		});
 		// Device turned left, a little up: half of atan2(0.05, -1), less 90 degrees.

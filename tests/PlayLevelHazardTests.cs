@@ -35,7 +35,7 @@ public class PlayLevelHazardTests
 		{
 			GameObject spikes = World.Make("Spikes", null, typeof(Spikes));
 			spikes.transform.position = new Vector3(0f, 0.65f, 0f);
-			BoxCollider tips = PlayLevel.Child(PlayLevel.Child(spikes, "Model"), "Tips", "Spikes", typeof(BoxCollider)).GetComponent<BoxCollider>();
+			BoxCollider tips = World.Child(World.Child(spikes, "Model"), "Tips", "Spikes", typeof(BoxCollider)).GetComponent<BoxCollider>();
 			tips.isTrigger = true;
 			tips.size = new Vector3(1f, 0.3f, 1f);
 		});
@@ -56,11 +56,11 @@ public class PlayLevelHazardTests
 			blade.radius = 0.3f;
 			blade.isTrigger = true;
 			Saw saw = go.AddComponent<Saw>();
-			PlayLevel.Set(saw, "isDispenser", false);
-			PlayLevel.Set(saw, "initialDirection", SawInitialDirection.Right);
-			PlayLevel.Set(saw, "speed", 2f);
-			PlayLevel.Set(saw, "sawChargeSound", lv.Clip);
-			PlayLevel.Set(saw, "sawLoopSound", lv.Clip);
+			World.Set(saw, "isDispenser", false);
+			World.Set(saw, "initialDirection", SawInitialDirection.Right);
+			World.Set(saw, "speed", 2f);
+			World.Set(saw, "sawChargeSound", lv.Clip);
+			World.Set(saw, "sawLoopSound", lv.Clip);
 		}));
 		Player hero = DiesBy(l, "Saw");
 		Assert.True(Mathf.Abs(GameObject.Find("Saw").transform.position.x - hero.transform.position.x) < 0.7f);
@@ -72,15 +72,15 @@ public class PlayLevelHazardTests
 		// Local z is the smasher's travel: turned so that up is its raised side.
 		PlayLevel l = PlayLevel.Load(extras: lv => Trap("Smasher", new Vector3(0f, 1f, 0f), Quaternion.Euler(-90f, 0f, 0f), go =>
 		{
-			GameObject model = PlayLevel.Child(go, "Model");
+			GameObject model = World.Child(go, "Model");
 			model.transform.localPosition = new Vector3(0f, 0f, 1f);
 			BoxCollider body = model.AddComponent<BoxCollider>();
 			body.center = new Vector3(0f, 0f, 1f);
 			body.size = Vector3.one * 0.5f;
-			PlayLevel.Child(model, "SmashTip", "Smasher", typeof(MeshRenderer), typeof(BoxCollider)).GetComponent<BoxCollider>().size = Vector3.one * 0.6f;
+			World.Child(model, "SmashTip", "Smasher", typeof(MeshRenderer), typeof(BoxCollider)).GetComponent<BoxCollider>().size = Vector3.one * 0.6f;
 			Smasher smasher = go.AddComponent<Smasher>();
-			PlayLevel.Set(smasher, "timeToStartWorking", 3f);
-			PlayLevel.Set(smasher, "smashHitAudioClip", new[] { lv.Clip });
+			World.Set(smasher, "timeToStartWorking", 3f);
+			World.Set(smasher, "smashHitAudioClip", new[] { lv.Clip });
 		}));
 		Player hero = l.Spawn();
 		Assert.False(hero.IsDead);
@@ -102,15 +102,15 @@ public class PlayLevelHazardTests
 			column.radius = 1f;
 			column.height = 4f;
 			column.center = Quaternion.Inverse(turn) * new Vector3(0f, y > 1f ? -2f : 2f, 0f);
-			PlayLevel.Child(go, "FanParticles", null, typeof(ParticleEmitter), typeof(ParticleAnimator));
-			PlayLevel.Child(go, "Fan_Flat", null, typeof(MeshRenderer));
-			BoxCollider blades = PlayLevel.Child(go, "Model", "Fan", typeof(MeshRenderer), typeof(BoxCollider)).GetComponent<BoxCollider>();
+			World.Child(go, "FanParticles", null, typeof(ParticleEmitter), typeof(ParticleAnimator));
+			World.Child(go, "Fan_Flat", null, typeof(MeshRenderer));
+			BoxCollider blades = World.Child(go, "Model", "Fan", typeof(MeshRenderer), typeof(BoxCollider)).GetComponent<BoxCollider>();
 			blades.isTrigger = true;
 			blades.size = Vector3.one * 0.4f;
 			Fan fan = go.AddComponent<Fan>();
-			PlayLevel.Set(fan, "fanForce", 20f);
-			PlayLevel.Set(fan, "pull", pull);
-			foreach (string f in new[] { "fanLoopSound", "fanStartSound", "fanStopSound" }) PlayLevel.Set(fan, f, lv.Clip);
+			World.Set(fan, "fanForce", 20f);
+			World.Set(fan, "pull", pull);
+			foreach (string f in new[] { "fanLoopSound", "fanStartSound", "fanStopSound" }) World.Set(fan, f, lv.Clip);
 		});
 	}
 
@@ -141,10 +141,10 @@ public class PlayLevelHazardTests
 		{
 			go.AddComponent<Rigidbody>().mass = mass;
 			go.AddComponent<SphereCollider>().radius = 0.3f;
-			PlayLevel.Child(go, "Model", null, typeof(MeshRenderer));
+			World.Child(go, "Model", null, typeof(MeshRenderer));
 			Rock rock = go.AddComponent<Rock>();
-			PlayLevel.Set(rock, "kilsInstantly", instant);
-			PlayLevel.Set(rock, "instantKillRockSounds", new[] { lv.Clip });
+			World.Set(rock, "kilsInstantly", instant);
+			World.Set(rock, "instantKillRockSounds", new[] { lv.Clip });
 		}));
 		Player hero = l.Spawn();
 		Engine.RunSeconds(1.5f);
@@ -159,18 +159,18 @@ public class PlayLevelHazardTests
 		{
 			GameObject end = World.Make("CoilEnd");
 			end.transform.position = new Vector3(2f, 1f, 0f);
-			PlayLevel.Child(end, "Point");
-			PlayLevel.Child(end, "DrawPoint");
-			PlayLevel.Child(end, "Model", null, typeof(MeshRenderer));
+			World.Child(end, "Point");
+			World.Child(end, "DrawPoint");
+			World.Child(end, "Model", null, typeof(MeshRenderer));
 			Trap("CoilStart", new Vector3(-2f, 1f, 0f), Quaternion.identity, go =>
 			{
 				go.AddComponent<AudioSource>();
-				PlayLevel.Child(go, "Point");
-				PlayLevel.Child(go, "DrawPoint");
-				PlayLevel.Child(go, "Arc", null, typeof(LineRenderer));
+				World.Child(go, "Point");
+				World.Child(go, "DrawPoint");
+				World.Child(go, "Arc", null, typeof(LineRenderer));
 				CoilStart coil = go.AddComponent<CoilStart>();
-				PlayLevel.Set(coil, "coilEnd", end);
-				PlayLevel.Set(coil, "timeToStartWorking", 1f);
+				World.Set(coil, "coilEnd", end);
+				World.Set(coil, "timeToStartWorking", 1f);
 			});
 		});
 		Player hero = l.Spawn();
@@ -192,14 +192,14 @@ public class PlayLevelHazardTests
 		{
 			go.AddComponent<AudioSource>();
 			go.AddComponent<BoxCollider>().center = new Vector3(0f, 0f, 3f);
-			GameObject model = PlayLevel.Child(go, "Model", null, typeof(MeshRenderer));
+			GameObject model = World.Child(go, "Model", null, typeof(MeshRenderer));
 			model.transform.localPosition = new Vector3(0f, 0f, 1f);
-			GameObject tip = PlayLevel.Child(model, "SmashTip", null, typeof(BoxCollider));
+			GameObject tip = World.Child(model, "SmashTip", null, typeof(BoxCollider));
 			tip.GetComponent<BoxCollider>().size = Vector3.one * 0.6f;
 			tip.AddComponent<Barricade>();
 			Barricade gate = go.AddComponent<Barricade>();
 			gate.CanKill = canKill;
-			PlayLevel.Set(gate, "barricadeLoopSound", lv.Clip);
+			World.Set(gate, "barricadeLoopSound", lv.Clip);
 		}));
 		Player hero = l.Spawn();
 		Engine.RunSeconds(0.5f);
@@ -214,10 +214,10 @@ public class PlayLevelHazardTests
 	{
 		PlayLevel l = PlayLevel.Load(extras: lv => Trap("Jumper", new Vector3(0f, 0.6f, 0f), Quaternion.identity, go =>
 		{
-			BoxCollider pad = PlayLevel.Child(go, "Model", "Jumper", typeof(MeshRenderer), typeof(BoxCollider)).GetComponent<BoxCollider>();
+			BoxCollider pad = World.Child(go, "Model", "Jumper", typeof(MeshRenderer), typeof(BoxCollider)).GetComponent<BoxCollider>();
 			pad.isTrigger = true;
 			pad.size = new Vector3(1f, 0.2f, 1f);
-			PlayLevel.Set(go.AddComponent<Jumper>(), "jumperSound", lv.Clip);
+			World.Set(go.AddComponent<Jumper>(), "jumperSound", lv.Clip);
 		}));
 		Player hero = l.Spawn();
 		Assert.True(Engine.RunUntil(() => hero.transform.position.y > 1.7f, 120));
@@ -234,7 +234,7 @@ public class PlayLevelHazardTests
 	public void LongFallStunsOrKills(bool stun)
 	{
 		PlayLevel l = PlayLevel.Load(doorHeight: 8f);
-		PlayLevel.Set(l.Prototype, "stunInsteadOfKill", stun);
+		World.Set(l.Prototype, "stunInsteadOfKill", stun);
 		Player hero = l.Spawn();
 		Assert.True(Engine.RunUntil(() => hero.IsDead || hero.IsStunned, 120));
 		Assert.Equal(!stun, hero.IsDead);

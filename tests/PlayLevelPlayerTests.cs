@@ -117,7 +117,7 @@ public class PlayLevelPlayerTests
 		PlayLevel l = PlayLevel.Load();
 		Player hero = l.Spawn();
 		Engine.RunSeconds(0.5f);
-		Vector2 onHero = l.ScreenOf(hero.transform.position);
+		Vector2 onHero = World.ScreenPoint(hero.transform.position, l.Camera);
 
 		// Released within 0.05 s: no kill. A touch beside the hero: no kill.
 		Input.SetTouches(PlayLevel.Touch(onHero, TouchPhase.Began));
@@ -130,7 +130,7 @@ public class PlayLevelPlayerTests
 		Engine.RunSeconds(1f);
 		Assert.False(hero.IsDead);
 
-		onHero = l.ScreenOf(hero.transform.position);
+		onHero = World.ScreenPoint(hero.transform.position, l.Camera);
 		Input.SetTouches(PlayLevel.Touch(onHero, TouchPhase.Began));
 		Engine.RunSeconds(0.1f);
 		Assert.True(hero.IsDead);

@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -33,17 +32,9 @@ sealed class PlayLevel
 		return l;
 	}
 
-	/// The screen point over a world point, for the orthographic main camera.
-	public Vector2 ScreenOf(Vector3 p)
-	{
-		Vector3 d = p - Camera.transform.position;
-		float half = Camera.orthographicSize;
-		return new Vector2(d.x / (half * Camera.aspect) * Screen.width / 2f + Screen.width / 2f, d.y / half * Screen.height / 2f + Screen.height / 2f);
-	}
-
 	public static Touch Touch(Vector2 at, TouchPhase phase) { return new Touch { fingerId = 0, position = at, phase = phase }; }
 
-	public Player Prototype { get { return Get<GameObject>(Door, "playerGameObjectToSpawn").GetComponent<Player>(); } }
+	public Player Prototype { get { return World.Get<GameObject>(Door, "playerGameObjectToSpawn").GetComponent<Player>(); } }
 
 	/// Runs until the door has spawned the hero and handed it control.
 	public Player Spawn()
@@ -59,35 +50,35 @@ sealed class PlayLevel
 		music.SetActive(false);
 		Music = music.AddComponent<MusicManager>();
 		Music.Audio1 = music.AddComponent<AudioSource>();
-		Music.Audio2 = Child(music, "Second", null, typeof(AudioSource)).GetComponent<AudioSource>();
+		Music.Audio2 = World.Child(music, "Second", null, typeof(AudioSource)).GetComponent<AudioSource>();
 		Music.EdenTheme = new AudioClip("EdenTheme", 60f);
 		Music.DarkTheme = new AudioClip("DarkTheme", 60f);
 		Music.CavernTheme = new AudioClip("CavernTheme", 60f);
 		music.SetActive(true);
 
 		Floor = Wall(new Vector3(0f, 0f, 0f), new Vector3(40f, 1f, 2f));
-		Child(World.Make("Grass", "Grass"), "Blades", null, typeof(SkinnedMeshRenderer));
+		World.Child(World.Make("Grass", "Grass"), "Blades", null, typeof(SkinnedMeshRenderer));
 
 		// The level manager wakes last, as the scene's objects all exist before any Awake.
 		GameObject gm = new GameObject("GameManager");
 		gm.SetActive(false);
 		Manager = gm.AddComponent<GameManager>();
-		Set(Manager, "levels", World.Data(levels));
-		Set(Manager, "mainMenuLevel", "MainMenu");
+		World.Set(Manager, "levels", World.Data(levels));
+		World.Set(Manager, "mainMenuLevel", "MainMenu");
 		string[] themes = { "mine", "eden", "cave", "psycho", "dark", "center", "mantle" };
 		for (int i = 0; i < themes.Length; i++)
 		{
 			Tiles[i] = new Texture2D(4, 4) { name = themes[i] + "Tiles" };
-			Set(Manager, themes[i] + "Tiles", Tiles[i]);
-			Set(Manager, themes[i] + "Grass", new Texture2D(4, 4) { name = themes[i] + "Grass" });
-			GameObject bgk = Prefab(themes[i] + "BGK");
-			Child(bgk, "Backdrop", null, typeof(MeshRenderer));
-			Set(Manager, themes[i] + "BGK", bgk);
+			World.Set(Manager, themes[i] + "Tiles", Tiles[i]);
+			World.Set(Manager, themes[i] + "Grass", new Texture2D(4, 4) { name = themes[i] + "Grass" });
+			GameObject bgk = World.Prefab(themes[i] + "BGK");
+			World.Child(bgk, "Backdrop", null, typeof(MeshRenderer));
+			World.Set(Manager, themes[i] + "BGK", bgk);
 		}
 		MenuPrefabs();
 
-		Plane = Child(gm, "TransitionTexture", "TransitionTexture", typeof(MeshRenderer), typeof(BoxCollider));
-		GameObject cam = Child(gm, "Main Camera", "MainCamera", typeof(Camera));
+		Plane = World.Child(gm, "TransitionTexture", "TransitionTexture", typeof(MeshRenderer), typeof(BoxCollider));
+		GameObject cam = World.Child(gm, "Main Camera", "MainCamera", typeof(Camera));
 		cam.transform.position = new Vector3(0f, 1f, -10f);
 		Camera = cam.GetComponent<Camera>();
 		Camera.orthographic = true;
@@ -100,20 +91,20 @@ sealed class PlayLevel
 			cam.AddComponent<AccelerometerHandler>();
 		}
 		// The desktop tilt rig: a sphere with its pointer; device tilt removes the whole rig.
-		Rig = Child(gm, "TiltRig", null, typeof(MeshRenderer));
-		GameObject pointer = Child(Rig, "Pointer", null, typeof(MeshRenderer));
+		Rig = World.Child(gm, "TiltRig", null, typeof(MeshRenderer));
+		GameObject pointer = World.Child(Rig, "Pointer", null, typeof(MeshRenderer));
 		pointer.SetActive(false);
-		Set(pointer.AddComponent<CameraTiltController>(), "mainCamera", Camera);
+		World.Set(pointer.AddComponent<CameraTiltController>(), "mainCamera", Camera);
 		pointer.SetActive(true);
 
 		GameObject door = new GameObject("DoorEntrance");
 		door.SetActive(false);
 		door.transform.position = new Vector3(0f, doorHeight, 0f);
-		Child(door, "DoorModel", null, typeof(Animation), typeof(SkinnedMeshRenderer));
+		World.Child(door, "DoorModel", null, typeof(Animation), typeof(SkinnedMeshRenderer));
 		Door = door.AddComponent<DoorEntrance>();
-		Set(Door, "playerGameObjectToSpawn", HeroPrefab());
-		Set(Door, "normalTexture", new Texture2D(4, 4) { name = "doorNormal" });
-		Set(Door, "eliteTexture", new Texture2D(4, 4) { name = "doorElite" });
+		World.Set(Door, "playerGameObjectToSpawn", HeroPrefab());
+		World.Set(Door, "normalTexture", new Texture2D(4, 4) { name = "doorNormal" });
+		World.Set(Door, "eliteTexture", new Texture2D(4, 4) { name = "doorElite" });
 		door.SetActive(true);
 
 		if (extras != null) extras(this);
@@ -122,57 +113,57 @@ sealed class PlayLevel
 
 	void MenuPrefabs()
 	{
-		GameObject pause = Prefab("PauseGUI", "MenuSection");
+		GameObject pause = World.Prefab("PauseGUI", "MenuSection");
 		PauseGUI pg = pause.AddComponent<PauseGUI>();
 		pg.ContinueButton = Button(pause, "ContinueButton");
 		pg.OptionsButton = Button(pause, "OptionsButton");
-		Set(pg, "levelText", Child(pause, "LevelText", null, typeof(TextMesh)).GetComponent<TextMesh>());
-		Set(Manager, "pauseGUIPrefab", pause);
+		World.Set(pg, "levelText", World.Child(pause, "LevelText", null, typeof(TextMesh)).GetComponent<TextMesh>());
+		World.Set(Manager, "pauseGUIPrefab", pause);
 
-		GameObject simple = Prefab("PauseSimpleGUI", "MenuSection");
+		GameObject simple = World.Prefab("PauseSimpleGUI", "MenuSection");
 		Button(simple, "PauseMenuButton");
-		Set(Manager, "pauseSimpleGUIPrefab", simple);
+		World.Set(Manager, "pauseSimpleGUIPrefab", simple);
 
-		GameObject win = Prefab("WinGUI", "MenuSection");
-		GameObject gui = Child(win, "GUI");
-		Set(gui.AddComponent<PauseGUI>(), "levelText", Child(gui, "LevelText", null, typeof(TextMesh)).GetComponent<TextMesh>());
-		Set(Manager, "winGUIPrefab", win);
+		GameObject win = World.Prefab("WinGUI", "MenuSection");
+		GameObject gui = World.Child(win, "GUI");
+		World.Set(gui.AddComponent<PauseGUI>(), "levelText", World.Child(gui, "LevelText", null, typeof(TextMesh)).GetComponent<TextMesh>());
+		World.Set(Manager, "winGUIPrefab", win);
 
-		GameObject options = Prefab("OptionsGameGUI", "MenuSection");
+		GameObject options = World.Prefab("OptionsGameGUI", "MenuSection");
 		Button(options, "BackButton");
-		Set(Manager, "optionsGUIPrefab", options);
+		World.Set(Manager, "optionsGUIPrefab", options);
 	}
 
 	static ButtonGotoMenuSection Button(GameObject parent, string name)
 	{
-		return Child(parent, name, null, typeof(MeshRenderer), typeof(BoxCollider), typeof(ButtonGotoMenuSection)).GetComponent<ButtonGotoMenuSection>();
+		return World.Child(parent, name, null, typeof(MeshRenderer), typeof(BoxCollider), typeof(ButtonGotoMenuSection)).GetComponent<ButtonGotoMenuSection>();
 	}
 
 	/// The hero: rigidbody and capsule, an animated model with a head mount, the speech bubble,
 	/// placeholder sounds and the pumpkin head prefab.
 	GameObject HeroPrefab()
 	{
-		GameObject p = Prefab("Player", "Player");
+		GameObject p = World.Prefab("Player", "Player");
 		p.AddComponent<Rigidbody>();
 		CapsuleCollider capsule = p.AddComponent<CapsuleCollider>();
 		capsule.radius = 0.3f;
 		capsule.height = 1f;
 		capsule.direction = 1;
-		GameObject model = Child(p, "Model", null, typeof(Animation), typeof(SkinnedMeshRenderer));
-		GameObject head = Child(model, "Head");
-		GameObject bubble = Child(p, "SpeechBubble");
-		Child(bubble, "Text", null, typeof(TextMesh));
-		GameObject pumpkin = Prefab("PumpkinHead");
+		GameObject model = World.Child(p, "Model", null, typeof(Animation), typeof(SkinnedMeshRenderer));
+		GameObject head = World.Child(model, "Head");
+		GameObject bubble = World.Child(p, "SpeechBubble");
+		World.Child(bubble, "Text", null, typeof(TextMesh));
+		GameObject pumpkin = World.Prefab("PumpkinHead");
 		pumpkin.AddComponent<MeshRenderer>();
 
 		Player hero = p.AddComponent<Player>();
-		Set(hero, "speechBubble", bubble);
-		Set(hero, "headTranformReference", head.transform);
-		Set(hero, "pumpkinHeadPrefab", pumpkin);
-		foreach (string f in new[] { "openDoorSound", "dieSound", "stunSound" }) Set(hero, f, Clip);
+		World.Set(hero, "speechBubble", bubble);
+		World.Set(hero, "headTranformReference", head.transform);
+		World.Set(hero, "pumpkinHeadPrefab", pumpkin);
+		foreach (string f in new[] { "openDoorSound", "dieSound", "stunSound" }) World.Set(hero, f, Clip);
 		foreach (string f in new[] { "jumpSound", "touchGroundSounds", "stickySounds", "oneStarVictorySounds", "twoStarsVictorySounds",
 			"threeStarsVictorySounds", "fourStarsVictorySounds", "levelArriveSounds", "slideSounds", "takeItemSounds" })
-			Set(hero, f, new[] { Clip });
+			World.Set(hero, f, new[] { Clip });
 		return p;
 	}
 
@@ -185,43 +176,6 @@ sealed class PlayLevel
 		return w;
 	}
 
-	public static GameObject Prefab(string name, string tag = null)
-	{
-		GameObject go = Engine.MakePrefab(new GameObject(name));
-		if (tag != null) go.tag = tag;
-		return go;
-	}
-
-	public static GameObject Child(GameObject parent, string name, string tag = null, params Type[] types)
-	{
-		GameObject go = new GameObject(name);
-		if (tag != null) go.tag = tag;
-		go.transform.parent = parent.transform;
-		go.transform.localPosition = Vector3.zero;
-		go.transform.localRotation = Quaternion.identity;
-		foreach (Type t in types) go.AddComponent(t);
-		return go;
-	}
-
-	public static void Set(object o, string field, object value)
-	{
-		for (Type t = o.GetType(); t != null; t = t.BaseType)
-		{
-			FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			if (f != null) { f.SetValue(o, value); return; }
-		}
-		throw new ArgumentException("no field " + field);
-	}
-
-	public static T Get<T>(object o, string field)
-	{
-		for (Type t = o.GetType(); t != null; t = t.BaseType)
-		{
-			FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			if (f != null) return (T)f.GetValue(o);
-		}
-		throw new ArgumentException("no field " + field);
-	}
 }
 
 public class PlayLevelSetupTests
@@ -267,7 +221,7 @@ public class PlayLevelSetupTests
 		Assert.False(l.Plane.collider.enabled);
 	}
 
-	static TextMesh Get(PauseGUI p, string f) { return PlayLevel.Get<TextMesh>(p, f); }
+	static TextMesh Get(PauseGUI p, string f) { return World.Get<TextMesh>(p, f); }
 
 	[Fact]
 	public void EliteLevelUsesGreyShaderCaveTilesAndDarkMusic()
@@ -295,7 +249,7 @@ public class PlayLevelSetupTests
 		// Level023 is a Cave level.
 		Assert.Same(l.Tiles[2], l.Floor.renderer.material.mainTexture);
 		Engine.RunFrames(2);
-		Assert.Equal("00", PlayLevel.Get<TextMesh>(GameObject.Find("PauseGUI").GetComponent<PauseGUI>(), "levelText").text);
+		Assert.Equal("00", World.Get<TextMesh>(GameObject.Find("PauseGUI").GetComponent<PauseGUI>(), "levelText").text);
 	}
 }
 

@@ -10,10 +10,7 @@ public static class ProgressCutscene
 	public static MonoBehaviour Build(Type type)
 	{
 		Camera cam = ProgressScene.MakeCamera();
-		GameObject packs = new GameObject("LevelPacks");
-		packs.SetActive(false);
-		ProgressScene.Set(packs.AddComponent<LevelPackManager>(), "levelList", World.Data("levels.txt"));
-		packs.SetActive(true);
+		ProgressScene.LevelPacks();
 		ProgressScene.MakeGameManager(cam, true).gameObject.SetActive(true);
 
 		GameObject root = new GameObject("Cutscene");
@@ -27,7 +24,7 @@ public static class ProgressCutscene
 			else if (f.Name == "continueButton")
 			{
 				ButtonDoLevelAction button = ProgressScene.Button<ButtonDoLevelAction>("Continue", null, new Vector3(0f, -3f, -5f));
-				ProgressScene.Set(button, "action", LoadLevelAction.LoadLevelInCinematicMode);
+				World.Set(button, "action", LoadLevelAction.LoadLevelInCinematicMode);
 				f.SetValue(scene, button.gameObject);
 			}
 			else if (f.Name == "transistionPlane")
@@ -87,7 +84,7 @@ public class ProgressMedalGateTests
 		MonoBehaviour scene = ProgressCutscene.Load(type, sceneName, current, medals);
 		Engine.RunSeconds(4f);
 
-		ProgressScene.Tap(ProgressCutscene.Field(scene, "continueButton"));
+		World.Tap(ProgressCutscene.Field(scene, "continueButton"));
 
 		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == expected, 200));
 	}
@@ -98,7 +95,7 @@ public class ProgressMedalGateTests
 	public void NextPastTheLastLevelPlaysTheOutroOrAfterEliteReturnsToTheMenu(string level, string levels, string expected)
 	{
 		ProgressWinButtonsTests.Win(level, levels);
-		ProgressScene.Tap(GameObject.Find("NextButton"));
+		World.Tap(GameObject.Find("NextButton"));
 
 		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == expected, 400));
 	}
@@ -156,11 +153,11 @@ public class ProgressCutsceneTests
 		MonoBehaviour scene = ProgressCutscene.Load(typeof(Cutscene4), "Cutscene_4", 40, 0);
 		GameObject button = ProgressCutscene.Field(scene, "continueButton");
 		Engine.RunSeconds(1f);
-		ProgressScene.Tap(button);
+		World.Tap(button);
 		Assert.Equal("Cutscene_4", Application.loadedLevelName);
 
 		Engine.RunSeconds(2f);
-		ProgressScene.Tap(button);
+		World.Tap(button);
 
 		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "Level041", 120));
 		Assert.True(Social.ReportedProgress.ContainsKey("com.quadelio.welsaria.grabbity.orangeCrystal"));

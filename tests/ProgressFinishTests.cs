@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -9,16 +8,6 @@ using Xunit;
 /// prefabs and transition plane, entrance and exit doors, floor, a coin, the hero prefab.
 public static class ProgressScene
 {
-	public static void Set(object target, string field, object value)
-	{
-		for (Type t = target.GetType(); t != null; t = t.BaseType)
-		{
-			FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			if (f != null) { f.SetValue(target, value); return; }
-		}
-		throw new ArgumentException(field);
-	}
-
 	public static GameObject Part(string name, Transform parent, string tag = null, params Type[] comps)
 	{
 		GameObject go = new GameObject(name);
@@ -41,32 +30,15 @@ public static class ProgressScene
 		return go.GetComponent<T>();
 	}
 
-	/// Starts an inactive tree that becomes a prefab with Prefab(root).
-	public static GameObject Root(string name, string tag = null)
-	{
-		GameObject go = new GameObject(name);
-		go.SetActive(false);
-		if (tag != null) go.tag = tag;
-		return go;
-	}
-
-	public static GameObject Prefab(GameObject root)
-	{
-		Engine.MakePrefab(root);
-		root.SetActive(true);
-		return root;
-	}
-
 	public static AudioClip Clip(string name) { return new AudioClip(name, 0.5f); }
 
-	public static Camera MakeCamera()
+	// The level list holder.
+	public static void LevelPacks()
 	{
-		Camera cam = Part("Main Camera", null, "MainCamera", typeof(Camera)).GetComponent<Camera>();
-		cam.orthographic = true;
-		cam.orthographicSize = 5f;
-		cam.transform.position = new Vector3(0f, 1f, -10f);
-		return cam;
+		World.Build("LevelPacks", null, go => World.Set(go.AddComponent<LevelPackManager>(), "levelList", World.Data("levels.txt")));
 	}
+
+	public static Camera MakeCamera() { return World.OrthoCamera(new Vector3(0f, 1f, -10f), 5f); }
 
 	/// The game manager with its transition plane and tilt rig, built inactive so fields are
 	/// there before Awake; the caller activates it.
@@ -75,102 +47,102 @@ public static class ProgressScene
 		GameObject root = new GameObject("GameManager");
 		root.SetActive(false);
 		GameManager gm = root.AddComponent<GameManager>();
-		Set(gm, "levels", World.Data("levels.txt"));
-		Set(gm, "mainMenuLevel", "MainMenu");
-		Set(gm, "isCutscene", cutscene);
+		World.Set(gm, "levels", World.Data("levels.txt"));
+		World.Set(gm, "mainMenuLevel", "MainMenu");
+		World.Set(gm, "isCutscene", cutscene);
 		GameObject plane = Part("TransitionTexture", root.transform, "TransitionTexture", typeof(MeshRenderer), typeof(BoxCollider));
 		plane.transform.localPosition = new Vector3(0f, 0f, 5f);
 		GameObject rig = Part("TiltRig", root.transform, null, typeof(MeshRenderer));
 		CameraTiltController tilt = Part("Pointer", rig.transform, null, typeof(MeshRenderer), typeof(CameraTiltController)).GetComponent<CameraTiltController>();
-		Set(tilt, "mainCamera", cam);
+		World.Set(tilt, "mainCamera", cam);
 		if (!cutscene)
 		{
-			GameObject bgk = Prefab(Root("Backdrop"));
+			GameObject bgk = World.Prefab(World.Root("Backdrop"));
 			Part("Picture", bgk.transform, null, typeof(MeshRenderer));
 			foreach (string f in new[] { "mineBGK", "edenBGK", "caveBGK", "psychoBGK", "darkBGK", "centerBGK", "mantleBGK" })
-				Set(gm, f, bgk);
-			Set(gm, "pauseGUIPrefab", PausePrefab());
-			Set(gm, "pauseSimpleGUIPrefab", MenuPrefab("PauseSimpleGUI", "PauseMenuButton"));
-			Set(gm, "optionsGUIPrefab", MenuPrefab("OptionsGameGUI", "BackButton"));
-			Set(gm, "winGUIPrefab", WinPrefab());
+				World.Set(gm, f, bgk);
+			World.Set(gm, "pauseGUIPrefab", PausePrefab());
+			World.Set(gm, "pauseSimpleGUIPrefab", MenuPrefab("PauseSimpleGUI", "PauseMenuButton"));
+			World.Set(gm, "optionsGUIPrefab", MenuPrefab("OptionsGameGUI", "BackButton"));
+			World.Set(gm, "winGUIPrefab", WinPrefab());
 		}
 		return gm;
 	}
 
 	static GameObject MenuPrefab(string name, string button)
 	{
-		GameObject root = Root(name, "MenuSection");
+		GameObject root = World.Root(name, "MenuSection");
 		Part(button, root.transform, null, typeof(ButtonGotoMenuSection));
-		return Prefab(root);
+		return World.Prefab(root);
 	}
 
 	static GameObject PausePrefab()
 	{
-		GameObject root = Root("PauseGUI", "MenuSection");
+		GameObject root = World.Root("PauseGUI", "MenuSection");
 		PauseGUI pause = root.AddComponent<PauseGUI>();
 		pause.ContinueButton = Part("Continue", root.transform, null, typeof(ButtonGotoMenuSection)).GetComponent<ButtonGotoMenuSection>();
 		pause.OptionsButton = Part("Options", root.transform, null, typeof(ButtonGotoMenuSection)).GetComponent<ButtonGotoMenuSection>();
-		Set(pause, "levelText", Text("Level", root.transform));
-		return Prefab(root);
+		World.Set(pause, "levelText", Text("Level", root.transform));
+		return World.Prefab(root);
 	}
 
 	/// The win menu: counters, trophies, and the next / replay / menu buttons in front of it.
 	static GameObject WinPrefab()
 	{
-		GameObject root = Root("WinGUI", "MenuSection");
+		GameObject root = World.Root("WinGUI", "MenuSection");
 		WinGUI win = root.AddComponent<WinGUI>();
 		Transform gui = Part("GUI", root.transform).transform;
 		PauseGUI level = Part("LevelTitle", gui).AddComponent<PauseGUI>();
-		Set(level, "levelText", Text("Level", gui));
+		World.Set(level, "levelText", Text("Level", gui));
 		Transform score = Part("Score", gui).transform;
-		Set(win, "levelScoreText", Text("ScoreText", score));
-		Set(win, "timeAmount", Text("Time", gui));
-		Set(win, "bestTimeAmount", Text("BestTime", gui));
+		World.Set(win, "levelScoreText", Text("ScoreText", score));
+		World.Set(win, "timeAmount", Text("Time", gui));
+		World.Set(win, "bestTimeAmount", Text("BestTime", gui));
 		Transform coins = Part("Coins", gui, null, typeof(MeshRenderer)).transform;
-		Set(win, "coinsAmount", Text("CoinsText", coins));
-		Set(win, "totalLevelCoinsAmount", Text("TotalCoins", coins));
+		World.Set(win, "coinsAmount", Text("CoinsText", coins));
+		World.Set(win, "totalLevelCoinsAmount", Text("TotalCoins", coins));
 		foreach (string medal in new[] { "bronze", "silver", "gold" })
 		{
-			Set(win, medal + "TrophyScore", Text(medal + "Score", gui));
-			Set(win, medal + "Trophy", Part(medal, gui, null, typeof(MeshRenderer)));
-			Set(win, medal + "TrophyBGK", Part(medal + "BGK", gui, null, typeof(MeshRenderer)));
+			World.Set(win, medal + "TrophyScore", Text(medal + "Score", gui));
+			World.Set(win, medal + "Trophy", Part(medal, gui, null, typeof(MeshRenderer)));
+			World.Set(win, medal + "TrophyBGK", Part(medal + "BGK", gui, null, typeof(MeshRenderer)));
 		}
-		Set(win, "unlockedGoldTrophy", new Texture2D(1, 1));
-		Set(win, "unlockedSilverTrophy", new Texture2D(1, 1));
-		Set(win, "unlockedBronzeTrophy", new Texture2D(1, 1));
+		World.Set(win, "unlockedGoldTrophy", new Texture2D(1, 1));
+		World.Set(win, "unlockedSilverTrophy", new Texture2D(1, 1));
+		World.Set(win, "unlockedBronzeTrophy", new Texture2D(1, 1));
 		Transform star = Part("BigCoin", gui).transform;
 		GameObject starModel = Part("Star", star, null, typeof(MeshRenderer));
 		starModel.renderer.enabled = false;
-		Set(win, "startGameObject", starModel);
-		Set(win, "dingStarSounds", new[] { Clip("ding1"), Clip("ding2") });
-		Set(win, "popoutSound", Clip("popout"));
-		Set(win, "coinsSound", Clip("coins"));
-		Set(win, "timeSound", Clip("time"));
-		Set(win, "totalStarsSound", Clip("stars"));
-		Set(win, "useDataFileSaving", true);
+		World.Set(win, "startGameObject", starModel);
+		World.Set(win, "dingStarSounds", new[] { Clip("ding1"), Clip("ding2") });
+		World.Set(win, "popoutSound", Clip("popout"));
+		World.Set(win, "coinsSound", Clip("coins"));
+		World.Set(win, "timeSound", Clip("time"));
+		World.Set(win, "totalStarsSound", Clip("stars"));
+		World.Set(win, "useDataFileSaving", true);
 		foreach (string f in new[] { "NagScreenUnlockMoreLevelsPrefab", "NagScreenUnlockMoreLevelsPrefabMenu", "NagScreenUnlockMoreLevelsPrefabReplay" })
-			Set(win, f, NagPrefab());
+			World.Set(win, f, NagPrefab());
 		win.ContinueButton = Action("NextButton", gui, LoadLevelAction.LoadNextLevel, new Vector3(6f, -6f, -6f));
 		win.ReplayButton = Action("ReplayButton", gui, LoadLevelAction.ReloadLevel, new Vector3(0f, -6f, -6f));
 		win.MainMenuButton = Action("MenuButton", gui, LoadLevelAction.LoadMainMenu, new Vector3(-6f, -6f, -6f));
 		Action("PacksButton", gui, LoadLevelAction.LoadMainMenuOnLevelSelect, new Vector3(-6f, 3f, -6f));
 		Action("StoreButton", gui, LoadLevelAction.LoadMainMenuOnStore, new Vector3(6f, 3f, -6f));
-		return Prefab(root);
+		return World.Prefab(root);
 	}
 
 	/// The theme-unlocked notice, one hidden child per theme.
 	static GameObject NagPrefab()
 	{
-		GameObject root = Root("Nag", "MenuSection");
+		GameObject root = World.Root("Nag", "MenuSection");
 		foreach (string theme in new[] { "theme_caves", "theme_mines", "theme_aqua", "theme_physcho", "theme_dark", "theme_center" })
 			Part(theme, root.transform).SetActive(false);
-		return Prefab(root);
+		return World.Prefab(root);
 	}
 
 	static GameObject Action(string name, Transform parent, LoadLevelAction action, Vector3 pos)
 	{
 		ButtonDoLevelAction b = Button<ButtonDoLevelAction>(name, parent, pos);
-		Set(b, "action", action);
+		World.Set(b, "action", action);
 		b.gameObject.AddComponent<ButtonGotoMenuSection>().enabled = false;
 		b.transform.localScale = Vector3.one * 2f;
 		return b.gameObject;
@@ -179,24 +151,24 @@ public static class ProgressScene
 	/// The hero prefab: rigidbody, capsule, animated model, head mount and speech bubble.
 	public static GameObject HeroPrefab()
 	{
-		GameObject head = Prefab(Root("Pumpkin"));
-		GameObject hero = Root("Hero", "Player");
+		GameObject head = World.Prefab(World.Root("Pumpkin"));
+		GameObject hero = World.Root("Hero", "Player");
 		hero.AddComponent<Rigidbody>();
 		CapsuleCollider capsule = hero.AddComponent<CapsuleCollider>();
 		capsule.height = 1.6f;
 		capsule.radius = 0.4f;
 		Player player = hero.AddComponent<Player>();
 		Part("Model", hero.transform, null, typeof(Animation), typeof(SkinnedMeshRenderer));
-		Set(player, "headTranformReference", Part("HeadMount", hero.transform).transform);
+		World.Set(player, "headTranformReference", Part("HeadMount", hero.transform).transform);
 		GameObject bubble = Part("SpeechBubble", hero.transform);
 		Text("BubbleText", bubble.transform);
-		Set(player, "speechBubble", bubble);
-		Set(player, "pumpkinHeadPrefab", head);
-		Set(player, "openDoorSound", Clip("door"));
+		World.Set(player, "speechBubble", bubble);
+		World.Set(player, "pumpkinHeadPrefab", head);
+		World.Set(player, "openDoorSound", Clip("door"));
 		foreach (string f in new[] { "jumpSound", "touchGroundSounds", "stickySounds", "oneStarVictorySounds", "twoStarsVictorySounds",
 			"threeStarsVictorySounds", "fourStarsVictorySounds", "levelArriveSounds", "slideSounds", "takeItemSounds" })
-			Set(player, f, new[] { Clip(f) });
-		return Prefab(hero);
+			World.Set(player, f, new[] { Clip(f) });
+		return World.Prefab(hero);
 	}
 
 	/// A door model with an animation and a skinned mesh for its texture.
@@ -212,10 +184,7 @@ public static class ProgressScene
 	{
 		Camera cam = MakeCamera();
 		World.Make("AudioManager", null, typeof(AudioManager));
-		GameObject packs = new GameObject("LevelPacks");
-		packs.SetActive(false);
-		Set(packs.AddComponent<LevelPackManager>(), "levelList", World.Data("levels.txt"));
-		packs.SetActive(true);
+		LevelPacks();
 		HighScores scores = World.Make("HighScores", null, typeof(HighScores)).GetComponent<HighScores>();
 		scores.BestTime = bestTime;
 		scores.BigCoinBonus = 100;
@@ -225,10 +194,10 @@ public static class ProgressScene
 		floor.transform.localScale = new Vector3(20f, 1f, 2f);
 
 		Quaternion doorRotation = Quaternion.Euler(-90f, 0f, 0f);
-		GameObject entrance = Root("Entrance");
+		GameObject entrance = World.Root("Entrance");
 		entrance.transform.position = new Vector3(0f, 3.15f, 0f);
 		entrance.transform.rotation = doorRotation;
-		Set(entrance.AddComponent<DoorEntrance>(), "playerGameObjectToSpawn", HeroPrefab());
+		World.Set(entrance.AddComponent<DoorEntrance>(), "playerGameObjectToSpawn", HeroPrefab());
 		DoorModel(entrance.transform);
 		entrance.SetActive(true);
 
@@ -246,37 +215,22 @@ public static class ProgressScene
 		if (bigCoin) Item(ItemType.Trophy, new Vector3(0f, 1.8f, 0f));
 
 		GameManager gm = MakeGameManager(cam, false);
-		Set(gm, "levels", World.Data(levels));
+		World.Set(gm, "levels", World.Data(levels));
 		gm.gameObject.SetActive(true);
 		return gm;
 	}
 
 	static void Item(ItemType type, Vector3 position)
 	{
-		GameObject item = Root(type.ToString());
+		GameObject item = World.Root(type.ToString());
 		item.transform.position = position;
 		PickableItem pick = item.AddComponent<PickableItem>();
-		Set(pick, "itemType", type);
-		Set(pick, "itemBonusPrefab", Prefab(Root("Bonus")));
+		World.Set(pick, "itemType", type);
+		World.Set(pick, "itemBonusPrefab", World.Prefab(World.Root("Bonus")));
 		GameObject model = Part("Model", item.transform, "Item", typeof(MeshRenderer), typeof(BoxCollider));
 		model.transform.localScale = new Vector3(0.3f, 0.3f, 0.3f);
 		model.collider.isTrigger = true;
 		item.SetActive(true);
-	}
-
-	/// Taps the object's collider through the main camera, as a finger press and release.
-	public static void Tap(GameObject target)
-	{
-		// Screen point of an unrotated orthographic main camera.
-		Camera cam = Camera.main;
-		Vector3 d = target.transform.position - cam.transform.position;
-		float h = cam.orthographicSize;
-		Vector3 p = new Vector3((d.x / (h * cam.aspect) + 1f) * 0.5f * cam.pixelWidth, (d.y / h + 1f) * 0.5f * cam.pixelHeight, 0f);
-		Input.SetTouches(new Touch { fingerId = 1, position = new Vector2(p.x, p.y), phase = TouchPhase.Began });
-		Engine.RunFrames(1);
-		Input.SetTouches(new Touch { fingerId = 1, position = new Vector2(p.x, p.y), phase = TouchPhase.Ended });
-		Engine.RunFrames(1);
-		Input.SetTouches();
 	}
 
 	/// Sets the medal thresholds the main menu would hand on, and signs in to Game Center.
@@ -292,12 +246,8 @@ public static class ProgressScene
 	/// The game's server stand-in on a free port of this machine; the online service is told to use it.
 	public static GameServerStandIn.GameServer Server()
 	{
-		var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-		probe.Start();
-		int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
 		var server = new GameServerStandIn.GameServer();
-		server.Start(port);
+		server.Start(World.FreePort());
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.Url);
 		return server;
 	}
@@ -447,7 +397,7 @@ public class ProgressWinButtonsTests
 	public void NextOnTheWinMenuLoadsTheNextEntryOfTheLevelList()
 	{
 		Win();
-		ProgressScene.Tap(GameObject.Find("NextButton"));
+		World.Tap(GameObject.Find("NextButton"));
 
 		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "Cutscene_2", 300));
 		Assert.Equal(20, StatsManager.GetCurrentLevel());
@@ -463,7 +413,7 @@ public class ProgressWinButtonsTests
 		Win();
 		bool reloaded = false;
 		Engine.RegisterScene("Level020", () => reloaded = true);
-		ProgressScene.Tap(GameObject.Find(button));
+		World.Tap(GameObject.Find(button));
 
 		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == scene && (scene != "Level020" || reloaded), 300));
 		Assert.Equal(19, StatsManager.GetCurrentLevel());
@@ -478,7 +428,7 @@ public class ProgressWinButtonsTests
 	public void TheMainMenuThenOpensTheLevelPacksOrTheStore(string button)
 	{
 		Win();
-		ProgressScene.Tap(GameObject.Find(button));
+		World.Tap(GameObject.Find(button));
 		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "MainMenu", 300));
 
 		GameObject store = null;

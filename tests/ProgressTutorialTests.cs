@@ -46,7 +46,7 @@ public class ProgressTutorialTests
 			button.SetActive(false);
 			Component b = button.AddComponent(buttonType);
 			if (b is MenuButton mb) { mb.ButtonType = MenuButtonType.ShowTutorial; mb.TypeParameters = "Tutorial"; }
-			else ProgressScene.Set(b, "tutorialToShow", flip);
+			else World.Set(b, "tutorialToShow", flip);
 			button.transform.position = new Vector3(0f, -2f, -5f);
 			button.SetActive(true);
 		});
@@ -54,7 +54,7 @@ public class ProgressTutorialTests
 		Engine.RunFrames(2);
 		Assert.False(flip.renderer.enabled);
 
-		ProgressScene.Tap(button);
+		World.Tap(button);
 		Assert.Equal(1500f, menu.transform.position.x);
 		Assert.True(flip.renderer.enabled);
 		Assert.True(flip.transform.parent.Find("BGK").renderer.enabled);

@@ -64,7 +64,7 @@ public class ServiceAnalyticsTests
 				"buttonTag", "ButtonOptions", "menuSectionToGo", kit.AppRaterMenu);
 		});
 		Engine.RunSeconds(2.1f);
-		string log = ServiceKit.Stdout(() => { MenuKit.Tap(promo); MenuKit.Tap(options); });
+		string log = ServiceKit.Stdout(() => { World.Tap(promo); World.Tap(options); });
 		Assert.Contains("[flurry] LogEvent: PromoTapped timed=0", log);
 		Assert.Contains("[flurry] LogEvent: ButtonOptions timed=0", log);
 		Assert.Equal(new[] { "event:ButtonOptions" }, GA.API.Design.Events.Select(e => e.Name).ToArray());

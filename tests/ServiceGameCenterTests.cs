@@ -61,7 +61,7 @@ public class ServiceGameCenterTests
 				"type", MenuButtonType.Nothing, "sendMessageUpwardsFunction", "ShowAchievements");
 		});
 		Engine.RunSeconds(2.1f);
-		string log = ServiceKit.Stdout(() => MenuKit.Tap(button));
+		string log = ServiceKit.Stdout(() => World.Tap(button));
 		Assert.Contains("Social: achievements UI shown", log);
 		Assert.DoesNotContain("Exception", log);
 	}

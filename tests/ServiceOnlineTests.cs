@@ -29,7 +29,7 @@ public class ServiceOnlineTests
 		GameObject go = new GameObject("InitOnlineService");
 		go.SetActive(false);
 		InitOnlineService init = go.AddComponent<InitOnlineService>();
-		ServiceKit.Set(init, "levelList", World.Data("old_to_new_levels.txt"));
+		World.Set(init, "levelList", World.Data("old_to_new_levels.txt"));
 		go.SetActive(true);
 		return init;
 	}
@@ -38,7 +38,7 @@ public class ServiceOnlineTests
 	/// smasher above him that is switched on by the test.
 	static GameObject DeathLevel()
 	{
-		MenuKit.MakeCamera(new Vector3(0, 0, -10), 5);
+		World.OrthoCamera(new Vector3(0, 0, -10), 5);
 		World.Make("AudioManager", null, typeof(AudioManager));
 		World.Make("Ads", null, typeof(AdsChartboostManager));
 		StartService();
@@ -52,7 +52,7 @@ public class ServiceOnlineTests
 		body.radius = 0.3f;
 		GameObject bubble = World.Make("SpeechBubble", null, typeof(MeshRenderer));
 		bubble.transform.parent = hero.transform;
-		ServiceKit.Set(hero.AddComponent<Player>(), "speechBubble", bubble);
+		World.Set(hero.AddComponent<Player>(), "speechBubble", bubble);
 		hero.SetActive(true);
 		GameObject smasher = World.Make("Smasher", "Smasher", typeof(BoxCollider));
 		smasher.collider.isTrigger = true;
@@ -68,7 +68,7 @@ public class ServiceOnlineTests
 		StatsManager.SetCurrentLevel(4);
 		StatsManager.SetCurrentSessionNumber(3);
 		GameServer server = new GameServer();
-		server.Start(ServiceKit.FreePort());
+		server.Start(World.FreePort());
 		WithServerUrl(server.Port, () => {
 			GameObject smasher = null;
 			Engine.RegisterScene("Level005", () => smasher = DeathLevel());
@@ -105,7 +105,7 @@ public class ServiceOnlineTests
 		OnlineService.Instance.UserId = "player-7";
 		StatsManager.SetDeathsLevel("Level020", 2);
 		GameServer server = new GameServer();
-		server.Start(ServiceKit.FreePort());
+		server.Start(World.FreePort());
 		string log = ServiceKit.Stdout(() => WithServerUrl(server.Port, () => {
 			Engine.RegisterScene("Level020", () => {
 				ProgressScene.Level(60);
@@ -142,7 +142,7 @@ public class ServiceOnlineTests
 	{
 		World.Fresh();
 		GameServer server = new GameServer();
-		int port = ServiceKit.FreePort();
+		int port = World.FreePort();
 		if (listening) server.Start(port);
 		WithServerUrl(port, () => {
 			OnlineService.Instance.Initialize();
@@ -161,7 +161,7 @@ public class ServiceOnlineTests
 		World.Fresh();
 		StatsManager.SetLevelLocked("Level000", false);
 		StatsManager.SetNumberOfMedalsLevel("Level000", 2);
-		WithServerUrl(ServiceKit.FreePort(), () => {
+		WithServerUrl(World.FreePort(), () => {
 			Engine.RegisterScene("Splash", () => StartService());
 			Application.LoadLevel("Splash");
 			Engine.RunFrames(2);

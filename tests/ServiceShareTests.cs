@@ -18,7 +18,7 @@ public class ServiceShareTests
 		FacebookManager.CurrentTotalTime = 42;
 		FacebookManager.CurrentLevel = 19;
 
-		MenuKit.MakeCamera(new Vector3(0, 0, -10), 5);
+		World.OrthoCamera(new Vector3(0, 0, -10), 5);
 		confirm = Panel("ShareDone");
 		loading = Panel("ShareLoading");
 		error = Panel("ShareError");
@@ -26,9 +26,9 @@ public class ServiceShareTests
 		button.SetActive(false);
 		button.AddComponent<MeshRenderer>();
 		button.AddComponent<BoxCollider>();
-		ServiceKit.Set(button.AddComponent<ButtonShareFacebook>(), "menumi", confirm);
-		ServiceKit.Set(button.GetComponent<ButtonShareFacebook>(), "messageLoading", loading);
-		ServiceKit.Set(button.GetComponent<ButtonShareFacebook>(), "errorMessage", error);
+		World.Set(button.AddComponent<ButtonShareFacebook>(), "menumi", confirm);
+		World.Set(button.GetComponent<ButtonShareFacebook>(), "messageLoading", loading);
+		World.Set(button.GetComponent<ButtonShareFacebook>(), "errorMessage", error);
 		button.SetActive(true);
 		Engine.RunFrames(1);
 	}
@@ -47,13 +47,13 @@ public class ServiceShareTests
 	public void ShareTapsInitThenLoginThenPostTheScreenWithTheScore()
 	{
 		Scene(false);
-		MenuKit.Tap(button);
+		World.Tap(button);
 		Assert.True(FB.IsInitialized);
 		Assert.False(FB.IsLoggedIn);
 		Engine.RunSeconds(1f);
 		Assert.False(loading.activeSelf);
 
-		MenuKit.Tap(button);
+		World.Tap(button);
 		Assert.True(FB.IsLoggedIn);
 		Assert.True(confirm.activeSelf);
 		Assert.False(error.activeSelf);
@@ -76,7 +76,7 @@ public class ServiceShareTests
 	{
 		Scene(true);
 		Application.systemLanguage = SystemLanguage.Spanish;
-		MenuKit.Tap(button);
+		World.Tap(button);
 		Assert.EndsWith("Realicé 7 puntos en tan solo 42 segundos en el Nivel 20!", Posted(1));
 		Assert.True(confirm.activeSelf);
 		Engine.RunSeconds(4f);
@@ -85,7 +85,7 @@ public class ServiceShareTests
 		Directory.Delete(FB.PostsFolder, true);
 		File.WriteAllText(FB.PostsFolder, "");
 		try {
-			MenuKit.Tap(button);
+			World.Tap(button);
 			Assert.True(error.activeSelf);
 			Assert.False(confirm.activeSelf);
 			Engine.RunSeconds(0.5f);

@@ -1,32 +1,13 @@
 using System;
 using System.IO;
-using System.Reflection;
 using System.Runtime.InteropServices;
 using UnityEngine;
 using Xunit;
 
-/// Helpers of the services tests: private fields, a free local port, and a capture of the
+/// Helpers of the services tests: Game Center, reported progress, and a capture of the
 /// process's standard output (Debug.Log and the C natives both write there).
 public static class ServiceKit
 {
-	public static void Set(object target, string field, object value)
-	{
-		for (Type t = target.GetType(); t != null; t = t.BaseType) {
-			FieldInfo f = t.GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly);
-			if (f != null) { f.SetValue(target, value); return; }
-		}
-		throw new ArgumentException(field);
-	}
-
-	public static int FreePort()
-	{
-		var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-		probe.Start();
-		int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
-		return port;
-	}
-
 	/// Signs in to Game Center and clears what was reported before.
 	public static void FreshGameCenter()
 	{
@@ -143,7 +124,7 @@ public class ServiceStoreTests
 		Assert.Null(s.Shown);
 		string log = ServiceKit.Stdout(() => {
 			foreach (GameObject button in new[] { s.Pack1, s.Pack2, s.RemoveAds, s.Restore, s.MenuPack2 }) {
-				MenuKit.Tap(button);
+				World.Tap(button);
 				Assert.Equal(StoreScene.Refused, s.Shown);
 				Assert.False(s.Pack1.renderer.enabled);  // the store menu hides behind the message
 				Engine.RunSeconds(2.1f);
@@ -164,9 +145,9 @@ public class ServiceStoreTests
 	{
 		World.Fresh();
 		if (adsBought) PlayerPrefs.SetInt("GameWitoutAdsUnlocked", 1);
-		StoreScene s = StoreScene.Load(kit => ServiceKit.Set(kit.Levels.GetComponent<LevelPacksGenerator>(), "blockPaidLevels", beta));
+		StoreScene s = StoreScene.Load(kit => World.Set(kit.Levels.GetComponent<LevelPacksGenerator>(), "blockPaidLevels", beta));
 		GameObject button = pack == PackBuyType.Pack1 ? s.Pack1 : pack == PackBuyType.Pack2 ? s.Pack2 : s.RemoveAds;
-		string log = ServiceKit.Stdout(() => MenuKit.Tap(button));
+		string log = ServiceKit.Stdout(() => World.Tap(button));
 		Assert.Equal(message, s.Shown);
 		Assert.DoesNotContain("[store]", log);
 		Assert.False(StoreKitManager.LevelPack01Unlocked || StoreKitManager.LevelPack02Unlocked);
