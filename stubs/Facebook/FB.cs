@@ -8,7 +8,7 @@ using GameServerStandIn;
 
 namespace Facebook
 {
-	public enum HttpMethod { GET, POST, DELETE }
+	public enum HttpMethod { GET, POST }
 	public delegate void InitDelegate();
 	public delegate void HideUnityDelegate(bool isGameShown);
 	public delegate void FacebookDelegate(FBResult result);
@@ -17,12 +17,10 @@ namespace Facebook
 public class FBResult
 {
 	public string Error { get; private set; }
-	public string Text { get; private set; }
 	public Texture2D Texture { get; private set; }
 
-	public FBResult(string text, string error = null, Texture2D texture = null)
+	public FBResult(string error = null, Texture2D texture = null)
 	{
-		Text = text;
 		Error = error;
 		Texture = texture;
 	}
@@ -52,13 +50,13 @@ public static class FB
 	public static void Login(string scope, FacebookDelegate callback = null)
 	{
 		if (!IsInitialized) {
-			Answer(callback, new FBResult("", "FB.Init has not been called"));
+			Answer(callback, new FBResult("FB.Init has not been called"));
 			return;
 		}
 		IsLoggedIn = true;
 		UserId = LocalUserId;
 		FbDebug.Log("FB.Login: signed in as " + UserId + " (scope " + scope + ")");
-		Answer(callback, new FBResult("{\"user_id\":\"" + UserId + "\"}"));
+		Answer(callback, new FBResult());
 	}
 
 	public static void API(string query, HttpMethod method, FacebookDelegate callback = null, WWWForm formData = null)
@@ -66,13 +64,13 @@ public static class FB
 		FbDebug.Log("FB.API " + method + " " + query);
 		string path = query.Split('?')[0].Trim('/');
 		if (!IsLoggedIn) {
-			Answer(callback, new FBResult("", "Not logged in"));
+			Answer(callback, new FBResult("Not logged in"));
 		} else if (method == HttpMethod.GET && path.EndsWith("/picture")) {
 			Answer(callback, Picture(query));
 		} else if (method == HttpMethod.POST && path == "me/photos" && formData != null) {
 			Answer(callback, PostPhoto(formData));
 		} else {
-			Answer(callback, new FBResult("", "Unknown query: " + method + " " + query));
+			Answer(callback, new FBResult("Unknown query: " + method + " " + query));
 		}
 	}
 
@@ -90,7 +88,7 @@ public static class FB
 		if (mark >= 0) FormParser.ParseUrlEncoded(query.Substring(mark + 1), q);
 		int width = q.ContainsKey("width") ? int.Parse(q["width"]) : 50;
 		int height = q.ContainsKey("height") ? int.Parse(q["height"]) : 50;
-		return new FBResult("", null, new Texture2D(width, height));
+		return new FBResult(null, new Texture2D(width, height));
 	}
 
 	// Writes the posted message and image as post_N.txt and post_N.png; a folder that cannot be made answers an error.
@@ -105,7 +103,7 @@ public static class FB
 		try {
 			Directory.CreateDirectory(PostsFolder);
 		} catch (IOException e) {
-			return new FBResult("", "The photo could not be posted: " + e.Message);
+			return new FBResult("The photo could not be posted: " + e.Message);
 		}
 		int n = 1;
 		while (File.Exists(Path.Combine(PostsFolder, "post_" + n + ".txt"))) n++;
@@ -118,7 +116,7 @@ public static class FB
 			break;
 		}
 		FbDebug.Log("FB: photo posted to " + baseName);
-		return new FBResult("{\"id\":\"post_" + n + "\"}");
+		return new FBResult();
 	}
 }
 

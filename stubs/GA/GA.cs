@@ -7,7 +7,6 @@ public static class GA
 	public class DesignEvent
 	{
 		public string Name;
-		public Vector3? Position;
 	}
 
 	public static class API
@@ -25,7 +24,7 @@ public static class GA
 
 			public static void NewEvent(string eventName, Vector3 position)
 			{
-				Events.Add(new DesignEvent { Name = eventName, Position = position });
+				Events.Add(new DesignEvent { Name = eventName });
 				Debug.Log("GA design event: " + eventName + " at " + position);
 			}
 		}

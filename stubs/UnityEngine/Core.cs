@@ -27,14 +27,8 @@ namespace UnityEngine
 		internal Coroutine() { }
 	}
 
-	// Scene loads (LoadLevelAsync) and unloads; done once the work has happened.
-	public class AsyncOperation : YieldInstruction
-	{
-		internal bool done;
-		public bool isDone { get { return done; } }
-		public float progress { get { return done ? 1f : 0f; } }
-		public bool allowSceneActivation { get; set; } = true;
-	}
+	// What scene loads (LoadLevelAsync) and unloads return.
+	public class AsyncOperation : YieldInstruction { }
 
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 	public enum Space { World, Self }

@@ -8,15 +8,9 @@ using System.Text;
 
 namespace UnityEngine
 {
-	public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, IPhonePlayer, Android }
+	public enum RuntimePlatform { IPhonePlayer, Android }
 
-	public enum SystemLanguage
-	{
-		Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English,
-		Estonian, Faroese, Finnish, French, German, Greek, Hebrew, Hungarian, Icelandic, Indonesian, Italian,
-		Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian,
-		Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, Unknown
-	}
+	public enum SystemLanguage { English, Spanish }
 
 	// The game runs as on an iPhone; data lives in the folder named by GAME_DATA_PATH.
 	public static class Application
@@ -44,7 +38,6 @@ namespace UnityEngine
 		public static void LoadLevel(string name) { Engine.RequestLoad(name, Engine.SceneIndex(name)); }
 		public static void LoadLevel(int index) { Engine.RequestLoad(NameOf(index), index); }
 		public static AsyncOperation LoadLevelAsync(string name) { return Engine.RequestLoad(name, Engine.SceneIndex(name)); }
-		public static AsyncOperation LoadLevelAsync(int index) { return Engine.RequestLoad(NameOf(index), index); }
 		static string NameOf(int index) { return index >= 0 && index < Engine.sceneNames.Count ? Engine.sceneNames[index] : "#" + index; }
 
 		public static void OpenURL(string url)
@@ -139,7 +132,6 @@ namespace UnityEngine
 			object v;
 			return Values.TryGetValue(key, out v) && v is int ? (int)v : defaultValue;
 		}
-		public static float GetFloat(string key) { return GetFloat(key, 0f); }
 		public static float GetFloat(string key, float defaultValue)
 		{
 			object v;
@@ -166,12 +158,12 @@ namespace UnityEngine
 		public TouchPhase phase { get; set; }
 	}
 
-	public enum KeyCode { None = 0, Space = 32, K = 107 }
+	public enum KeyCode { Space = 32, K = 107 }
 
 	// Input state set by the example or a test; edges (Down/Up, touch Began) last one frame.
 	public static class Input
 	{
-		static readonly bool[] buttonsSet = new bool[3], buttonsNow = new bool[3], buttonsBefore = new bool[3];
+		static readonly bool[] buttonsNow = new bool[3], buttonsBefore = new bool[3];
 		static readonly HashSet<KeyCode> keysSet = new HashSet<KeyCode>(), keysNow = new HashSet<KeyCode>(), keysBefore = new HashSet<KeyCode>();
 		static List<Touch> touchesSet = new List<Touch>();
 		static Touch[] touchesNow = new Touch[0];
@@ -181,19 +173,14 @@ namespace UnityEngine
 		public static Vector3 mousePosition { get { return mouse; } }
 		public static Vector3 acceleration { get { return accel; } }
 		public static Touch[] touches { get { return (Touch[])touchesNow.Clone(); } }
-		public static int touchCount { get { return touchesNow.Length; } }
-		public static Touch GetTouch(int index) { return touchesNow[index]; }
 
 		public static bool GetMouseButton(int button) { return buttonsNow[button]; }
 		public static bool GetMouseButtonDown(int button) { return buttonsNow[button] && !buttonsBefore[button]; }
 		public static bool GetMouseButtonUp(int button) { return !buttonsNow[button] && buttonsBefore[button]; }
-		public static bool GetKey(KeyCode key) { return keysNow.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return keysNow.Contains(key) && !keysBefore.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return !keysNow.Contains(key) && keysBefore.Contains(key); }
 
 		// ---- stand-in API: what the next frames see ----
-		public static void SetMouse(Vector3 position, bool down) { mouse = position; buttonsSet[0] = down; }
-		public static void SetMouseButton(int button, bool down) { buttonsSet[button] = down; }
 		public static void PressKey(KeyCode key) { keysSet.Add(key); }
 		public static void ReleaseKey(KeyCode key) { keysSet.Remove(key); }
 		public static void SetAcceleration(Vector3 value) { accel = value; }
@@ -202,7 +189,7 @@ namespace UnityEngine
 
 		internal static void BeginFrame()
 		{
-			for (int i = 0; i < 3; i++) { buttonsBefore[i] = buttonsNow[i]; buttonsNow[i] = buttonsSet[i]; }
+			for (int i = 0; i < 3; i++) { buttonsBefore[i] = buttonsNow[i]; buttonsNow[i] = false; }
 			keysBefore.Clear();
 			keysBefore.UnionWith(keysNow);
 			keysNow.Clear();
@@ -227,7 +214,7 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
-			for (int i = 0; i < 3; i++) buttonsSet[i] = buttonsNow[i] = buttonsBefore[i] = false;
+			for (int i = 0; i < 3; i++) buttonsNow[i] = buttonsBefore[i] = false;
 			keysSet.Clear(); keysNow.Clear(); keysBefore.Clear();
 			touchesSet = new List<Touch>();
 			touchesNow = new Touch[0];
@@ -239,23 +226,16 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) { Console.WriteLine(message); }
-		public static void Log(object message, Object context) { Log(message); }
 		public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
-		public static void LogWarning(object message, Object context) { LogWarning(message); }
 		public static void LogError(object message) { Console.WriteLine("Error: " + message); }
 		public static void LogError(object message, Object context) { LogError(message); }
 		public static void LogException(Exception exception) { Console.WriteLine("Exception: " + exception); }
-		public static void LogException(Exception exception, Object context) { LogException(exception); }
-		public static void DrawLine(Vector3 start, Vector3 end) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
 	}
 
 	public static class Resources
 	{
-		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { done = true }; }
+		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
 	}
 
 	public static class SystemInfo
@@ -280,7 +260,6 @@ namespace UnityEngine
 	public class TextAsset : Object
 	{
 		readonly string content;
-		public TextAsset() : this("") { }
 		public TextAsset(string text) { content = text ?? ""; }
 		public string text { get { return content; } }
 		public override string ToString() { return content; }
@@ -294,11 +273,6 @@ namespace UnityEngine
 			names[0] = "Default"; names[1] = "TransparentFX"; names[2] = "Ignore Raycast"; names[4] = "Water";
 			names[8] = "GUI"; names[9] = "Wall"; names[10] = "Smashers";
 		}
-
-		int mask;
-		public int value { get { return mask; } set { mask = value; } }
-		public static implicit operator int(LayerMask m) { return m.mask; }
-		public static implicit operator LayerMask(int i) { LayerMask m = new LayerMask(); m.mask = i; return m; }
 
 		public static int NameToLayer(string layerName)
 		{

@@ -70,7 +70,6 @@ namespace UnityEngine
 		internal static readonly List<string> sceneNames = new List<string>();
 		static string pendingLevel;
 		static int pendingIndex;
-		static AsyncOperation pendingOperation;
 		static bool inEndOfFrame;
 		static bool running;
 		static double fixedAccumulator;
@@ -117,7 +116,6 @@ namespace UnityEngine
 			builders.Clear();
 			sceneNames.Clear();
 			pendingLevel = null;
-			pendingOperation = null;
 			fixedAccumulator = 0;
 			inEndOfFrame = false;
 			Time.Reset();
@@ -485,7 +483,7 @@ namespace UnityEngine
 				if (c.owner == (object)owner) c.done = true;
 		}
 
-		const int WaitFrame = 0, WaitSeconds = 1, WaitEndOfFrame = 2, WaitCoroutine = 3, WaitDone = 4;
+		const int WaitFrame = 0, WaitSeconds = 1, WaitEndOfFrame = 2, WaitCoroutine = 3;
 
 		static void StepCoroutines(bool endOfFrame)
 		{
@@ -504,17 +502,8 @@ namespace UnityEngine
 			{
 				case WaitSeconds: return Time.frameCount >= co.readyFrame && Time.now >= co.readyTime - 1e-9;
 				case WaitCoroutine: return ((Coroutine)co.waitOn).done;
-				case WaitDone: return IsDone(co.waitOn);
 				default: return Time.frameCount >= co.readyFrame;
 			}
-		}
-
-		static bool IsDone(object o)
-		{
-			AsyncOperation op = o as AsyncOperation;
-			if (op != null) return op.isDone;
-			PropertyInfo p = o.GetType().GetProperty("isDone");
-			return p == null || (bool)p.GetValue(o);
 		}
 
 		static void StepCoroutine(Coroutine co)
@@ -535,7 +524,6 @@ namespace UnityEngine
 				if (y is WaitForSeconds) { co.mode = WaitSeconds; co.readyTime = Time.now + ((WaitForSeconds)y).seconds; }
 				else if (y is WaitForEndOfFrame) { co.mode = WaitEndOfFrame; co.readyFrame = inEndOfFrame ? Time.frameCount + 1 : Time.frameCount; }
 				else if (y is Coroutine) co.mode = WaitCoroutine;
-				else if (y is AsyncOperation || (y != null && !(y is YieldInstruction) && y.GetType().GetProperty("isDone") != null)) co.mode = WaitDone;
 				else co.mode = WaitFrame;
 				return;
 			}
@@ -554,17 +542,14 @@ namespace UnityEngine
 		{
 			pendingLevel = name;
 			pendingIndex = index;
-			pendingOperation = new AsyncOperation();
-			return pendingOperation;
+			return new AsyncOperation();
 		}
 
 		static void LoadPendingLevel()
 		{
 			string name = pendingLevel;
 			int index = pendingIndex;
-			AsyncOperation op = pendingOperation;
 			pendingLevel = null;
-			pendingOperation = null;
 			foreach (GameObject go in objects.ToArray())
 				if (!go.destroyed && go.transform.parent == null && !go.keepOnLoad && !go.asset) DestroyNow(go);
 			objects.RemoveAll(g => g.destroyed);
@@ -578,7 +563,6 @@ namespace UnityEngine
 				catch (Exception e) { Debug.LogException(e); }
 			}
 			else Debug.Log("Scene '" + name + "' is not registered: loaded an empty scene");
-			op.done = true;
 		}
 
 		// ---- prefabs (stand-in API) ----

@@ -13,11 +13,6 @@ namespace UnityEngine
         FreezePositionX = 2,
         FreezePositionY = 4,
         FreezePositionZ = 8,
-        FreezeRotationX = 16,
-        FreezeRotationY = 32,
-        FreezeRotationZ = 64,
-        FreezePosition = 14,
-        FreezeRotation = 112,
         FreezeAll = 126
     }
 
@@ -25,10 +20,8 @@ namespace UnityEngine
     {
         public Vector3 point;
         public Vector3 normal;
-        public float distance;
         public Collider collider;
         public Transform transform { get { return collider != null ? collider.transform : null; } }
-        public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
     }
 
     public struct ContactPoint
@@ -41,8 +34,6 @@ namespace UnityEngine
     public class Collision
     {
         public Collider collider;
-        public Rigidbody rigidbody;
-        public Vector3 relativeVelocity;
         public Vector3 impactForceSum;
         public ContactPoint[] contacts;
         public GameObject gameObject { get { return collider != null ? collider.gameObject : null; } }
@@ -97,7 +88,6 @@ namespace UnityEngine
                 best = t;
                 found = true;
                 hitInfo.collider = c;
-                hitInfo.distance = t;
                 hitInfo.point = origin + dir * t;
                 hitInfo.normal = n;
             }
@@ -206,7 +196,7 @@ namespace UnityEngine
                     now[key] = trigger;
                     string phase = s_touching.ContainsKey(key) ? "Stay" : "Enter";
                     if (trigger) events.Add(TriggerEvent(a, b, "OnTrigger" + phase));
-                    else events.Add(CollisionEvent(a, b, ra, rbb, n, p, "OnCollision" + phase));
+                    else events.Add(CollisionEvent(a, b, n, p, "OnCollision" + phase));
                 }
             }
 
@@ -222,7 +212,7 @@ namespace UnityEngine
                 {
                     Vector3 n, p; float depth;
                     PhysShape.Penetration(shapes[a], shapes[b], out n, out depth, out p);
-                    events.Add(CollisionEvent(a, b, bodyOf[a], bodyOf[b], n, p, "OnCollisionExit"));
+                    events.Add(CollisionEvent(a, b, n, p, "OnCollisionExit"));
                 }
             }
             s_touching = now;
@@ -237,10 +227,8 @@ namespace UnityEngine
             return () => { Send(a, msg, b); Send(b, msg, a); };
         }
 
-        static System.Action CollisionEvent(Collider a, Collider b, Rigidbody ra, Rigidbody rb, Vector3 n, Vector3 p, string msg)
+        static System.Action CollisionEvent(Collider a, Collider b, Vector3 n, Vector3 p, string msg)
         {
-            Vector3 va = ra != null ? ra.velocity : Vector3.zero;
-            Vector3 vb = rb != null ? rb.velocity : Vector3.zero;
             float impulse = 0f;
             ContactRecord rec;
             if (s_stepContacts.TryGetValue(new PairKey(a, b), out rec))
@@ -249,9 +237,9 @@ namespace UnityEngine
                 n = (object)rec.a == (object)a ? rec.normal : -rec.normal;
                 p = rec.point;
             }
-            var ca = new Collision { collider = b, rigidbody = rb, relativeVelocity = va - vb, impactForceSum = n * impulse,
+            var ca = new Collision { collider = b, impactForceSum = n * impulse,
                 contacts = new[] { new ContactPoint { point = p, normal = n } } };
-            var cb = new Collision { collider = a, rigidbody = ra, relativeVelocity = vb - va, impactForceSum = -n * impulse,
+            var cb = new Collision { collider = a, impactForceSum = -n * impulse,
                 contacts = new[] { new ContactPoint { point = p, normal = -n } } };
             return () => { Send(a, msg, ca); Send(b, msg, cb); };
         }

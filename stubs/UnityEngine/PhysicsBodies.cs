@@ -23,16 +23,6 @@ namespace UnityEngine
             }
         }
 
-        public Bounds bounds
-        {
-            get
-            {
-                Vector3 min, max;
-                WorldShape().Aabb(out min, out max);
-                return new Bounds((min + max) * 0.5f, max - min);
-            }
-        }
-
         internal virtual PhysShape WorldShape() { return PhysShape.Sphere(transform.position, 0f); }
 
         internal static float MaxAbs(float a, float b) { return Mathf.Max(Mathf.Abs(a), Mathf.Abs(b)); }
@@ -61,7 +51,6 @@ namespace UnityEngine
         Vector3 m_center = Vector3.zero;
         float m_radius = 0.5f;
 
-        public Vector3 center { get { return m_center; } set { m_center = value; } }
         public float radius { get { return m_radius; } set { m_radius = value; } }
 
         internal override PhysShape WorldShape()

@@ -25,9 +25,6 @@ namespace UnityEngine
         public bool orthographic { get { return m_orthographic; } set { m_orthographic = value; } }
         // Half the visible height in world units (orthographic cameras).
         public float orthographicSize { get { return m_orthographicSize; } set { m_orthographicSize = value; } }
-        // Vertical field of view in degrees (perspective cameras).
-        public float fieldOfView { get { return m_fieldOfView; } set { m_fieldOfView = value; } }
-        public float nearClipPlane { get { return m_nearClipPlane; } set { m_nearClipPlane = value; } }
         public RenderTexture targetTexture { get { return m_targetTexture; } set { m_targetTexture = value; } }
 
         public int pixelWidth { get { return Screen.width; } }

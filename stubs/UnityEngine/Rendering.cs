@@ -17,12 +17,6 @@ namespace UnityEngine
         // Nothing is drawn: a renderer counts as seen while it is enabled and its object is active.
         public bool isVisible { get { return on && gameObject != null && gameObject.activeInHierarchy; } }
 
-        public Material sharedMaterial
-        {
-            get { return mats != null && mats.Length > 0 ? mats[0] : null; }
-            set { SetSlot(0, value); }
-        }
-
         public Material[] sharedMaterials
         {
             get { return mats == null ? new Material[0] : (Material[])mats.Clone(); }
@@ -82,15 +76,12 @@ namespace UnityEngine
     public class LineRenderer : Renderer
     {
         Vector3[] points = new Vector3[2];
-        float widthStart = 1f, widthEnd = 1f;
         bool worldSpace = true;
 
         public bool useWorldSpace { get { return worldSpace; } set { worldSpace = value; } }
-        public float startWidth { get { return widthStart; } }
-        public float endWidth { get { return widthEnd; } }
-        public int positionCount { get { return points.Length; } }
 
-        public void SetWidth(float start, float end) { widthStart = start; widthEnd = end; }
+        // Widths are not kept: nothing reads them.
+        public void SetWidth(float start, float end) { }
 
         public void SetVertexCount(int count)
         {
@@ -110,8 +101,6 @@ namespace UnityEngine
             next[index] = position;
             points = next;
         }
-
-        public Vector3 GetPosition(int index) { return points[index]; }
     }
 
     public class Shader : Object
@@ -181,7 +170,7 @@ namespace UnityEngine
         }
     }
 
-    public enum TextureFormat { RGB24, ARGB32, RGBA32 }
+    public enum TextureFormat { RGB24, ARGB32 }
 
     public class Texture : Object
     {
@@ -295,8 +284,6 @@ namespace UnityEngine
 
     public class RenderTexture : Texture
     {
-        int depthBits;
-
         // The render target ReadPixels reads from; null means the screen.
         public static RenderTexture active;
 
@@ -304,7 +291,6 @@ namespace UnityEngine
         {
             w = width;
             h = height;
-            depthBits = depth;
         }
     }
 
@@ -337,8 +323,6 @@ namespace UnityEngine
     {
         internal MeshFilter owner;   // the filter this copy belongs to (see MeshFilter.mesh)
         Vector3[] verts = new Vector3[0];
-        Vector3[] norms = new Vector3[0];
-        Vector2[] uvs = new Vector2[0];
         int[] tris = new int[0];
 
         public Mesh() { }
@@ -347,15 +331,11 @@ namespace UnityEngine
         {
             name = source.name;
             verts = source.verts;
-            norms = source.norms;
-            uvs = source.uvs;
             tris = source.tris;
         }
 
         // Arrays are handed out and taken in as copies, as the engine does.
         public Vector3[] vertices { get { return (Vector3[])verts.Clone(); } set { verts = (Vector3[])value.Clone(); } }
-        public Vector3[] normals { get { return (Vector3[])norms.Clone(); } set { norms = (Vector3[])value.Clone(); } }
-        public Vector2[] uv { get { return (Vector2[])uvs.Clone(); } set { uvs = (Vector2[])value.Clone(); } }
         public int[] triangles { get { return (int[])tris.Clone(); } set { tris = (int[])value.Clone(); } }
 
         internal Mesh Copy() { return new Mesh(this); }
@@ -364,8 +344,6 @@ namespace UnityEngine
         public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes)
         {
             List<Vector3> v = new List<Vector3>();
-            List<Vector3> n = new List<Vector3>();
-            List<Vector2> u = new List<Vector2>();
             List<int> t = new List<int>();
             foreach (CombineInstance ci in combine)
             {
@@ -375,36 +353,15 @@ namespace UnityEngine
                 int start = v.Count;
                 foreach (Vector3 p in m.verts)
                     v.Add(ci.transform.MultiplyPoint3x4(p));
-                for (int i = 0; i < m.verts.Length; i++)
-                {
-                    n.Add(i < m.norms.Length ? ci.transform.MultiplyVector(m.norms[i]).normalized : Vector3.zero);
-                    u.Add(i < m.uvs.Length ? m.uvs[i] : Vector2.zero);
-                }
                 foreach (int i in m.tris)
                     t.Add(start + i);
             }
             verts = v.ToArray();
-            norms = n.ToArray();
-            uvs = u.ToArray();
             tris = t.ToArray();
         }
 
-        // Each vertex normal is the normalized sum of the normals of the triangles using it.
-        public void RecalculateNormals()
-        {
-            Vector3[] sum = new Vector3[verts.Length];
-            for (int i = 0; i + 2 < tris.Length; i += 3)
-            {
-                Vector3 a = verts[tris[i]], b = verts[tris[i + 1]], c = verts[tris[i + 2]];
-                Vector3 f = Vector3.Cross(b - a, c - a);
-                sum[tris[i]] += f;
-                sum[tris[i + 1]] += f;
-                sum[tris[i + 2]] += f;
-            }
-            for (int i = 0; i < sum.Length; i++)
-                sum[i] = sum[i].normalized;
-            norms = sum;
-        }
+        // Normals are not kept: nothing reads them.
+        public void RecalculateNormals() { }
     }
 
     public class MeshFilter : Component

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+    public enum WrapMode { Default = 0, Loop = 2, PingPong = 4, ClampForever = 8 }
 
     public class AnimationState
     {
@@ -16,7 +16,6 @@ namespace UnityEngine
         public string name;
         public float speed = 1f;
         public float time;
-        public float weight = 1f;
         public WrapMode wrapMode = WrapMode.Default;
 
         public float length { get { return clipLength; } }
@@ -87,13 +86,6 @@ namespace UnityEngine
             return s != null && s.enabled;
         }
 
-        public bool Play()
-        {
-            Tick();
-            List<AnimationState> all = States();
-            return all.Count > 0 && Start(all[0].name);
-        }
-
         public bool Play(string name)
         {
             Tick();
@@ -121,13 +113,6 @@ namespace UnityEngine
                 Start(name);
             else
                 queue = new List<string>(queue) { name };
-        }
-
-        public void Stop()
-        {
-            Tick();
-            foreach (AnimationState s in States()) { s.enabled = false; s.time = 0f; s.fadeLeft = 0f; }
-            queue = new List<string>();
         }
 
         bool Start(string name)

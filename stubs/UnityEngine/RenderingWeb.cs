@@ -27,8 +27,6 @@ namespace UnityEngine
             fields.Add(new Field { name = fieldName, value = Encoding.UTF8.GetBytes(value ?? "") });
         }
 
-        public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
-
         public void AddBinaryData(string fieldName, byte[] contents, string fileName = null, string mimeType = null)
         {
             fields.Add(new Field
@@ -110,20 +108,11 @@ namespace UnityEngine
     {
         static readonly HttpClient client = new HttpClient();
 
-        readonly string address;
         volatile bool done;
         string failure;
-        byte[] body = new byte[0];
-
-        public WWW(string url)
-        {
-            address = url;
-            Send(new HttpRequestMessage(HttpMethod.Get, url));
-        }
 
         public WWW(string url, WWWForm form)
         {
-            address = url;
             HttpRequestMessage req = new HttpRequestMessage(HttpMethod.Post, url);
             ByteArrayContent content = new ByteArrayContent(form.data);
             foreach (KeyValuePair<string, string> h in form.headers)
@@ -140,7 +129,6 @@ namespace UnityEngine
                 {
                     using (HttpResponseMessage res = await client.SendAsync(req))
                     {
-                        body = await res.Content.ReadAsByteArrayAsync();
                         if (!res.IsSuccessStatusCode)
                             failure = (int)res.StatusCode + " " + res.ReasonPhrase;
                     }
@@ -153,11 +141,7 @@ namespace UnityEngine
             });
         }
 
-        public string url { get { return address; } }
-        public bool isDone { get { return done; } }
         public string error { get { return done ? failure : null; } }
-        public byte[] bytes { get { return done ? body : new byte[0]; } }
-        public string text { get { return Encoding.UTF8.GetString(bytes); } }
 
         object IEnumerator.Current { get { return null; } }
         bool IEnumerator.MoveNext() { return !done; }

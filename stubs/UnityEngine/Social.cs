@@ -9,15 +9,6 @@ namespace UnityEngine.SocialPlatforms
     {
         void Authenticate(Action<bool> callback);
         bool authenticated { get; }
-        string userName { get; }
-        string id { get; }
-    }
-
-    public interface IAchievement
-    {
-        string id { get; }
-        double percentCompleted { get; }
-        bool completed { get; }
     }
 }
 
@@ -30,7 +21,6 @@ namespace UnityEngine
             bool signedIn;
             public bool authenticated { get { return signedIn; } }
             public string userName { get { return "LocalPlayer"; } }
-            public string id { get { return "G:0000000001"; } }
 
             // The local player signs in at once.
             public void Authenticate(Action<bool> callback)
@@ -39,13 +29,6 @@ namespace UnityEngine
                 Debug.Log("Social: local player " + userName + " signed in");
                 if (callback != null) callback(true);
             }
-        }
-
-        class Achievement : IAchievement
-        {
-            public string id { get; set; }
-            public double percentCompleted { get; set; }
-            public bool completed { get { return percentCompleted >= 100.0; } }
         }
 
         static readonly LocalPlayer player = new LocalPlayer();
@@ -64,14 +47,6 @@ namespace UnityEngine
             if (callback != null) callback(true);
         }
 
-        public static void LoadAchievements(Action<IAchievement[]> callback)
-        {
-            List<IAchievement> list = new List<IAchievement>();
-            foreach (KeyValuePair<string, double> p in ReportedProgress)
-                list.Add(new Achievement { id = p.Key, percentCompleted = p.Value });
-            if (callback != null) callback(list.ToArray());
-        }
-
         public static void ShowAchievementsUI()
         {
             Debug.Log("Social: achievements UI shown (" + ReportedProgress.Count + " reported)");
@@ -88,11 +63,6 @@ namespace UnityEngine.SocialPlatforms.GameCenter
             Social.ReportedProgress.Clear();
             Debug.Log("Social: all achievements reset");
             if (callback != null) callback(true);
-        }
-
-        public static void ShowDefaultAchievementCompletionBanner(bool value)
-        {
-            Debug.Log("Social: default achievement banner " + (value ? "on" : "off"));
         }
     }
 }

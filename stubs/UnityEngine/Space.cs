@@ -88,7 +88,6 @@ namespace UnityEngine
 
         // Directions are only rotated, not scaled.
         public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-        public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
         public Matrix4x4 localToWorldMatrix
         {
@@ -100,8 +99,6 @@ namespace UnityEngine
             }
         }
 
-        public Matrix4x4 worldToLocalMatrix { get { return localToWorldMatrix.inverse; } }
-
         public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
 
         // Self: along the object's own axes (not scaled).
@@ -111,7 +108,6 @@ namespace UnityEngine
         }
 
         public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z), Space.Self); }
-        public void Translate(float x, float y, float z, Space relativeTo) { Translate(new Vector3(x, y, z), relativeTo); }
 
         public void Rotate(Vector3 eulerAngles) { Rotate(eulerAngles, Space.Self); }
 
@@ -136,14 +132,6 @@ namespace UnityEngine
                 m_localRotation = m_localRotation * q;
             else
                 rotation = q * rotation;
-        }
-
-        // Turns the object by angle degrees about the world axis through point.
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            Quaternion q = Quaternion.AngleAxis(angle, axis);
-            position = point + q * (position - point);
-            rotation = q * rotation;
         }
 
         // Old form: turns in place about a world axis, angle in radians.

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's Mathf, Color, Color32, Rect, Ray and Bounds.
+// Stand-in for the Unity engine's Mathf, Color, Color32, Rect and Ray.
 using System;
 using System.Globalization;
 
@@ -12,7 +12,6 @@ namespace UnityEngine
         public const float Infinity = float.PositiveInfinity;
 
         public static float Abs(float f) { return MathF.Abs(f); }
-        public static int Abs(int i) { return Math.Abs(i); }
         public static float Sin(float f) { return MathF.Sin(f); }
         public static float Cos(float f) { return MathF.Cos(f); }
         public static float Atan2(float y, float x) { return MathF.Atan2(y, x); }
@@ -96,13 +95,6 @@ namespace UnityEngine
 
         public static implicit operator Color(Color32 c) { return new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f); }
 
-        public static implicit operator Color32(Color c)
-        {
-            return new Color32(ToByte(c.r), ToByte(c.g), ToByte(c.b), ToByte(c.a));
-        }
-
-        static byte ToByte(float f) { return (byte)MathF.Round(Mathf.Clamp01(f) * 255f); }
-
         public override string ToString() { return string.Format("RGBA({0}, {1}, {2}, {3})", r, g, b, a); }
     }
 
@@ -127,39 +119,6 @@ namespace UnityEngine
         // Always of length one (or zero).
         public Vector3 direction { get { return m_direction; } }
 
-        public Vector3 GetPoint(float distance) { return m_origin + m_direction * distance; }
-
         public override string ToString() { return "Origin: " + m_origin + ", Dir: " + m_direction; }
-    }
-
-    // Axis-aligned box.
-    public struct Bounds
-    {
-        Vector3 m_center;
-        Vector3 m_extents;
-
-        public Bounds(Vector3 center, Vector3 size) { m_center = center; m_extents = size * 0.5f; }
-
-        public Vector3 center { get { return m_center; } }
-        public Vector3 size { get { return m_extents * 2f; } }
-        public Vector3 extents { get { return m_extents; } }
-        public Vector3 min { get { return m_center - m_extents; } }
-        public Vector3 max { get { return m_center + m_extents; } }
-
-        // Border included.
-        public bool Contains(Vector3 p)
-        {
-            Vector3 lo = min, hi = max;
-            return p.x >= lo.x && p.x <= hi.x && p.y >= lo.y && p.y <= hi.y && p.z >= lo.z && p.z <= hi.z;
-        }
-
-        // Touching boxes intersect.
-        public bool Intersects(Bounds o)
-        {
-            Vector3 lo = min, hi = max, olo = o.min, ohi = o.max;
-            return lo.x <= ohi.x && hi.x >= olo.x && lo.y <= ohi.y && hi.y >= olo.y && lo.z <= ohi.z && hi.z >= olo.z;
-        }
-
-        public override string ToString() { return "Center: " + m_center + ", Extents: " + m_extents; }
     }
 }

@@ -159,11 +159,6 @@ namespace UnityEngine
         public float m20, m21, m22, m23;
         public float m30, m31, m32, m33;
 
-        public static Matrix4x4 identity
-        {
-            get { return new Matrix4x4 { m00 = 1f, m11 = 1f, m22 = 1f, m33 = 1f }; }
-        }
-
         public float this[int row, int column]
         {
             get
@@ -219,69 +214,12 @@ namespace UnityEngine
             return r;
         }
 
-        public Vector3 MultiplyPoint(Vector3 p)
-        {
-            float w = m30 * p.x + m31 * p.y + m32 * p.z + m33;
-            Vector3 r = MultiplyPoint3x4(p);
-            return w != 0f && w != 1f ? r / w : r;
-        }
-
         public Vector3 MultiplyPoint3x4(Vector3 p)
         {
             return new Vector3(
                 m00 * p.x + m01 * p.y + m02 * p.z + m03,
                 m10 * p.x + m11 * p.y + m12 * p.z + m13,
                 m20 * p.x + m21 * p.y + m22 * p.z + m23);
-        }
-
-        public Vector3 MultiplyVector(Vector3 v)
-        {
-            return new Vector3(
-                m00 * v.x + m01 * v.y + m02 * v.z,
-                m10 * v.x + m11 * v.y + m12 * v.z,
-                m20 * v.x + m21 * v.y + m22 * v.z);
-        }
-
-        // General inverse by Gauss-Jordan elimination; a singular matrix gives zero.
-        public Matrix4x4 inverse
-        {
-            get
-            {
-                float[,] a = new float[4, 8];
-                for (int i = 0; i < 4; i++)
-                {
-                    for (int j = 0; j < 4; j++)
-                        a[i, j] = this[i, j];
-                    a[i, 4 + i] = 1f;
-                }
-                for (int c = 0; c < 4; c++)
-                {
-                    int p = c;
-                    for (int r = c + 1; r < 4; r++)
-                        if (MathF.Abs(a[r, c]) > MathF.Abs(a[p, c])) p = r;
-                    if (MathF.Abs(a[p, c]) < 1e-12f)
-                        return new Matrix4x4();
-                    for (int j = 0; j < 8; j++)
-                    {
-                        float t = a[c, j]; a[c, j] = a[p, j]; a[p, j] = t;
-                    }
-                    float d = a[c, c];
-                    for (int j = 0; j < 8; j++)
-                        a[c, j] /= d;
-                    for (int r = 0; r < 4; r++)
-                    {
-                        if (r == c) continue;
-                        float f = a[r, c];
-                        for (int j = 0; j < 8; j++)
-                            a[r, j] -= f * a[c, j];
-                    }
-                }
-                Matrix4x4 m = new Matrix4x4();
-                for (int i = 0; i < 4; i++)
-                    for (int j = 0; j < 4; j++)
-                        m[i, j] = a[i, 4 + j];
-                return m;
-            }
         }
     }
 }

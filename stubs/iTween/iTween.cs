@@ -21,7 +21,7 @@ public class iTween : MonoBehaviour
 	Method method;
 	string type;            // tweens of one type on one object replace each other when they start
 	Hashtable args;
-	float time, delay, elapsed, lastRealtime, previousPercent;
+	float time, delay, elapsed, lastRealtime;
 	EaseType easeType;
 	LoopType loopType;
 	bool isLocal, ignoreTimeScale, includeChildren, started, stopped, reverse;
@@ -390,7 +390,6 @@ public class iTween : MonoBehaviour
 			break;
 		case LoopType.loop:
 			elapsed = 0f;
-			previousPercent = 0f;
 			appliedVector = Vector3.zero;
 			break;
 		case LoopType.pingPong:
@@ -468,7 +467,6 @@ public class iTween : MonoBehaviour
 			Dispose();
 			return;
 		}
-		Callback("onstart");
 	}
 
 	void CollectRenderers()
@@ -565,9 +563,7 @@ public class iTween : MonoBehaviour
 		if (string.IsNullOrEmpty(message)) return;
 		GameObject receiver = args[key + "target"] as GameObject;
 		if (receiver == null) receiver = gameObject;
-		if (args.ContainsKey(key + "params"))
-			receiver.SendMessage(message, args[key + "params"], SendMessageOptions.DontRequireReceiver);
-		else if (key == "onupdate" && method == Method.Value)
+		if (key == "onupdate" && method == Method.Value)
 			receiver.SendMessage(message, currentValue, SendMessageOptions.DontRequireReceiver);
 		else
 			receiver.SendMessage(message, SendMessageOptions.DontRequireReceiver);

@@ -18,16 +18,6 @@ int _CanMakePayments(void)
 	return 0;
 }
 
-void _RequestProductData(const char **productIdentifiers, int productsSize)
-{
-	int i;
-	printf("[store] RequestProductData: %d product(s)", productsSize);
-	for (i = 0; i < productsSize && productIdentifiers; i++)
-		printf(" %s", productIdentifiers[i] ? productIdentifiers[i] : "(null)");
-	printf(" - no products available\n");
-	fflush(stdout);
-}
-
 void _PurchaseNonConsumableProduct(const char *productIdentifier)
 {
 	printf("[store] PurchaseNonConsumableProduct: %s - payments disabled, nothing bought\n",
@@ -64,29 +54,5 @@ void _LogEventWithParameters(const char *eventName, int paramsSize, const char *
 	for (i = 0; i < paramsSize && paramKeys && paramValues; i++)
 		printf(" %s=%s", str(paramKeys[i]), str(paramValues[i]));
 	printf("\n");
-	fflush(stdout);
-}
-
-void _EndTimedEvent(const char *eventName)
-{
-	printf("[flurry] EndTimedEvent: %s\n", str(eventName));
-	fflush(stdout);
-}
-
-void _SetUserID(const char *userID)
-{
-	printf("[flurry] SetUserID: %s\n", str(userID));
-	fflush(stdout);
-}
-
-void _SetAge(int age)
-{
-	printf("[flurry] SetAge: %d\n", age);
-	fflush(stdout);
-}
-
-void _SetGender(const char *gender)
-{
-	printf("[flurry] SetGender: %s\n", str(gender));
 	fflush(stdout);
 }
