@@ -105,18 +105,19 @@ public class ExtrasLevelOrderTests
 	public void PagesStopAtBothEndsAndLevelTapsWaitForThePageToSettle()
 	{
 		Open();
+		// PREV on the first page stays there, and a level tapped before the switch settles is not opened.
 		Tap("PREV");
+		Tap("Level001");
 		Engine.RunSeconds(3f);
 		Assert.Equal(0f, cam.transform.position.x, 1);
+		Assert.Null(Object.FindObjectOfType(typeof(GameManager)));
+		Assert.Equal("LevelSelector", Application.loadedLevelName);
+		Tap("NEXT");
+		Engine.RunSeconds(6f);
+		Assert.Equal(50f, cam.transform.position.x, 0);
 		for (int i = 0; i < 6; i++) { Tap("NEXT"); Engine.RunSeconds(0.5f); }
 		Engine.RunSeconds(6f);
 		Assert.Equal(200f, cam.transform.position.x, 0);   // the fifth page (empty) is the last
-
-		Tap("PREV");
-		Tap("Level061");
-		Engine.RunSeconds(2f);
-		Assert.Null(Object.FindObjectOfType(typeof(GameManager)));
-		Assert.Equal("LevelSelector", Application.loadedLevelName);
 	}
 
 	[Fact]

@@ -140,17 +140,26 @@ public class MenuOptionsTests
 				"buttonReleaseSound", new AudioClip("Click", 0.2f));
 			MenuKit.Button("Options", k.MainMenu.transform, new Vector3(300, -100, 0), typeof(ButtonGotoMenuSection),
 				"menuSectionToGo", k.MainMenu, "buttonReleaseSound", new AudioClip("Release", 0.2f));
+			MenuKit.Button("Back", k.MainMenu.transform, new Vector3(300, 0, 0), typeof(MenuButton), "type", MenuButtonType.GotoRoot,
+				"typeParameters", "MainMenu", "buttonReleaseSound", new AudioClip("Release", 0.2f));
+			MenuKit.Button("MusicToggle", k.MainMenu.transform, new Vector3(100, 0, 0), typeof(ToggleButton), "boolKeyValue", "MusicON",
+				"buttonReleaseSound", new AudioClip("Click", 0.2f));
 		});
 		Engine.RunSeconds(2.1f);
-		GameObject toggle = m.MainMenu.transform.Find("SoundToggle").gameObject, button = m.MainMenu.transform.Find("Options").gameObject;
+		GameObject toggle = m.MainMenu.transform.Find("SoundToggle").gameObject;
+		GameObject[] buttons = { m.MainMenu.transform.Find("Options").gameObject, m.MainMenu.transform.Find("Back").gameObject,
+			m.MainMenu.transform.Find("MusicToggle").gameObject };
 		foreach (int sound in new[] { 0, 1 }) {
 			World.Tap(toggle);
 			Engine.RunSeconds(1f);
-			World.Tap(button);
-			Engine.RunSeconds(1f);
+			foreach (GameObject button in buttons) {
+				World.Tap(button);
+				Engine.RunSeconds(1f);
+			}
 			Assert.Equal(sound, PlayerPrefs.GetInt("SoundON"));
 			Assert.Equal(sound, toggle.GetComponent<AudioSource>()?.PlayCount ?? 0);
-			Assert.Equal(sound, button.GetComponent<AudioSource>().PlayCount);
+			foreach (GameObject button in buttons)
+				Assert.Equal(sound, button.GetComponent<AudioSource>()?.PlayCount ?? 0);
 		}
 	}
 
@@ -213,6 +222,7 @@ public class MenuOptionsTests
 	{
 		World.Fresh();
 		MenuKit.Played(3, "Level001", "Level002");
+		GameCenterSingleton.Instance.Initialize();
 		GameCenterSingleton.Instance.ReportAchievementProgress("firstJump", 110);
 		MenuKit m = MenuKit.LoadMainMenu(k =>
 			MenuKit.Button("Erase", k.MainMenu.transform, new Vector3(300, 0, 0), typeof(ButtonSendMessage), "message", "EraseAll")
@@ -230,6 +240,20 @@ public class MenuOptionsTests
 		Assert.True(StatsManager.IsLevelLocked("Level002"));
 		Assert.Equal(1, PlayerPrefs.GetInt("MusicON"));   // a first run again
 		Assert.Equal(1, PlayerPrefs.GetInt("AppRaterNumber"));
+	}
+
+	[Fact]
+	public void ARatedAppIsNotAskedAgain()
+	{
+		World.Fresh();
+		StatsManager.SetIsFirstTimePlaying(false);
+		PlayerPrefs.SetInt("RatedApp", 1);
+		PlayerPrefs.SetInt("AppRaterNumber", 9);
+		MenuKit m = MenuKit.LoadMainMenu();
+		Engine.RunSeconds(2.1f);
+		Assert.Equal(10, PlayerPrefs.GetInt("AppRaterNumber"));
+		Assert.False(MenuKit.Shown(m.AppRaterMenu));
+		Assert.True(MenuKit.Shown(m.MainMenu));
 	}
 
 	[Theory]

@@ -58,8 +58,12 @@ public class MenuPackTests
 		MenuKit.Played(3, Levels(1, 14));
 		MenuKit.Played(medals - 42, "Level015");
 		StatsManager.SetHasMedalBigCoin("Level001", true);
-		MenuKit m = MenuKit.LoadMainMenu();
+		MenuKit m = MenuKit.LoadMainMenu(k => {
+			World.Make("PackScore", "TotalScore_PackSelector", typeof(MeshRenderer), typeof(TextMesh));
+			World.Make("ThemeMenuGUI", null, typeof(ThemeMenuGUI));
+		});
 		Engine.RunFrames(2);
+		Assert.Equal(medals.ToString("D3") + "/248", GameObject.FindWithTag("TotalScore_PackSelector").GetComponent<TextMesh>().text);
 
 		// Level001: 3 medals, one of them the big coin.
 		GameObject first = m.Slot(0, "Level001");
@@ -140,7 +144,6 @@ public class MenuPackTests
 	public void EliteButtonOpensTheElitePacksOnlyWithEveryEdenMedal(bool allEden)
 	{
 		World.Fresh();
-		StoreKitManager.LevelPack01Unlocked = false;
 		MenuKit.Played(allEden ? 3 : 2, Levels(1, 20));
 		MenuKit.Played(allEden ? 4 : 2, "Level005", "Level015");
 		MenuKit m = MenuKit.LoadMainMenu();

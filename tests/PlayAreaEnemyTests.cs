@@ -268,6 +268,7 @@ public class PlayAreaEnemyTests
 		Assert.Equal(2, PlayerPrefs.GetInt("DeadEnemies", 0));
 		Engine.RunSeconds(8f);
 		Assert.True(enemy.IsDead);
+		Assert.Equal(2, PlayerPrefs.GetInt("DeadEnemies", 0));
 		Assert.False(look.enabled);
 	}
 

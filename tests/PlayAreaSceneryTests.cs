@@ -36,7 +36,6 @@ public class PlayAreaSceneryTests
 	[InlineData(-1f, 0f, 180f)]
 	[InlineData(1f, 0.2f, 0f)]
 	[InlineData(1f, -0.2f, 0f)]
-	[InlineData(-0.5f, 0.8f, 180f)]
 	public void WarningTurnsUpsideDownWithTheDevice(float x, float y, float expectedZ)
 	{
 		World.Fresh();

@@ -119,9 +119,9 @@ public class PlayLevelPlayerTests
 		Engine.RunSeconds(0.5f);
 		Vector2 onHero = World.ScreenPoint(hero.transform.position, l.Camera);
 
-		// Released within 0.05 s: no kill. A touch beside the hero: no kill.
+		// Released within 0.05 s (two frames): no kill. A touch beside the hero: no kill.
 		Input.SetTouches(PlayLevel.Touch(onHero, TouchPhase.Began));
-		Engine.RunFrames(1);
+		Engine.RunFrames(2);
 		Input.SetTouches(PlayLevel.Touch(onHero, TouchPhase.Ended));
 		Engine.RunSeconds(1f);
 		Input.SetTouches(PlayLevel.Touch(onHero + new Vector2(200f, 0f), TouchPhase.Began));

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -120,28 +122,37 @@ public class ProgressCutsceneTests
 		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "Level001", 1200));
 	}
 
+	/// panels: how many section panels the cutscene brings to the screen; pans: whether one slides.
 	[Theory]
-	[InlineData(typeof(Cutscene2), "Cutscene_2", 20, "purpleCrystal", "Level021")]
-	[InlineData(typeof(Cutscene3), "Cutscene_3", 30, null, "Level031")]
-	[InlineData(typeof(Cutscene4), "Cutscene_4", 40, "orangeCrystal", "Level041")]
-	[InlineData(typeof(Cutscene4b), "Cutscene_4b", 50, "yellowCrystal", "Level051")]
-	[InlineData(typeof(Cutscene5), "Cutscene_5", 60, "greenCrystal", "Level061")]
-	[InlineData(typeof(Cutscene6), "Cutscene_6", 70, null, "Level071")]
-	[InlineData(typeof(CutsceneOutro), "Cutscene_Outro", 80, "blueCrystal", "MainMenu")]
-	public void CutscenePlaysItsPanelsReportsAndLoadsTheNextScene(Type type, string sceneName, int current, string achievement, string next)
+	[InlineData(typeof(Cutscene2), "Cutscene_2", 20, "purpleCrystal", "Level021", 3, true)]
+	[InlineData(typeof(Cutscene3), "Cutscene_3", 30, null, "Level031", 3, true)]
+	[InlineData(typeof(Cutscene4), "Cutscene_4", 40, "orangeCrystal", "Level041", 4, true)]
+	[InlineData(typeof(Cutscene4b), "Cutscene_4b", 50, "yellowCrystal", "Level051", 1, true)]
+	[InlineData(typeof(Cutscene5), "Cutscene_5", 60, "greenCrystal", "Level061", 3, false)]
+	[InlineData(typeof(Cutscene6), "Cutscene_6", 70, null, "Level071", 2, true)]
+	[InlineData(typeof(CutsceneOutro), "Cutscene_Outro", 80, "blueCrystal", "MainMenu", 6, true)]
+	public void CutscenePlaysItsPanelsReportsAndLoadsTheNextScene(Type type, string sceneName, int current, string achievement, string next, int panels, bool pans)
 	{
 		World.Fresh();
 		ProgressScene.Progress(0);
 		MonoBehaviour scene = ProgressCutscene.Load(type, sceneName, current, 0);
 		Transform first = ProgressCutscene.Field(scene, "section1").transform;
-		bool moved = false;
+		Transform[] sections = type.GetFields().Where(f => f.Name.StartsWith("section"))
+			.Select(f => ((GameObject)f.GetValue(scene)).transform).ToArray();
+		var shown = new HashSet<Transform>();
+		bool moved = false, panned = false;
 
 		Assert.True(Engine.RunUntil(() => {
 			if (Application.loadedLevelName == next) return true;
 			moved |= first.position != Vector3.zero;
+			foreach (Transform s in sections)
+				if (s.position == Vector3.zero) shown.Add(s);
+				else panned |= s.position != new Vector3(500f, 500f, 0f);
 			return false;
 		}, 4200));
 		Assert.True(moved);
+		Assert.Equal(panels, shown.Count);
+		Assert.Equal(pans, panned);
 		Assert.Equal(achievement != null, Social.ReportedProgress.ContainsKey("com.quadelio.welsaria.grabbity." + achievement));
 	}
 
@@ -152,11 +163,11 @@ public class ProgressCutsceneTests
 		ProgressScene.Progress(0);
 		MonoBehaviour scene = ProgressCutscene.Load(typeof(Cutscene4), "Cutscene_4", 40, 0);
 		GameObject button = ProgressCutscene.Field(scene, "continueButton");
-		Engine.RunSeconds(1f);
+		Engine.RunSeconds(1.5f);  // the plane lets taps through; the button is still locked
 		World.Tap(button);
+		Engine.RunSeconds(2f);
 		Assert.Equal("Cutscene_4", Application.loadedLevelName);
 
-		Engine.RunSeconds(2f);
 		World.Tap(button);
 
 		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "Level041", 120));

@@ -304,6 +304,7 @@ public class ProgressFinishTests
 		Assert.Equal("00", texts.First(t => t.name == "CoinsText").text);
 		Assert.Equal("01:00", texts.First(t => t.name == "BestTime").text);
 		Assert.True(texts.First(t => t.name == "Time").renderer.enabled);
+		Assert.Equal("00:" + int.Parse(result["time"]).ToString("D2"), texts.First(t => t.name == "Time").text);
 		Assert.Equal(Color.white, texts.First(t => t.name == "goldScore").renderer.material.color);
 		Assert.Equal(Color.gray, texts.First(t => t.name == "silverScore").renderer.material.color);
 	}
@@ -333,6 +334,7 @@ public class ProgressFinishTests
 		Assert.Equal(bigMedal, PlayerPrefs.GetInt("Level005MedalBigCoin"));
 		Assert.Equal(bigMedal == 1, Social.ReportedProgress.ContainsKey("com.quadelio.welsaria.grabbity.littleStar"));
 		Assert.Equal(medals.ToString("D3"), GameObject.Find("ScoreText").GetComponent<TextMesh>().text);
+		Assert.Equal(coinMedal == 1 ? "01" : "00", GameObject.Find("CoinsText").GetComponent<TextMesh>().text);
 		Assert.False(StatsManager.IsLevelLocked("Level006"));
 	}
 

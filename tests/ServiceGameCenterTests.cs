@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -12,6 +13,9 @@ public class ServiceGameCenterTests
 		World.Fresh();
 		GameCenterSingleton.Instance.Initialize();
 		GameCenterSingleton.Instance.ReportAchievementProgress("game.firstJump", 110);
+		// Signed out again (the stand-in's local player keeps its sign-in for the whole run).
+		object player = typeof(Social).GetField("player", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+		player.GetType().GetField("signedIn", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(player, false);
 		GameObject go = new GameObject("AchievementManager");
 		go.SetActive(false);
 		go.AddComponent<AchievementManager>().resetAchievmeents = reset;

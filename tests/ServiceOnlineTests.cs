@@ -78,6 +78,10 @@ public class ServiceOnlineTests
 			Dictionary<string, string> verify = server.Requests[0].Fields;
 			Assert.Equal("/VerifyPlayer", server.Requests[0].Path);
 			Assert.Equal("1", verify["device_type"]);  // the phone's screen is under 7 inches
+			Assert.Equal(SystemInfo.deviceUniqueIdentifier, verify["iphoneId"]);
+			Assert.Equal("2", verify["device_os"]);
+			Assert.Equal(2, StatsManager.GetDeviceOS());
+			Assert.Equal(1, StatsManager.GetDeviceType());
 			Assert.Equal(0, AdsChartboostManager.Instance.InterstitialRequests);
 
 			smasher.SetActive(true);
@@ -161,11 +165,13 @@ public class ServiceOnlineTests
 		World.Fresh();
 		StatsManager.SetLevelLocked("Level000", false);
 		StatsManager.SetNumberOfMedalsLevel("Level000", 2);
+		StatsManager.SetHasMedalCoins("Level000", true);
 		WithServerUrl(World.FreePort(), () => {
 			Engine.RegisterScene("Splash", () => StartService());
 			Application.LoadLevel("Splash");
 			Engine.RunFrames(2);
 			Assert.Equal(2, StatsManager.GetNumberOfMedalsLevel("Level001"));
+			Assert.True(StatsManager.GetHasMedalCoinsLevel("Level001") && !StatsManager.IsLevelLocked("Level001"));
 
 			// Played on: the next start keeps the new keys as they are.
 			StatsManager.SetNumberOfMedalsLevel("Level001", 3);

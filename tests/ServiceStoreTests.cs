@@ -144,8 +144,11 @@ public class ServiceStoreTests
 	public void BetaPacksAndAdsAlreadyRemovedAreRefusedBeforeTheStore(PackBuyType pack, bool beta, bool adsBought, string message)
 	{
 		World.Fresh();
-		if (adsBought) PlayerPrefs.SetInt("GameWitoutAdsUnlocked", 1);
 		StoreScene s = StoreScene.Load(kit => World.Set(kit.Levels.GetComponent<LevelPacksGenerator>(), "blockPaidLevels", beta));
+		if (adsBought) {
+			s.Store.PurchasesRestoredCompleted("store.GameWithoutAds");  // the store's own answer
+			Engine.RunSeconds(3f);
+		}
 		GameObject button = pack == PackBuyType.Pack1 ? s.Pack1 : pack == PackBuyType.Pack2 ? s.Pack2 : s.RemoveAds;
 		string log = ServiceKit.Stdout(() => World.Tap(button));
 		Assert.Equal(message, s.Shown);

@@ -7,6 +7,7 @@ public class SplashTests
 	public void SplashStoresTheMainMenuNameAndLoadsIt()
 	{
 		World.Fresh();
+		StatsManager.SetMainMenuLevelName("MainMenu_Standalone");   // a name stored by an earlier run
 		Camera cam = World.Make("Main Camera", "MainCamera", typeof(Camera)).GetComponent<Camera>();
 		SplashScreen splash = World.Make("Splash").AddComponent<SplashScreen>();
 		splash.theCamera = cam;

@@ -56,6 +56,14 @@ public class StartupServicesTests
 			Assert.Equal(2, StatsManager.GetNumberOfMedalsLevel("Level001"));
 			Assert.Equal(4, StatsManager.GetDeathsLevel("Level001"));
 			Assert.Equal(1, StatsManager.GetWasUpdatedFromOldVersion());
+
+			// On a phone screen the device type is 1.
+			Screen.width = width; Screen.height = height; Screen.dpi = dpi;
+			World.Make("InitOnlineService").AddComponent<InitOnlineService>();
+			Assert.True(Engine.RunUntil(() => { System.Threading.Thread.Sleep(5); return server.Requests.Count > 1; }, 2000));
+			Assert.Equal("1", server.Requests[1].Fields["device_type"]);
+			Assert.Equal("2", server.Requests[1].Fields["device_os"]);
+			Assert.Equal(1, StatsManager.GetDeviceType());
 		} finally {
 			Environment.SetEnvironmentVariable("GAME_SERVER_URL", oldUrl);
 			server.Stop();
