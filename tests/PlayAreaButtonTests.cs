@@ -113,61 +113,49 @@ public class PlayAreaButtonTests
 
 	static GameObject MakeRock(Vector3 pos)
 	{
-		GameObject r = new GameObject("Rock");
-		r.SetActive(false);
-		r.transform.position = pos;
-		World.Make("RockModel", null, typeof(MeshRenderer)).transform.parent = r.transform;
-		r.AddComponent<Rigidbody>();
-		r.AddComponent<SphereCollider>();
-		r.AddComponent<Rock>();
-		r.SetActive(true);
-		return r;
+		return World.Build("Rock", null, r => {
+			r.transform.position = pos;
+			World.Make("RockModel", null, typeof(MeshRenderer)).transform.parent = r.transform;
+			r.AddComponent<Rigidbody>();
+			r.AddComponent<SphereCollider>();
+			r.AddComponent<Rock>();
+		});
 	}
 
 	static Smasher MakeSmasher(Vector3 pos)
 	{
-		GameObject s = new GameObject("Smasher");
-		s.SetActive(false);
-		s.transform.position = pos;
-		GameObject model = World.Child(s, "Model", null, typeof(BoxCollider), typeof(MeshRenderer));
-		World.Child(model, "SmashTip", null, typeof(BoxCollider));
-		Smasher smasher = s.AddComponent<Smasher>();
-		World.Set(smasher, "smashHitAudioClip", new[] { new AudioClip("smash", 0.3f) });
-		s.SetActive(true);
-		return smasher;
+		return World.Build("Smasher", null, s => {
+			s.transform.position = pos;
+			GameObject model = World.Child(s, "Model", null, typeof(BoxCollider), typeof(MeshRenderer));
+			World.Child(model, "SmashTip", null, typeof(BoxCollider));
+			World.Set(s.AddComponent<Smasher>(), "smashHitAudioClip", new[] { new AudioClip("smash", 0.3f) });
+		}).GetComponent<Smasher>();
 	}
 
 	static Saw MakeSaw(Vector3 pos)
 	{
 		// The dispenser fires down at the wall tile below it.
 		GameObject tile = Play2Kit.Floor(pos.x - 0.5f, pos.x + 0.5f, 0f);
-		GameObject s = new GameObject("Saw");
-		s.SetActive(false);
-		s.transform.position = pos;
-		s.AddComponent<AudioSource>();
-		Saw saw = s.AddComponent<Saw>();
-		World.Set(saw, "speed", 2f);
-		World.Set(saw, "sawChargeSound", new AudioClip("charge", 0.3f));
-		World.Set(saw, "sawLoopSound", new AudioClip("loop", 0.3f));
-		s.SetActive(true);
-		return saw;
+		return World.Build("Saw", null, s => {
+			s.transform.position = pos;
+			s.AddComponent<AudioSource>();
+			World.Set(s.AddComponent<Saw>(), "speed", 2f, "sawChargeSound", new AudioClip("charge", 0.3f), "sawLoopSound", new AudioClip("loop", 0.3f));
+		}).GetComponent<Saw>();
 	}
 
 	static Fan MakeFan(Vector3 pos)
 	{
-		GameObject f = new GameObject("Fan");
-		f.SetActive(false);
-		f.transform.position = pos;
-		f.AddComponent<CapsuleCollider>().isTrigger = true;
-		f.AddComponent<AudioSource>();
-		World.Child(f, "FanParticles", null, typeof(ParticleEmitter), typeof(ParticleAnimator));
-		World.Child(f, "Model", null, typeof(MeshRenderer));
-		World.Child(f, "Fan_Flat", null, typeof(MeshRenderer));
-		Fan fan = f.AddComponent<Fan>();
-		foreach (string clip in new[] { "fanLoopSound", "fanStartSound", "fanStopSound" })
-			World.Set(fan, clip, new AudioClip(clip, 0.3f));
-		f.SetActive(true);
-		return fan;
+		return World.Build("Fan", null, f => {
+			f.transform.position = pos;
+			f.AddComponent<CapsuleCollider>().isTrigger = true;
+			f.AddComponent<AudioSource>();
+			World.Child(f, "FanParticles", null, typeof(ParticleEmitter), typeof(ParticleAnimator));
+			World.Child(f, "Model", null, typeof(MeshRenderer));
+			World.Child(f, "Fan_Flat", null, typeof(MeshRenderer));
+			Fan fan = f.AddComponent<Fan>();
+			foreach (string clip in new[] { "fanLoopSound", "fanStartSound", "fanStopSound" })
+				World.Set(fan, clip, new AudioClip(clip, 0.3f));
+		}).GetComponent<Fan>();
 	}
 
 	static CoilStart MakeCoil(Vector3 pos)
@@ -176,17 +164,14 @@ public class PlayAreaButtonTests
 		end.transform.position = pos + new Vector3(3f, 0f, 0f);
 		World.Child(end, "Point");
 		World.Child(end, "DrawPoint");
-		GameObject c = new GameObject("Coil");
-		c.SetActive(false);
-		c.transform.position = pos;
-		c.AddComponent<AudioSource>().clip = new AudioClip("buzz", 0.5f);
-		World.Child(c, "Point");
-		World.Child(c, "DrawPoint");
-		World.Child(c, "Arc", null, typeof(LineRenderer));
-		CoilStart coil = c.AddComponent<CoilStart>();
-		World.Set(coil, "coilEnd", end);
-		c.SetActive(true);
-		return coil;
+		return World.Build("Coil", null, c => {
+			c.transform.position = pos;
+			c.AddComponent<AudioSource>().clip = new AudioClip("buzz", 0.5f);
+			World.Child(c, "Point");
+			World.Child(c, "DrawPoint");
+			World.Child(c, "Arc", null, typeof(LineRenderer));
+			World.Set(c.AddComponent<CoilStart>(), "coilEnd", end);
+		}).GetComponent<CoilStart>();
 	}
 
 	[Fact]

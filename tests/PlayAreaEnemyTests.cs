@@ -105,17 +105,12 @@ public static class Play2Kit
 	/// then stands upright).
 	public static DoorEntrance Door(Vector3 pos, GameObject hero, bool primary = true, PlayerArea area = PlayerArea.Playroom)
 	{
-		GameObject d = new GameObject("DoorEntrance");
-		d.SetActive(false);
-		d.transform.position = pos;
-		d.transform.rotation = Quaternion.Euler(-90f, 0f, 0f);
-		World.Make("DoorModel", null, typeof(Animation), typeof(SkinnedMeshRenderer)).transform.parent = d.transform;
-		DoorEntrance door = d.AddComponent<DoorEntrance>();
-		World.Set(door, "playerGameObjectToSpawn", hero);
-		World.Set(door, "isPrimary", primary);
-		World.Set(door, "areaToAssignPlayer", area);
-		d.SetActive(true);
-		return door;
+		return World.Build("DoorEntrance", null, d => {
+			d.transform.position = pos;
+			d.transform.rotation = Quaternion.Euler(-90f, 0f, 0f);
+			World.Make("DoorModel", null, typeof(Animation), typeof(SkinnedMeshRenderer)).transform.parent = d.transform;
+			World.Set(d.AddComponent<DoorEntrance>(), "playerGameObjectToSpawn", hero, "isPrimary", primary, "areaToAssignPlayer", area);
+		}).GetComponent<DoorEntrance>();
 	}
 
 	/// Time from the level's first frame until the door hands the hero control (1 + 0.15 + 1.3 s).
@@ -128,24 +123,17 @@ public static class Play2Kit
 
 	public static Enemy MakeEnemy(EnemyType type, Vector3 pos, float speed = 1f, int respawns = 1)
 	{
-		GameObject e = new GameObject("Enemy");
-		e.SetActive(false);
-		e.tag = "Enemy";
-		e.transform.position = pos;
-		Rigidbody rb = e.AddComponent<Rigidbody>();
-		rb.useGravity = type == EnemyType.GravityBased;
-		CapsuleCollider cap = e.AddComponent<CapsuleCollider>();
-		// The body floats 0.3 above the feet, so it clears the corner when the enemy rolls.
-		cap.radius = 0.25f;
-		cap.height = 0.6f;
-		cap.center = new Vector3(0f, 0.55f, 0f);
-		World.Make("Model", null, typeof(Animation), typeof(MeshRenderer)).transform.parent = e.transform;
-		Enemy enemy = e.AddComponent<Enemy>();
-		World.Set(enemy, "enemyType", type);
-		World.Set(enemy, "speed", speed);
-		World.Set(enemy, "numberOfRespawns", respawns);
-		e.SetActive(true);
-		return enemy;
+		return World.Build("Enemy", "Enemy", e => {
+			e.transform.position = pos;
+			e.AddComponent<Rigidbody>().useGravity = type == EnemyType.GravityBased;
+			CapsuleCollider cap = e.AddComponent<CapsuleCollider>();
+			// The body floats 0.3 above the feet, so it clears the corner when the enemy rolls.
+			cap.radius = 0.25f;
+			cap.height = 0.6f;
+			cap.center = new Vector3(0f, 0.55f, 0f);
+			World.Make("Model", null, typeof(Animation), typeof(MeshRenderer)).transform.parent = e.transform;
+			World.Set(e.AddComponent<Enemy>(), "enemyType", type, "speed", speed, "numberOfRespawns", respawns);
+		}).GetComponent<Enemy>();
 	}
 
 	/// A static trigger tagged Smasher: the hazard that kills whatever enters it.

@@ -7,13 +7,11 @@ public class PlayLevelHazardTests
 	/// An object built inactive so its fields are set before Awake; `setup` adds parts and fields.
 	static GameObject Trap(string name, Vector3 at, Quaternion rotation, Action<GameObject> setup)
 	{
-		GameObject go = new GameObject(name);
-		go.SetActive(false);
-		go.transform.position = at;
-		go.transform.rotation = rotation;
-		setup(go);
-		go.SetActive(true);
-		return go;
+		return World.Build(name, null, go => {
+			go.transform.position = at;
+			go.transform.rotation = rotation;
+			setup(go);
+		});
 	}
 
 	static Player DiesBy(PlayLevel l, string reason, int frames = 400)
