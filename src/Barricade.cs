@@ -218,6 +218,7 @@ public class Barricade : MonoBehaviour
 			yield return new WaitForSeconds(closeTime*0.3f);
 
 			collider.enabled = true;
+			model.transform.FindChild("SmashTip").GetComponent<BoxCollider>().enabled = true;
 			falling = true;
 			yield return new WaitForSeconds(closeTime* 0.7f);
 

@@ -201,6 +201,10 @@ public class PlayLevelHazardTests
 		}));
 		Player hero = l.Spawn();
 		Engine.RunSeconds(0.5f);
+		// Opened once first, as a game button's press does: the opening ends with the tip's collider off.
+		GameObject.Find("Barricade").SendMessage("Activate");
+		Engine.RunSeconds(1f);
+		Assert.False(hero.IsDead);
 		GameObject.Find("Barricade").SendMessage("Deactivate");
 		Engine.RunSeconds(1f);
 		Assert.Equal(canKill, hero.IsDead);
