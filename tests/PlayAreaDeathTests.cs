@@ -42,7 +42,6 @@ public class PlayAreaDeathTests
 			Assert.InRange(PlayerPrefs.GetFloat("TotalTimePlayed", 0f), 0.3f, 2f);
 			Assert.True(PlayerPrefs.GetFloat("TotalTimeOnAir", 0f) > 0f);
 			Assert.Contains(GA.API.Design.Events, e => e.Name == "Kill:Level001Death:Smasher");
-			Assert.Equal(1, AdsChartboostManager.Instance.InterstitialRequests);
 			Assert.All(hero.GetComponentsInChildren<Renderer>(), r => Assert.False(r.enabled));
 			Assert.True(Engine.RunUntil(() => { System.Threading.Thread.Sleep(5); return server.Requests.Count > 0; }, 2000));
 			var sent = server.Requests[0];

@@ -24,6 +24,11 @@ public class ServiceOnlineTests
 		return Engine.RunUntil(() => { System.Threading.Thread.Sleep(5); return server.Requests.Count >= count; }, 2000);
 	}
 
+	static int Interstitials(string log)
+	{
+		return log.Split("interstitial").Length - 1;
+	}
+
 	static InitOnlineService StartService()
 	{
 		GameObject go = new GameObject("InitOnlineService");
@@ -61,7 +66,7 @@ public class ServiceOnlineTests
 	}
 
 	[Fact]
-	public void DeathAsksForAnAdAndSendsTheDeathResult()
+	public void DeathAsksForAnAdUntilTheGameWithoutAdsIsOwnedAndSendsTheDeathResult()
 	{
 		World.Fresh();
 		GA.API.Design.Events.Clear();
@@ -82,12 +87,10 @@ public class ServiceOnlineTests
 			Assert.Equal("2", verify["device_os"]);
 			Assert.Equal(2, StatsManager.GetDeviceOS());
 			Assert.Equal(1, StatsManager.GetDeviceType());
-			Assert.Equal(0, AdsChartboostManager.Instance.InterstitialRequests);
 
-			smasher.SetActive(true);
-			Engine.RunFrames(2);
+			string log = ServiceKit.Stdout(() => { smasher.SetActive(true); Engine.RunFrames(2); });
 			Assert.True(((Player)UnityEngine.Object.FindObjectOfType(typeof(Player))).IsDead);
-			Assert.Equal(1, AdsChartboostManager.Instance.InterstitialRequests);
+			Assert.Equal(1, Interstitials(log));
 			Assert.True(Received(server, 2));
 			GameServerRequest death = server.Requests[1];
 			Assert.Equal("/SetLevelResultDeath", death.Path);
@@ -98,6 +101,14 @@ public class ServiceOnlineTests
 			Assert.Equal(2, server.Requests.Count);
 			Assert.Equal(1, StatsManager.GetDeathsLevel("Level005"));
 			Assert.Contains(GA.API.Design.Events, e => e.Name == "Kill:Level005Death:Smasher");
+
+			// The store's own callback reports the game without ads as owned: the next death asks for no ad.
+			StoreScene.Load().Store.PurchasesRestoredCompleted("store.GameWithoutAds");
+			Application.LoadLevel("Level005");
+			Engine.RunFrames(1);
+			log = ServiceKit.Stdout(() => { smasher.SetActive(true); Engine.RunFrames(2); });
+			Assert.True(((Player)UnityEngine.Object.FindObjectOfType(typeof(Player))).IsDead);
+			Assert.Equal(0, Interstitials(log));
 		}, server);
 	}
 
@@ -117,11 +128,10 @@ public class ServiceOnlineTests
 			});
 			Application.LoadLevel("Level020");
 			Assert.True(Engine.RunUntil(ProgressScene.IsWon, 900));
-			Assert.Equal(0, AdsChartboostManager.Instance.InterstitialRequests);
 			Assert.True(Received(server, 1));
 			Engine.RunSeconds(1f);
 		}, server));
-		Assert.Equal(1, AdsChartboostManager.Instance.InterstitialRequests);
+		Assert.Equal(1, Interstitials(log));
 		Assert.Contains("[flurry] LogEventWithParameters: LevelFinished timed=0 levelName=Level020 levelNumber=19 deaths=2", log);
 		Dictionary<string, string> r = server.Requests.Single().Fields;
 		Assert.Equal("/SetLevelResult", server.Requests[0].Path);
