@@ -376,6 +376,13 @@ public class ProgressFinishTests
 		Assert.False(win.ContinueButton.GetComponent<ButtonDoLevelAction>().enabled);
 		Assert.Equal(3, GameObject.FindGameObjectsWithTag("MenuSection").Count(m => m.name == "NagScreen"));
 
+		// Next now brings the notice up in front of the camera instead of loading the next level.
+		World.Tap(win.ContinueButton);
+		Engine.RunSeconds(1f);
+		Assert.Equal(new Vector3(0f, 0.5f, 90f), nag.transform.localPosition);
+		Assert.Equal(new Vector3(0.9f, 0.9f, 1f), nag.transform.localScale);
+		Assert.Equal("Level005", Application.loadedLevelName);
+
 		StatsManager.SetCurrentPageTheme(0);
 		Play("Level006", 60, true, false);
 		Assert.Equal(0, StatsManager.GetCurrentPageTheme());

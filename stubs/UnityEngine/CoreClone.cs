@@ -74,12 +74,14 @@ namespace UnityEngine
 			return go;
 		}
 
-		// Copies the instance fields of the component's own classes (not the engine's bookkeeping).
+		// Copies the instance fields of the component's own classes and Behaviour's enabled flag
+		// (not the engine's bookkeeping).
 		static void CopyFields(object src, object dst, Dictionary<object, object> map)
 		{
 			for (Type t = src.GetType(); t != null && t != typeof(object) && t != typeof(Object)
-				&& t != typeof(Component) && t != typeof(MonoBehaviour); t = t.BaseType)
+				&& t != typeof(Component); t = t.BaseType)
 			{
+				if (t == typeof(MonoBehaviour)) continue;
 				foreach (FieldInfo f in t.GetFields(Fields))
 				{
 					if ((f.Attributes & FieldAttributes.NotSerialized) != 0) continue;
