@@ -151,7 +151,7 @@ public class ExtrasTests
 	}
 
 	[Fact]
-	public void SampleInfoDrawsItsLabelsEachFrameAndOpensNothingUnpressed()
+	public void SampleInfoDrawsItsLabelsEachFrameAndItsLinkOpensTheSite()
 	{
 		World.Fresh();
 		World.Make("Info", null, typeof(SampleInfo));
@@ -161,5 +161,9 @@ public class ExtrasTests
 		Assert.StartsWith("iTween can spin, shake, punch, move", GUILayout.Labels[0]);
 		Assert.StartsWith("iTween works with C#", GUILayout.Labels[1]);
 		Assert.Null(Application.LastOpenedURL);
+
+		GUILayout.Press("http://itween.pixelplacement.com");
+		Engine.RunFrames(1);
+		Assert.Equal("http://itween.pixelplacement.com", Application.LastOpenedURL);
 	}
 }

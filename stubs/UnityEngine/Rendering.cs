@@ -406,7 +406,12 @@ namespace UnityEngine
         public static readonly List<string> Labels = new List<string>();
 
         public static void Label(string text) { Labels.Add(text); }
-        public static bool Button(string text) { return false; }
+        static readonly HashSet<string> pressed = new HashSet<string>();
+
+        // Stand-in for a finger on an immediate-mode button: the next Button drawn with this text
+        // answers true, once.
+        public static void Press(string text) { pressed.Add(text); }
+        public static bool Button(string text) { return pressed.Remove(text); }
         public static void BeginHorizontal() { }
         public static void EndHorizontal() { }
     }
