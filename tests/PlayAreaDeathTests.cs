@@ -43,7 +43,8 @@ public class PlayAreaDeathTests
 			Assert.True(PlayerPrefs.GetFloat("TotalTimeOnAir", 0f) > 0f);
 			Assert.Contains(GA.API.Design.Events, e => e.Name == "Kill:Level001Death:Smasher");
 			Assert.All(hero.GetComponentsInChildren<Renderer>(), r => Assert.False(r.enabled));
-			Assert.True(Engine.RunUntil(() => { System.Threading.Thread.Sleep(5); return server.Requests.Count > 0; }, 2000));
+			// The death sent the request on its own thread: wait for it in real time, so no game time passes.
+			Assert.True(System.Threading.SpinWait.SpinUntil(() => server.Requests.Count > 0, 10000));
 			var sent = server.Requests[0];
 			Assert.Equal("/SetLevelResultDeath", sent.Path);
 			Assert.Equal("Smasher", sent.Fields["die_reason"]);
