@@ -9,7 +9,7 @@ public class GalleryMenuGUI : MonoBehaviour
 	private GameObject galleryButton;
 
 	/// <summary>
-	/// 41 buttons in rows of ten; i of 30 and above all go on the fourth row.
+	/// 41 buttons in rows of ten; i of 40 starts a fifth row.
 	/// </summary>
 	private int galleryItems = 41;
 	
@@ -17,7 +17,9 @@ public class GalleryMenuGUI : MonoBehaviour
 	{
 		int rest = 0;
 		for(int i = 0; i < galleryItems; i++){
-			if(i >= 30){
+			if(i >= 40){
+				rest = 4;
+			}else if(i >= 30){
 				rest = 3;
 			}else if(i >= 20){
 				rest = 2;

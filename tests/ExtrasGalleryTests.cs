@@ -95,7 +95,8 @@ public class ExtrasGalleryTests
 		Assert.Equal(41, buttons.Length);
 		Assert.Equal("13", buttons[12].GetComponentInChildren<TextMesh>().text);
 		Assert.Equal(new Vector3(-190, 45, 0), buttons[23].transform.localPosition);
-		Assert.Equal(new Vector3(-460, -95, 0), buttons[40].transform.localPosition);
+		Assert.Equal(new Vector3(-460, -95, 0), buttons[30].transform.localPosition);
+		Assert.Equal(new Vector3(-460, -235, 0), buttons[40].transform.localPosition);   // a fifth row, clear of button 30
 		for (int i = 0; i < 41; i++)
 		{
 			Assert.Equal(i > 19, buttons[i].Locked);
