@@ -146,8 +146,7 @@ public class GeneralButton : MonoBehaviour
 	
 	public void OnMouseUpTouch()
 	{
-		// Needs a press on this button first; mouseDown is never cleared, so after one press any
-		// later release over the button fires it.
+		// Needs a press on this button first; every release clears mouseDown, on or off the button.
 		if(locked || !mouseDown)
 			return;
 		
@@ -232,6 +231,7 @@ public class GeneralButton : MonoBehaviour
 			if(Physics.Raycast(ray, out hit, Mathf.Infinity))
 				if(hit.collider.gameObject == gameObject)
 					OnMouseUpTouch();
+			mouseDown = false;
 			
 			// The pressed tint is cleared on any release while unlocked, even a release somewhere
 			// else, so a press that slides off still returns to normal.
@@ -269,6 +269,7 @@ public class GeneralButton : MonoBehaviour
 				if(Physics.Raycast(ray, out hit, Mathf.Infinity))
 					if(hit.collider.gameObject == gameObject)
 						OnMouseUpTouch();
+				mouseDown = false;
 				
 				if(!locked)
 				{

@@ -272,4 +272,31 @@ public class MenuSectionTests
 		Assert.Equal(selfCalls, button.GetComponent<Receiver>().Calls);
 		Assert.Equal(childCalls, button.transform.Find("Child").GetComponent<Receiver>().Calls);
 	}
+
+	// A finger goes down at one screen point and is lifted at another.
+	static void Slide(Vector2 from, Vector2 to)
+	{
+		Input.SetTouches(new Touch { fingerId = 0, position = from, phase = TouchPhase.Began });
+		Engine.RunFrames(1);
+		Input.SetTouches(new Touch { fingerId = 0, position = to, phase = TouchPhase.Ended });
+		Engine.RunFrames(1);
+	}
+
+	[Fact]
+	public void AButtonFiresOnlyOnAReleaseThatFollowsAPressOnIt()
+	{
+		World.Fresh();
+		World.OrthoCamera(new Vector3(0, 0, -10), 100);
+		GameObject button = MenuKit.Button("Bell", null, Vector3.zero, typeof(ButtonSendMessage), "messageType", SendMessageType.Normal, "message", "Ring");
+		Receiver bell = button.AddComponent<Receiver>();
+		Engine.RunFrames(1);
+		Vector2 on = World.ScreenPoint(Vector3.zero), beside = World.ScreenPoint(new Vector3(80, 0, 0));
+		World.Tap(button);
+		Slide(beside, on);
+		Assert.Equal(1, bell.Calls);
+		// A press that slides off the button is dropped too.
+		Slide(on, beside);
+		Slide(beside, on);
+		Assert.Equal(1, bell.Calls);
+	}
 }
