@@ -200,8 +200,8 @@ public class GeneralButton : MonoBehaviour
 				myAudio.volume = AudioManager.Instance ? AudioManager.Instance.GUIButtonReleaseSoundVolume : 1;
 			}
 			
-			// The delay is cast to ulong, so 0.5 becomes 0 and no delay is applied.
-			myAudio.Play((ulong)(delay));
+			// Play takes the delay in samples at 44.1 kHz, so 0.5 s becomes 22050.
+			myAudio.Play((ulong)(delay * 44100));
 		}
 	}
 	
