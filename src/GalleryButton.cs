@@ -37,8 +37,7 @@ public class GalleryButton : MonoBehaviour
 	private Renderer myRenderer;
 
     /// <summary>
-    /// Stays true once pressed; nothing shown here clears it, so a later release over the button
-    /// still fires after any earlier press.
+    /// Set by a press on this button; every release clears it, on or off the button.
     /// </summary>
     private bool mouseDown;
 	private Color originalColor = Color.gray, originalTextColor = Color.black;
@@ -122,7 +121,7 @@ public class GalleryButton : MonoBehaviour
 		if(!locked && mouseDown)
 		{
             PlayGameButtonReleasedSound(0.0f);
-			mouseDown = true;
+			mouseDown = false;
 			// Reaches GalleryMenuGUI.GotoImage on a parent; no error if no receiver exists.
 			this.SendMessageUpwards("GotoImage",buttonNumber, SendMessageOptions.DontRequireReceiver);
 
@@ -227,6 +226,7 @@ public class GalleryButton : MonoBehaviour
 					if(Physics.Raycast(ray, out hitInfo, Mathf.Infinity) && hitInfo.collider.gameObject == gameObject){
 						OnMouseUpTouch();
 					}
+					mouseDown = false;
                     // Colours are restored on any release, even off the button, so a drag-away
                     // un-presses visually.
                     if (!locked)
@@ -252,6 +252,7 @@ public class GalleryButton : MonoBehaviour
 				if(Physics.Raycast(ray, out hitInfo, Mathf.Infinity) && hitInfo.collider.gameObject == gameObject){
 					OnMouseUpTouch();					
 				}
+				mouseDown = false;
                 if (!locked)
                 {
                     ((Renderer)GetComponentInChildren<MeshRenderer>()).material.color = originalColor;

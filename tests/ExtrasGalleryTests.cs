@@ -113,6 +113,18 @@ public class ExtrasGalleryTests
 	}
 
 	[Fact]
+	public void AButtonOpensTheViewOnlyOnAReleaseThatFollowsAPressOnIt()
+	{
+		Scene(0);
+		Vector3 at = Buttons[3].transform.position;
+		Vector2 on = World.ScreenPoint(at, cam), beside = World.ScreenPoint(at + new Vector3(0, -70, 0), cam);
+		MenuSectionTests.Slide(on, beside);
+		MenuSectionTests.Slide(beside, on);
+		Engine.RunSeconds(1f);
+		Assert.Equal(new Vector3(10000, 10000, 0), view.transform.position);
+	}
+
+	[Fact]
 	public void TheLastSetNeedsAMedalOnLevel080()
 	{
 		string[] all = { "Level021", "Level031", "Level041", "Level051", "Level061", "Level071" };

@@ -274,7 +274,7 @@ public class MenuSectionTests
 	}
 
 	// A finger goes down at one screen point and is lifted at another.
-	static void Slide(Vector2 from, Vector2 to)
+	internal static void Slide(Vector2 from, Vector2 to)
 	{
 		Input.SetTouches(new Touch { fingerId = 0, position = from, phase = TouchPhase.Began });
 		Engine.RunFrames(1);
