@@ -280,8 +280,7 @@ public class GalleryButton : MonoBehaviour
 
     public void PlayWhooshEnterSound(float delay)
     {
-        // The whoosh sounds check buttonReleaseSound, not their own clip.
-        if (PlayerPrefs.GetInt("SoundON", 1) == 1 && buttonReleaseSound != null)
+        if (PlayerPrefs.GetInt("SoundON", 1) == 1 && whooshEnterSound != null)
         {
             iTween.Stab(gameObject, iTween.Hash("audiosource", myOtherAudio, "audioclip", whooshEnterSound, "delay", delay, "volume", AudioManager.Instance.GUIButtonWhooshEnterVolume));
         }
@@ -289,7 +288,7 @@ public class GalleryButton : MonoBehaviour
 
     public void PlayWhooshLeaveSound(float delay)
     {
-        if (PlayerPrefs.GetInt("SoundON", 1) == 1 && buttonReleaseSound != null)
+        if (PlayerPrefs.GetInt("SoundON", 1) == 1 && whooshLeaveSound != null)
         {
             iTween.Stab(gameObject, iTween.Hash("audiosource", myOtherAudio, "audioclip", whooshLeaveSound, "delay", delay, "volume", AudioManager.Instance.GUIButtonWhooshExitVolume));
         }

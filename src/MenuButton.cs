@@ -1116,7 +1116,7 @@ public class MenuButton : MonoBehaviour {
 	
 	public void PlayWhooshEnterSound(float delay)
 	{
-		if(PlayerPrefs.GetInt("SoundON", 1) == 1 && buttonReleaseSound != null)
+		if(PlayerPrefs.GetInt("SoundON", 1) == 1 && whooshEnterSound != null)
 		{
 			iTween.Stab(this.gameObject, iTween.Hash("audiosource", myOtherAudio, "audioclip", whooshEnterSound, "delay", delay, "volume", AudioManager.Instance.GUIButtonWhooshEnterVolume));
 		}
@@ -1124,7 +1124,7 @@ public class MenuButton : MonoBehaviour {
 	
 	public void PlayWhooshLeaveSound(float delay)
 	{
-		if(PlayerPrefs.GetInt("SoundON", 1) == 1 && buttonReleaseSound != null)
+		if(PlayerPrefs.GetInt("SoundON", 1) == 1 && whooshLeaveSound != null)
 		{
 			iTween.Stab(this.gameObject, iTween.Hash("audiosource", myOtherAudio, "audioclip", whooshLeaveSound, "delay", delay, "volume", AudioManager.Instance.GUIButtonWhooshExitVolume));
 		}
