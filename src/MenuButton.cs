@@ -156,7 +156,7 @@ public class MenuButton : MonoBehaviour {
 			return;
 		}
 		this.PlayGameButtonReleasedSound(0);
-		this.mouseDown = true;
+		this.mouseDown = false;
 		
 		if(sendMessageUpwardsFunction!=string.Empty)
 		{
@@ -1027,6 +1027,7 @@ public class MenuButton : MonoBehaviour {
 								this.OnMouseUpTouch();
 							}
 						}
+						this.mouseDown = false;
 						// On any release, every unlocked button restores its colours, so the
 						// pressed look clears even if the finger slid off.
 						if(!this.locked)
@@ -1073,6 +1074,7 @@ public class MenuButton : MonoBehaviour {
 		                    this.OnMouseUpTouch();
 						}
 	                }
+					this.mouseDown = false;
 					
 					if(!this.locked)
 					{
