@@ -22,8 +22,8 @@ public class ButtonShareFacebook : GeneralButton
 	}
 	
 	/// <summary>
-	/// The loading panel is shown first on every tap; it is hidden when init completes or by
-	/// Callback, so it stays up when login does not lead to a post.
+	/// The loading panel is shown first on every tap; it is hidden when init completes, when
+	/// login fails or is cancelled, or by Callback.
 	/// </summary>
 	protected override void OnExecuteMouseButtonUp()
 	{
@@ -55,9 +55,11 @@ public class ButtonShareFacebook : GeneralButton
 	{
 		if (result.Error != null) {
         	Debug.Log("Error Response:\n" + result.Error);
+			StartCoroutine(HideLoading(messageLoading));
 		}
 		else if (!FB.IsLoggedIn) {
         	Debug.Log("Login cancelled by Player");
+			StartCoroutine(HideLoading(messageLoading));
 		} else {
 		
 			FacebookManager.IsLogin = true;
