@@ -138,7 +138,8 @@ public class ButtonShareFacebook : GeneralButton
 		yield return new WaitForSeconds(0.4f);
 		
 		messageLoading.transform.localScale = localScale;
-		transform.GetComponent<BoxCollider>().enabled = true;
+		// A result panel still shown keeps the button off; it turns it back on when it closes.
+		transform.GetComponent<BoxCollider>().enabled = !menumi.activeSelf && !errorMessage.activeSelf;
 		messageLoading.SetActive(false);
 	}
 
@@ -208,7 +209,7 @@ public class ButtonShareFacebook : GeneralButton
 	void Callback(FBResult result) {
 		
 		// Runs on both success and error, so the loading panel always closes and the collider is
-		// turned back on.
+		// turned back on once the result panel closes.
 		StartCoroutine(HideLoading(messageLoading));
 		
 		if (!string.IsNullOrEmpty(result.Error)) {
