@@ -192,6 +192,7 @@ public class ButtonShareFacebook : GeneralButton
 		tex.Apply();
  
 		byte[] screenshot = tex.EncodeToPNG();
+		Destroy(tex);
  
 		var wwwForm = new WWWForm();
 		wwwForm.AddBinaryData("image", screenshot, "Grabbity.png");
