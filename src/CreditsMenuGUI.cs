@@ -9,8 +9,8 @@ public class CreditsMenuGUI : MonoBehaviour {
 	public GameObject creditPrefab;
 	
 	/// <summary>
-	/// Lines starting with // are skipped; any line containing - becomes a title with its first
-	/// character dropped.
+	/// Lines starting with // are skipped; a line starting with - becomes a title with that mark
+	/// dropped.
 	/// </summary>
 	public void StartCredits()
 	{
@@ -26,7 +26,7 @@ public class CreditsMenuGUI : MonoBehaviour {
 			
             Credit tmp = new Credit();
 			
-			if(aux.Contains("-"))
+			if(aux.StartsWith("-"))
 			{
 				tmp.Type = CreditType.Title;
 				tmp.Text = aux.Substring(1);
