@@ -80,8 +80,8 @@ public class ButtonGotoLevelPack : GeneralButton
                 GA.API.Design.NewEvent("ButtonThemeEden");
                 break;
             case "ButtonThemeElite":
-                FlurryAnalyticsBinding.LogEvent("ButtonThemeCenter");
-                GA.API.Design.NewEvent("ButtonThemeCenter");
+                FlurryAnalyticsBinding.LogEvent("ButtonThemeElite");
+                GA.API.Design.NewEvent("ButtonThemeElite");
                 break;
             case "ButtonThemeMantle":
                 FlurryAnalyticsBinding.LogEvent("ButtonThemeMantle");
