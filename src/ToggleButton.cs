@@ -195,10 +195,9 @@ public class ToggleButton : MonoBehaviour
 					{
 						OnMouseUpTouch();
 					}
-					// Unlike the touch path, the tint is only reset when the ray hits some
-					// collider.
-					GetComponentInChildren<MeshRenderer>().material.color = Color.gray;
 				}				
+				// As in the touch path, the tint is reset on any release.
+				GetComponentInChildren<MeshRenderer>().material.color = Color.gray;
 			}
 			//if left mouse button down
 		 	else if(Input.GetMouseButtonDown(0))
