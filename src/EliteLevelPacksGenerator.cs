@@ -213,7 +213,7 @@ public class EliteLevelPacksGenerator : MonoBehaviour
 				{
 					if(i == 0)
 					{
-						if(eliteThemeLevelMenuButton.enabled)
+						if(eliteThemeLevelMenuButton && eliteThemeLevelMenuButton.enabled)
 						{
 						}
 					}
@@ -310,7 +310,7 @@ public class EliteLevelPacksGenerator : MonoBehaviour
 		for(int i = 0; i < levelPacks.Count; i++)
 		{
 			// Runs once per pack, but the check and texture are identical every pass.
-			if(eliteThemeLevelMenuButton.enabled && eliteThemeLevelMenuButton.Locked)
+			if(eliteThemeLevelMenuButton && eliteThemeLevelMenuButton.enabled && eliteThemeLevelMenuButton.Locked)
 			{
 				eliteThemeLevelMenuButton.GetComponentInChildren<Renderer>().material.mainTexture = elitePackLockedLevelTexture;
 			}

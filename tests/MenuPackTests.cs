@@ -166,6 +166,17 @@ public class MenuPackTests
 		}
 	}
 
+	[Fact]
+	public void ElitePacksBuildAndHideWithoutAThemeButton()
+	{
+		World.Fresh();
+		MenuKit m = MenuKit.LoadMainMenu();
+		EliteLevelPacksGenerator elite = m.Elite.GetComponent<EliteLevelPacksGenerator>();
+		World.Set(elite, "eliteThemeLevelMenuButton", null);
+		elite.Awake();
+		Assert.Equal(Vector3.zero, m.Elite.transform.localScale);
+	}
+
 	[Theory]
 	[InlineData("Level001", 0, "Level001", 0)]
 	[InlineData("Level021", 1, "Cutscene_2", 20)]
