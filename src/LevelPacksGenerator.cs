@@ -1088,10 +1088,13 @@ public class LevelPacksGenerator : MonoBehaviour
         if(goForStarWonderland == true)
             GameCenterSingleton.Instance.ReportAchievementProgress("com.quadelio.welsaria.grabbity.constellation", 110);
         
-        // The overall totals are reset here so that repeated calls do not double count. Each level
-        // is worth 3 medals, or 4 when its id exactly matches an entry in the special list.
+        // The overall and per-theme totals are reset here so that repeated calls do not double
+        // count. Each level is worth 3 medals, or 4 when its id exactly matches an entry in the
+        // special list.
         this.totalMedals = 0;
         this.allObtainedMedals = 0;
+        totalMedalsEden = totalMedalsCaves = totalMedalsMines = totalMedalsAqua = totalMedalsPsycho = totalMedalsDark = totalMedalsCenter = 0;
+        obtainedMedalsEden = obtainedMedalsCaves = obtainedMedalsMines = obtainedMedalsAqua = obtainedMedalsPsycho = obtainedMedalsDark = obtainedMedalsCenter = 0;
         
         // total medals counter
         foreach(string id in linearLevels)

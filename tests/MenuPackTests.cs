@@ -116,6 +116,19 @@ public class MenuPackTests
 	}
 
 	[Fact]
+	public void ResetPacksCountsTheThemeMedalsAfresh()
+	{
+		World.Fresh();
+		MenuKit.Played(3, "Level001");
+		MenuKit m = MenuKit.LoadMainMenu();
+		Engine.RunFrames(2);
+		m.Packs.ResetPacks();
+		Engine.RunFrames(12);
+		Assert.Equal(3, StatsManager.ObtainedMedalsEden);
+		Assert.Equal(43, StatsManager.RequiredMedalsEden);
+	}
+
+	[Fact]
 	public void LevelPackManagerCountsMedalsPerPack()
 	{
 		World.Fresh();
