@@ -21,9 +21,10 @@ public class LocaleManager : MonoBehaviour
 			while( tmp != null )
 			{
 				string[] tmp2 = tmp.Split( "|".ToCharArray( ) );
-				// A line without '|', even an empty one, or a repeated key throws here; text after
-				// a second '|' is dropped.
-				localeDictionary[ i ].Add( tmp2[ 0 ], tmp2[ 1 ] );
+				// A line without '|', even an empty one, is skipped; a repeated key keeps the later
+				// text; text after a second '|' is dropped.
+				if( tmp2.Length > 1 )
+					localeDictionary[ i ][ tmp2[ 0 ] ] = tmp2[ 1 ];
 				tmp = reader.ReadLine( );
 			}
 		}

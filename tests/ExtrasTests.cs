@@ -118,6 +118,16 @@ public class ExtrasTests
 	}
 
 	[Fact]
+	public void LocaleSkipsLinesWithoutABarAndKeepsTheLaterOfARepeatedKey()
+	{
+		World.Fresh();
+		List<Dictionary<string, string>> dicts = Locales(ExtrasKit.Text("GREET|Hello\n\nTITLE\nGREET|Hi"), ExtrasKit.Text("BYE|Bye"));
+		Assert.Single(dicts[0]);
+		Assert.Equal("Hi", dicts[0]["GREET"]);
+		Assert.Equal("Bye", dicts[1]["BYE"]);
+	}
+
+	[Fact]
 	public void MoveSamplePingPongsTwoUnitsAlongX()
 	{
 		World.Fresh();
