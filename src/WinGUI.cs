@@ -786,7 +786,7 @@ public class WinGUI : MonoBehaviour
 			grabbedCoins,
 			totalTime,
 			besttime,
-			totalMedals,
+			medalNumber,
 			bigCoinValue > 0 ? true : false,
 			StatsManager.GetNumberOfMedalsLevel (Application.loadedLevelName),
 			StatsManager.GetHasMedalCoinsLevel (Application.loadedLevelName),

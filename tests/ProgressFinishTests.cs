@@ -309,6 +309,20 @@ public class ProgressFinishTests
 		Assert.Equal(Color.gray, texts.First(t => t.name == "silverScore").renderer.material.color);
 	}
 
+	[Fact]
+	public void TheOnlineResultCarriesThisLevelsMedalsNotTheGamesTotal()
+	{
+		World.Fresh();
+		ProgressScene.Progress(500);
+		MenuKit.Played(3, "Level001");
+		var server = ProgressScene.Server();
+		Play("Level020", 60, false, false);
+		Assert.True(Engine.RunUntil(() => { System.Threading.Thread.Sleep(5); return server.Requests.Count > 0; }, 2000));
+		server.Stop();
+		Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
+		Assert.Equal("2", server.Requests.Single(r => r.Path == "/SetLevelResult").Fields["totalMedals"]);
+	}
+
 	static void Play(string level, int bestTime, bool coinOnPath, bool bigCoin)
 	{
 		Engine.RegisterScene(level, () => ProgressScene.Level(bestTime, coinOnPath, bigCoin));
