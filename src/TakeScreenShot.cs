@@ -43,5 +43,7 @@ public class TakeScreenShot : MonoBehaviour {
 		// The camera keeps drawing into rt until the next frame ends.
 		yield return new WaitForEndOfFrame (); //this delay HAS to be here.
 	    camera.targetTexture=null;
+	    RenderTexture.active=null;
+	    Destroy (rt);
 	}
 }

@@ -59,10 +59,12 @@ public class ExtrasTests
 		Assert.Equal(4800, (png[16] << 24) | (png[17] << 16) | (png[18] << 8) | png[19]);
 		Assert.Equal(3200, (png[20] << 24) | (png[21] << 16) | (png[22] << 8) | png[23]);
 		Assert.Equal(4800, cam.targetTexture.width);
+		RenderTexture rt = cam.targetTexture;
 
-		// The camera is handed back to the screen a frame later.
+		// The camera is handed back to the screen a frame later, and the render texture released.
 		Engine.RunFrames(1);
 		Assert.Null(cam.targetTexture);
+		Assert.True(rt == null);
 	}
 
 	[Fact]
