@@ -122,9 +122,9 @@ public class WinGUI : MonoBehaviour
 		}
 
 		int bestTime = ((HighScores)FindObjectOfType (typeof(HighScores))).BestTime;
-		// This overwrites the start mark set above with the best time, so PopulateValues subtracts
-		// the best time from Time.time. Order matters: moving this line changes every time shown
-		// and saved.
+		// This overwrites the start mark set above with the best time. Start runs when the level
+		// loads, and the player's spawn (DoorEntrance, then Player once it can be controlled) sets
+		// the start mark again, so PopulateValues measures from the spawn.
 		StatsManager.SetTimeAmountLevel (bestTime);
 
 
