@@ -18,14 +18,13 @@ public class FlurryStartSession : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		//Check if we are on a iPhone and that we havent started any session yet
-		if( !FlurryAnalyticsBinding.SessionStarted && Application.platform == RuntimePlatform.IPhonePlayer && !(Application.isEditor) && flurryAPIKey != string.Empty){
+		if( !FlurryAnalyticsBinding.SessionStarted && Application.platform == RuntimePlatform.IPhonePlayer && !(Application.isEditor) && (useDevTestAPIVersion ? flurryAPIKeyDevTestVersion : flurryAPIKey) != string.Empty){
 			//Set this to true since we are going to start the flurry session
 			FlurryAnalyticsBinding.SessionStarted = true;
 			
 			//Check if this is a DEVTEST BUILD instead of a RELEASE BUILD
 			if(useDevTestAPIVersion){
-				// The empty check above covers flurryAPIKey only. With the dev-test flag set, the
-				// dev key is sent as it stands.
+				// The empty check above covers the key that the flag picks.
 				FlurryAnalyticsBinding.StartSession(flurryAPIKeyDevTestVersion);	
 			} else {
 				FlurryAnalyticsBinding.StartSession(flurryAPIKey);
