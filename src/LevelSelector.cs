@@ -178,7 +178,8 @@ public class LevelSelector : MonoBehaviour
 					
 					currentSceneIndex++;
 					
-					CreateScenePack(currentSceneIndex+1);
+					if (levelSlotsList.Count < levelsList.Count)
+						CreateScenePack(currentSceneIndex+1);
 				}
 			}
 		}

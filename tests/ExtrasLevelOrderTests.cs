@@ -117,7 +117,7 @@ public class ExtrasLevelOrderTests
 		Assert.Equal(50f, cam.transform.position.x, 0);
 		for (int i = 0; i < 6; i++) { Tap("NEXT"); Engine.RunSeconds(0.5f); }
 		Engine.RunSeconds(6f);
-		Assert.Equal(200f, cam.transform.position.x, 0);   // the fifth page (empty) is the last
+		Assert.Equal(150f, cam.transform.position.x, 0);   // the fourth page (full) is the last
 	}
 
 	[Fact]
