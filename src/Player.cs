@@ -973,7 +973,7 @@ float maxPlayerStuckTolerance = 2f;
 		
 		// The camera is turned upright here only off Android and iPhone.
 		if(Application.platform != RuntimePlatform.Android && Application.platform != RuntimePlatform.IPhonePlayer){
-			iTween.RotateTo(Camera.current.gameObject, iTween.Hash("rotation", Quaternion.identity.eulerAngles, "time", 0.79f,"easetype",iTween.EaseType.easeInOutSine));
+			iTween.RotateTo(theCamera.gameObject, iTween.Hash("rotation", Quaternion.identity.eulerAngles, "time", 0.79f,"easetype",iTween.EaseType.easeInOutSine));
 		}
     	
     	yield return new WaitForSeconds(0.79f);
@@ -997,7 +997,7 @@ float maxPlayerStuckTolerance = 2f;
 		
     	iTween.MoveTo(scroll.gameObject, iTween.Hash("x",doorExit.CameraPosition.x,"y",doorExit.CameraPosition.y - 1.55,"time",1));
     	
-    	iTween.MoveTo(Camera.current.gameObject, doorExit.CameraPosition, 1f);
+    	iTween.MoveTo(theCamera.gameObject, doorExit.CameraPosition, 1f);
     	yield return new WaitForSeconds(1.2f);
     	
     	CurrentArea = doorExit.NextEntrance.AreaToAssignPlayer;
