@@ -290,7 +290,7 @@ public class Player : MonoBehaviour {
 			if(growingSpeechBubble){
 				// 3.99 stands for fully grown, since the bubble's target scale is 4. The show time
 				// counts down only after that.
-				if(speechBubble.transform.localScale.magnitude >= 3.99f){
+				if(speechBubble.transform.localScale.x >= 3.99f){
 					speechBubbleShowTime -= Time.deltaTime;
 					if(speechBubbleShowTime <= 0f){
 						speechBubbleShowTime = 0f;
