@@ -410,7 +410,7 @@ public class Enemy : MonoBehaviour
         ContactPoint contact = col.contacts[0];
         // Counts as a floor hit when the contact normal points against gravity (dot above 0.5 is
         // within about 60 degrees); with impactFromFloorOnly off, every contact is checked.
-        if (Vector3.Dot(contact.normal, new Vector3(Physics.gravity.normalized.x, -Physics.gravity.normalized.y, Physics.gravity.normalized.z)) > 0.5 || impactFromFloorOnly == false)
+        if (Vector3.Dot(contact.normal, -Physics.gravity.normalized) > 0.5 || impactFromFloorOnly == false)
         {
 	        //enemy dies from impacts
             if (col.impactForceSum.magnitude > maximumImpact && deathType != DeathType.None && !hitJumper)
@@ -435,9 +435,9 @@ public class Enemy : MonoBehaviour
     //pushes enemies downwards
     public void OnCollisionStay(Collision col)
     {
-        // Pushes the body along the contact normal every physics step it is touching something, so
+        // Pushes the body against the contact normal every physics step it is touching something, so
         // it stays pressed to the surface it crawls on.
-        rigidbody.AddForce(col.contacts[0].normal);
+        rigidbody.AddForce(-col.contacts[0].normal);
         
         // Repeats the wall and impact checks each step; the hitWallGraceTime and turning checks
         // keep this from turning the enemy every frame.
