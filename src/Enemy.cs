@@ -127,6 +127,7 @@ public class Enemy : MonoBehaviour
     private AudioClip[] redTeleportSounds;
 
     private bool couldMakePatrolSound = false;
+    private bool couldMakeDeathSound = false;
     private AudioSource MyAudioSource;
 
 	public void Awake() 
@@ -1023,10 +1024,13 @@ public class Enemy : MonoBehaviour
 
         yield return new WaitForSeconds(0.25f);
 
-        // The slot taken in PlayDieSound is given back here, a quarter second later. It is given
-        // back even if no sound played and the counter was never raised.
-        if (EnemyType != EnemyType.Stationary)
+        // The slot taken in PlayDieSound is given back here, a quarter second later, only if a
+        // sound played and the counter was raised.
+        if (couldMakeDeathSound)
+        {
+            couldMakeDeathSound = false;
             NumberOfEnemyDeathSounds--;
+        }
 
         yield return 0;
     }
@@ -1175,6 +1179,7 @@ public class Enemy : MonoBehaviour
             // down at the end of DieCoroutine.
             if (PlayerPrefs.GetInt("SoundON", 1) == 1 && Player.CurrentArea == area && dieSound != null && NumberOfEnemyDeathSounds < AudioManager.Instance.MaxNumberOfEnemyDeathSounds)
             {
+                couldMakeDeathSound = true;
                 NumberOfEnemyDeathSounds++;
                 iTween.Stab(gameObject, iTween.Hash("audioclip", dieSound, "delay", 0.0f, "volume", AudioManager.Instance.EnemyNormalDieSoundVolume));
             }
@@ -1210,7 +1215,7 @@ public class Enemy : MonoBehaviour
     //play a growling sound
     public void PlayBlueSound()
     {
-        if (PlayerPrefs.GetInt("SoundON", 1) == 1 && Player.CurrentArea == area && blueStepSounds != null && NumberOfEnemyBlueSounds < AudioManager.Instance.MaxNumberOfEnemyBlueSounds)
+        if (PlayerPrefs.GetInt("SoundON", 1) == 1 && Player.CurrentArea == area && blueSounds != null && NumberOfEnemyBlueSounds < AudioManager.Instance.MaxNumberOfEnemyBlueSounds)
         {
             couldMakePatrolSound = true;
             NumberOfEnemyBlueSounds++;
