@@ -32,12 +32,12 @@ public class ItemBonusNumber : MonoBehaviour
 			
 			if (renderer.materials.Length > 1)
 			{
-				renderer.materials[1].mainTextureOffset = new Vector2(Mathf.Clamp01(renderer.materials[1].mainTextureOffset.x + offset*Mathf.Sign(speed)) % (1f), 0);
+				renderer.materials[1].mainTextureOffset = new Vector2(Mathf.Repeat(renderer.materials[1].mainTextureOffset.x + offset*Mathf.Sign(speed), 1f), 0);
 				renderer.materials[1].mainTextureScale = scale;
 			}
 			else
 			{
-				renderer.material.mainTextureOffset = new Vector2(Mathf.Clamp01(renderer.material.mainTextureOffset.x + offset*Mathf.Sign(speed)) % (1f), 0);
+				renderer.material.mainTextureOffset = new Vector2(Mathf.Repeat(renderer.material.mainTextureOffset.x + offset*Mathf.Sign(speed), 1f), 0);
 				renderer.material.mainTextureScale = scale;
 			}
 

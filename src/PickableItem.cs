@@ -75,7 +75,7 @@ public class PickableItem : MonoBehaviour
 		Vector3 bonusPos = model.transform.position;
 		bonusPos.z -= 5f;
 		
-		GameObject itemBonus = (GameObject)Instantiate (itemBonusPrefab, model.transform.position, Quaternion.identity);
+		GameObject itemBonus = (GameObject)Instantiate (itemBonusPrefab, bonusPos, Quaternion.identity);
 		itemBonus.transform.RotateAround(Vector3.up, Mathf.PI);
 		
 		switch (itemType)
