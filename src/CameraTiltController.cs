@@ -108,21 +108,21 @@ public class CameraTiltController : MonoBehaviour
 			
 			if(mouseDown)
 			{
-				Vector3 mousePos = mainCamera.ScreenToWorldPoint(new Vector3(Input.mousePosition.x, Input.mousePosition.y , transform.position.z - mainCamera.transform.position.z));
+				Vector3 mousePos = transform.parent.InverseTransformPoint(mainCamera.ScreenToWorldPoint(new Vector3(Input.mousePosition.x, Input.mousePosition.y , transform.position.z - mainCamera.transform.position.z)));
 				
 				// Keeps the pointer within one unit of the start; beyond that it sits on the unit
 				// circle in the mouse's direction.
 				if((mousePos - initialPosition).magnitude > 1)
 				{
 					Vector3 normMove=(mousePos - initialPosition).normalized;
-					transform.position=initialPosition+normMove;
-					transform.position = new Vector3(transform.position.x, transform.position.y, mousePos.z);
+					transform.localPosition=initialPosition+normMove;
+					transform.localPosition = new Vector3(transform.localPosition.x, transform.localPosition.y, mousePos.z);
 					// Snap to target
 				} 
 				else 
 				{         
-					mousePos.z = transform.position.z; // Restore Z
-					transform.position = mousePos; // Snap to target
+					mousePos.z = transform.localPosition.z; // Restore Z
+					transform.localPosition = mousePos; // Snap to target
 				}
 			}
 		break;
