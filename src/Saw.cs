@@ -99,10 +99,10 @@ public class Saw : MonoBehaviour {
 		int rayCastLayerMask;
 
 		if(ignoreSmashers) {
-			rayCastLayerMask = wallLayer | smasherLayer;
+			rayCastLayerMask = wallLayer;
 		}
 		else {
-			rayCastLayerMask = wallLayer;
+			rayCastLayerMask = wallLayer | smasherLayer;
 		}
 		
 		RaycastHit hit;

@@ -64,6 +64,31 @@ public class PlayLevelHazardTests
 		Assert.True(Mathf.Abs(GameObject.Find("Saw").transform.position.x - hero.transform.position.x) < 0.7f);
 	}
 
+	/// A saw at (-8, 4) turned right, its loop and charge sounds placeholders.
+	static Saw MakeSaw(PlayLevel lv, bool dispenser)
+	{
+		return Trap("Saw", new Vector3(-8f, 4f, 0f), Quaternion.identity, go =>
+		{
+			go.AddComponent<AudioSource>();
+			World.Set(go.AddComponent<Saw>(), "isDispenser", dispenser, "initialDirection", SawInitialDirection.Right,
+				"sawChargeSound", lv.Clip, "sawLoopSound", lv.Clip);
+		}).GetComponent<Saw>();
+	}
+
+	[Fact]
+	public void DispensedSawFliesPastASmasherToTheWall()
+	{
+		Saw saw = null;
+		PlayLevel.Load(extras: lv =>
+		{
+			PlayLevel.Wall(new Vector3(-4f, 4f, 0f), Vector3.one, "Smasher").layer = LayerMask.NameToLayer("Smashers");
+			PlayLevel.Wall(new Vector3(2f, 4f, 0f), Vector3.one);
+			saw = MakeSaw(lv, true);
+		});
+		// Smashers are ignored by default: the saw's run ends at the wall, not at the smasher.
+		Assert.True(Engine.RunUntil(() => saw.transform.position.x > -2f, 300), "x " + saw.transform.position.x);
+	}
+
 	[Fact]
 	public void SmasherDropsOnTheHeroAndKillsIt()
 	{
