@@ -174,9 +174,9 @@ public class GridManager : MonoBehaviour {
 				filter.mesh.CombineMeshes(combine,true);
 				filter.mesh.RecalculateNormals();
 				
-				// Cancels the grid's position so the world-space vertices land in place. This
-				// holds while the grid is unrotated and unscaled.
-				newObject.transform.localPosition = -transform.position;
+				// Placed at the world origin (parenting kept its world rotation and scale), so the
+				// world-space vertices land in place however the grid is turned or scaled.
+				newObject.transform.position = Vector3.zero;
 				newObject.renderer.material = material;
 				// The new tag keeps the merged object out of Wall-tag lookups.
 				newObject.tag = "CombinedTiles"; // change the tag so it doesn't get selected

@@ -64,13 +64,18 @@ public class PlayAreaSceneryTests
 		return t;
 	}
 
-	[Fact]
-	public void GridManagerMergesTheWallsIntoCombinedTilesAndRemovesItself()
+	[Theory]
+	[InlineData(0f, 1f)]
+	// A turned and scaled grid: the merged walls stay where the walls were.
+	[InlineData(90f, 2f)]
+	public void GridManagerMergesTheWallsIntoCombinedTilesAndRemovesItself(float turn, float scale)
 	{
 		World.Fresh();
 		GameObject grid = new GameObject("Grid");
 		grid.SetActive(false);
 		grid.transform.position = new Vector3(2f, 1f, 0f);
+		grid.transform.rotation = Quaternion.Euler(0f, 0f, turn);
+		grid.transform.localScale = Vector3.one * scale;
 		GameObject container = World.Make("Container");
 		container.transform.parent = grid.transform;
 		container.transform.localPosition = Vector3.zero;
