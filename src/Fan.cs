@@ -244,6 +244,9 @@ public class Fan : MonoBehaviour {
 		myAudio.volume = AudioManager.Instance.FanLoopSoundVolume;
 		myAudio.Play();
 		yield return new WaitForSeconds(fanStartSound.length);
+		// Deactivated or left behind meanwhile, the fan no longer holds its slot: no loop starts.
+		if(!playingFanLoopSound)
+			yield break;
 		myAudio.clip = fanLoopSound;
 		myAudio.volume = AudioManager.Instance.FanLoopSoundVolume;
 		myAudio.Play();

@@ -153,6 +153,25 @@ public class PlayLevelHazardTests
 		Assert.True(hero.transform.position.y > 2f);
 	}
 
+	[Fact]
+	public void FanStoppedDuringItsStartClipStaysSilent()
+	{
+		global::Fan.NumberOfFanSounds = 0;
+		Player.CurrentArea = PlayerArea.Playroom;
+		PlayLevel.Load(extras: lv =>
+		{
+			Fan(lv, 0.2f, false);
+			World.Set(GameObject.Find("Fan").GetComponent<global::Fan>(), "fanStartSound", new AudioClip("start", 2f));
+		});
+		global::Fan fan = GameObject.Find("Fan").GetComponent<global::Fan>();
+		Engine.RunSeconds(0.5f);
+		Assert.Equal("start", fan.audio.LastPlayed);
+		fan.Deactivate();
+		Engine.RunSeconds(3f);
+		Assert.False(fan.audio.isPlaying);
+		Assert.Equal(0, global::Fan.NumberOfFanSounds);
+	}
+
 	[Theory]
 	[InlineData(3f, false, true)]
 	// A light rock hits under the hero's maximum rock impact; an instant-kill rock kills anyway.
