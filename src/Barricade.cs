@@ -254,8 +254,12 @@ public class Barricade : MonoBehaviour
 		// Sound is limited to the area the player is in and to the shared loop budget.
 		if (PlayerPrefs.GetInt("SoundON", 1) == 1 && NumberOfBarricadeSounds < AudioManager.Instance.MaxNumberOfBarricadeSounds && area == Player.CurrentArea)
 		{
+			// A barricade turned back midway already holds its slot.
+			if (!playingLoop)
+			{
+				NumberOfBarricadeSounds++;
+			}
 			playingLoop = true;
-			NumberOfBarricadeSounds++;
 
 			if (myAudio == null)
 			{

@@ -225,12 +225,10 @@ public class PlayLevelHazardTests
 		Assert.Equal(1, PlayerPrefs.GetInt("VoltageDeaths"));
 	}
 
-	[Theory]
-	[InlineData(true)]
-	[InlineData(false)]
-	public void ClosingBarricadeKillsWhenItMay(bool canKill)
+	/// A barricade over the door, its model at the open depth 1.
+	static void Gate(PlayLevel lv, bool canKill)
 	{
-		PlayLevel l = PlayLevel.Load(extras: lv => Trap("Barricade", new Vector3(0f, 1.6f, 0f), Quaternion.Euler(-90f, 0f, 0f), go =>
+		Trap("Barricade", new Vector3(0f, 1.6f, 0f), Quaternion.Euler(-90f, 0f, 0f), go =>
 		{
 			go.AddComponent<AudioSource>();
 			go.AddComponent<BoxCollider>().center = new Vector3(0f, 0f, 3f);
@@ -242,7 +240,15 @@ public class PlayLevelHazardTests
 			Barricade gate = go.AddComponent<Barricade>();
 			gate.CanKill = canKill;
 			World.Set(gate, "barricadeLoopSound", lv.Clip);
-		}));
+		});
+	}
+
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void ClosingBarricadeKillsWhenItMay(bool canKill)
+	{
+		PlayLevel l = PlayLevel.Load(extras: lv => Gate(lv, canKill));
 		Player hero = l.Spawn();
 		Engine.RunSeconds(0.5f);
 		// Opened once first, as a game button's press does: the opening ends with the tip's collider off.
@@ -253,6 +259,20 @@ public class PlayLevelHazardTests
 		Engine.RunSeconds(1f);
 		Assert.Equal(canKill, hero.IsDead);
 		Assert.Equal(canKill ? 1 : 0, PlayerPrefs.GetInt("SmasherDeaths"));
+	}
+
+	[Fact]
+	public void BarricadeTurnedBackMidwayGivesBackItsLoopSoundSlot()
+	{
+		Barricade.NumberOfBarricadeSounds = 0;
+		Player.CurrentArea = PlayerArea.Playroom;
+		PlayLevel.Load(extras: lv => Gate(lv, false));
+		GameObject gate = GameObject.Find("Barricade");
+		gate.SendMessage("Deactivate");
+		Engine.RunSeconds(0.2f);
+		gate.SendMessage("Activate");
+		Engine.RunSeconds(1f);
+		Assert.Equal(0, Barricade.NumberOfBarricadeSounds);
 	}
 
 	[Fact]
