@@ -212,6 +212,10 @@ public class Saw : MonoBehaviour {
 
 	public void Reset() {
 		myAudio.Stop();
+		if(playingLoop) {
+			playingLoop = false;
+			NumberOfSawSounds--;
+		}
 		iTween.Stop(gameObject);
 		StopAllCoroutines();
 
@@ -310,8 +314,10 @@ public class Saw : MonoBehaviour {
 	public void PlaySawLoopSound() {
 		// Only claims a loop slot while under the shared cap; a saw over the cap moves silently.
 		if(PlayerPrefs.GetInt("SoundON", 1) == 1 && NumberOfSawSounds < AudioManager.Instance.MaxNumberOfSawSounds && area == Player.CurrentArea) {
+			// A saw started again while its loop plays already holds its slot.
+			if(!playingLoop)
+				NumberOfSawSounds++;
 			playingLoop = true;
-			NumberOfSawSounds++;
 			myAudio.loop = true;
 			myAudio.volume = AudioManager.Instance.SawLoopSoundVolume;
 			myAudio.clip = sawLoopSound;

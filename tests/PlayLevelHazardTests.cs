@@ -90,6 +90,23 @@ public class PlayLevelHazardTests
 	}
 
 	[Fact]
+	public void RollingSawHoldsOneLoopSoundSlotAndGivesItBackWhenReset()
+	{
+		Saw.NumberOfSawSounds = 0;
+		Player.CurrentArea = PlayerArea.Playroom;
+		Saw saw = null;
+		PlayLevel.Load(extras: lv => saw = MakeSaw(lv, false));
+		Engine.RunFrames(2);
+		// Started again by a button while it rolls.
+		saw.Activate();
+		Engine.RunFrames(2);
+		Assert.Equal(1, Saw.NumberOfSawSounds);
+		// As the entrance door does to every saw when the hero respawns.
+		saw.Reset();
+		Assert.Equal(0, Saw.NumberOfSawSounds);
+	}
+
+	[Fact]
 	public void SmasherDropsOnTheHeroAndKillsIt()
 	{
 		// Local z is the smasher's travel: turned so that up is its raised side.
