@@ -127,6 +127,12 @@ public class Barricade : MonoBehaviour
 
 	public void Die()
 	{
+		// A barricade destroyed mid-motion gives back its loop sound slot.
+		if (playingLoop)
+		{
+			playingLoop = false;
+			NumberOfBarricadeSounds--;
+		}
 		Destroy(gameObject);
 	}
 
@@ -134,9 +140,9 @@ public class Barricade : MonoBehaviour
 	{
 		if (gameObject.name != "SmashTip")
 		{
-			// The sound plays only when the target position differs; the target uses depth 1, the
-			// open position.
-			if (new Vector3(model.transform.localPosition.x, model.transform.localPosition.y, 1.0f) != transform.localPosition)
+			// The sound plays only when the model is not yet at the target, depth 1, the open
+			// position.
+			if (new Vector3(model.transform.localPosition.x, model.transform.localPosition.y, 1.0f) != model.transform.localPosition)
 			{
 				PlayBarricadeLoopSound();
 			}
@@ -268,7 +274,8 @@ public class Barricade : MonoBehaviour
 
 			myAudio.loop = true;
 			myAudio.volume = AudioManager.Instance.BarricadeSoundVolume;
-			myAudio.PlayOneShot(barricadeLoopSound);
+			myAudio.clip = barricadeLoopSound;
+			myAudio.Play();
 		}
 	}
 
