@@ -142,8 +142,15 @@ public class CoilStart : MonoBehaviour {
 
   public void Reset() {
     activated = false;
-    // Stops the cycle without hiding the line or releasing the sound slot, unlike Deactivate.
+    // Stops the cycle, gives back the sound slot and hides the line, as Deactivate does.
     StopAllCoroutines();
+    if(playingLoop){
+      playingLoop = false;
+      NumberOfCoilSounds--;
+      myAudio.Stop();
+    }
+    lineRender = GetComponentInChildren<LineRenderer>();
+    lineRender.enabled = false;
   }
 
   public void Activate() {
