@@ -145,6 +145,11 @@ public class Smasher : MonoBehaviour {
 		if(activated) {
 			StopAllCoroutines();
 			iTween.Stop(gameObject);
+			// The stopped cycle can no longer give back a smash sound slot it holds.
+			if(playingSmashSound) {
+				playingSmashSound = false;
+				NumberOfSmasherSounds--;
+			}
 			StartCoroutine(DectivateCoroutine());
 		}
 	}
