@@ -105,9 +105,8 @@ public class TriggerManager : MonoBehaviour {
 	}
 	
 	public void OnTriggerEnter(Collider col) {
-		// Fires only when DetectPlayerOnly is set and the entering collider is tagged Player. With
-		// the flag cleared, entering does nothing.
-		if (TriggerType == TriggerType.OnTriggerEnter && DetectPlayerOnly && col.CompareTag("Player")) {
+		// Fires for a collider tagged Player; with DetectPlayerOnly cleared, for any collider.
+		if (TriggerType == TriggerType.OnTriggerEnter && (!DetectPlayerOnly || col.CompareTag("Player"))) {
 			OnExecute();
 		}
 	}
