@@ -118,8 +118,8 @@ public class ExtrasGalleryTests
 		Scene(0);
 		Vector3 at = Buttons[3].transform.position;
 		Vector2 on = World.ScreenPoint(at, cam), beside = World.ScreenPoint(at + new Vector3(0, -70, 0), cam);
-		MenuSectionTests.Slide(on, beside);
-		MenuSectionTests.Slide(beside, on);
+		World.Slide(on, beside);
+		World.Slide(beside, on);
 		Engine.RunSeconds(1f);
 		Assert.Equal(new Vector3(10000, 10000, 0), view.transform.position);
 	}

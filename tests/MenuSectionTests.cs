@@ -273,15 +273,6 @@ public class MenuSectionTests
 		Assert.Equal(childCalls, button.transform.Find("Child").GetComponent<Receiver>().Calls);
 	}
 
-	// A finger goes down at one screen point and is lifted at another.
-	internal static void Slide(Vector2 from, Vector2 to)
-	{
-		Input.SetTouches(new Touch { fingerId = 0, position = from, phase = TouchPhase.Began });
-		Engine.RunFrames(1);
-		Input.SetTouches(new Touch { fingerId = 0, position = to, phase = TouchPhase.Ended });
-		Engine.RunFrames(1);
-	}
-
 	[Fact]
 	public void AButtonFiresOnlyOnAReleaseThatFollowsAPressOnIt()
 	{
@@ -292,11 +283,11 @@ public class MenuSectionTests
 		Engine.RunFrames(1);
 		Vector2 on = World.ScreenPoint(Vector3.zero), beside = World.ScreenPoint(new Vector3(80, 0, 0));
 		World.Tap(button);
-		Slide(beside, on);
+		World.Slide(beside, on);
 		Assert.Equal(1, bell.Calls);
 		// A press that slides off the button is dropped too.
-		Slide(on, beside);
-		Slide(beside, on);
+		World.Slide(on, beside);
+		World.Slide(beside, on);
 		Assert.Equal(1, bell.Calls);
 	}
 }
