@@ -64,12 +64,12 @@ public class GalleryButton : MonoBehaviour
 		set{
 			locked = value;
 			if(locked){
-				((Renderer)GetComponentInChildren<MeshRenderer>()).material.mainTexture = lockedTexture;
+				GetComponentInChildren<MeshRenderer>().material.mainTexture = lockedTexture;
 				foreach(TextMesh text in GetComponentsInChildren<TextMesh>()){
 					text.renderer.enabled = false;
 				}
 			}else{
-				((Renderer)GetComponentInChildren<MeshRenderer>()).material.mainTexture = normalTexture;
+				GetComponentInChildren<MeshRenderer>().material.mainTexture = normalTexture;
 				foreach(TextMesh text in GetComponentsInChildren<TextMesh>()){
 					text.renderer.enabled = true;
 				}	
@@ -94,7 +94,7 @@ public class GalleryButton : MonoBehaviour
 	/// </summary>
 	public void Start ()
 	{
-		originalColor = ((Renderer)GetComponentInChildren<MeshRenderer>()).material.color;
+		originalColor = GetComponentInChildren<MeshRenderer>().material.color;
 		theCamera = Camera.main;
 		
 		myRenderer = GetComponentInChildren<MeshRenderer>();
@@ -205,7 +205,7 @@ public class GalleryButton : MonoBehaviour
         mouseDown = true;
         if (!locked)
         {
-            ((Renderer)GetComponentInChildren<MeshRenderer>()).material.color = new Color(0.25f, 0.25f, 0.25f, 1.0f);
+            GetComponentInChildren<MeshRenderer>().material.color = new Color(0.25f, 0.25f, 0.25f, 1.0f);
             foreach (TextMesh text in GetComponentsInChildren<TextMesh>())
             {
                 text.renderer.material.color = new Color(originalTextColor.r / 2, originalTextColor.g / 2, originalTextColor.b / 2, 1.0f);
@@ -231,7 +231,7 @@ public class GalleryButton : MonoBehaviour
                     // un-presses visually.
                     if (!locked)
                     {
-                        ((Renderer)GetComponentInChildren<MeshRenderer>()).material.color = originalColor;
+                        GetComponentInChildren<MeshRenderer>().material.color = originalColor;
                         foreach (TextMesh text in GetComponentsInChildren<TextMesh>())
                         {
                             text.renderer.material.color = originalTextColor;
@@ -255,7 +255,7 @@ public class GalleryButton : MonoBehaviour
 				mouseDown = false;
                 if (!locked)
                 {
-                    ((Renderer)GetComponentInChildren<MeshRenderer>()).material.color = originalColor;
+                    GetComponentInChildren<MeshRenderer>().material.color = originalColor;
                     foreach (TextMesh text in GetComponentsInChildren<TextMesh>())
                     {
                         text.renderer.material.color = originalTextColor;
