@@ -437,28 +437,28 @@ public class MenuButton : MonoBehaviour {
 								// after the loop.
 								if(counter>0)
 								{
-									((Renderer)menu.transform.FindChild("PreviousButton").GetComponentInChildren<MeshRenderer>()).enabled=true;
-									((Collider)menu.transform.FindChild("PreviousButton").GetComponent<BoxCollider>()).enabled=true;
+									menu.transform.FindChild("PreviousButton").GetComponentInChildren<MeshRenderer>().enabled=true;
+									menu.transform.FindChild("PreviousButton").GetComponent<BoxCollider>().enabled=true;
 									
 									previousTheme="Pack"+(counter-1);
 								}
 								else
 								{
-									((Renderer)menu.transform.FindChild("PreviousButton").GetComponentInChildren<MeshRenderer>()).enabled=false;
-									((Collider)menu.transform.FindChild("PreviousButton").GetComponent<BoxCollider>()).enabled=false;
+									menu.transform.FindChild("PreviousButton").GetComponentInChildren<MeshRenderer>().enabled=false;
+									menu.transform.FindChild("PreviousButton").GetComponent<BoxCollider>().enabled=false;
 								}
 								
 								if(counter<packCount-1)
 								{
-									((Renderer)menu.transform.FindChild("NextButton").GetComponentInChildren<MeshRenderer>()).enabled=true;
-									((Collider)menu.transform.FindChild("NextButton").GetComponent<BoxCollider>()).enabled=true;
+									menu.transform.FindChild("NextButton").GetComponentInChildren<MeshRenderer>().enabled=true;
+									menu.transform.FindChild("NextButton").GetComponent<BoxCollider>().enabled=true;
 									
 									nextTheme="Pack"+(counter+1);
 								}
 								else
 								{
-									((Renderer)menu.transform.FindChild("NextButton").GetComponentInChildren<MeshRenderer>()).enabled=false;
-									((Collider)menu.transform.FindChild("NextButton").GetComponent<BoxCollider>()).enabled=false;
+									menu.transform.FindChild("NextButton").GetComponentInChildren<MeshRenderer>().enabled=false;
+									menu.transform.FindChild("NextButton").GetComponent<BoxCollider>().enabled=false;
 								}
 								
 								SendMessageUpwards("SetCurrentPack","Pack"+counter,SendMessageOptions.DontRequireReceiver);
@@ -556,8 +556,8 @@ public class MenuButton : MonoBehaviour {
 					// Blocks taps for 0.55 s while the slide runs.
 					this.StartCoroutine( this.DisableButtons());
 					
-					((MenuButton)menu.transform.FindChild("PreviousButton").GetComponentInChildren<MenuButton>()).TypeParameters=previousTheme;
-					((MenuButton)menu.transform.FindChild("NextButton").GetComponentInChildren<MenuButton>()).TypeParameters=nextTheme;
+					menu.transform.FindChild("PreviousButton").GetComponentInChildren<MenuButton>().TypeParameters=previousTheme;
+					menu.transform.FindChild("NextButton").GetComponentInChildren<MenuButton>().TypeParameters=nextTheme;
 				}
 				else
 				{
