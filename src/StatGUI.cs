@@ -16,7 +16,7 @@ public class StatGUI : MonoBehaviour
 		{
 			if(!IsTimeStat)
 			{
-				TextMesh theText = (TextMesh)this.transform.Find("Text").GetComponent<TextMesh>();
+				TextMesh theText = this.transform.Find("Text").GetComponent<TextMesh>();
 				int statNumber = PlayerPrefs.GetInt(StatToLift, 0);
 				// Clamped to 999 so the count fits the three-digit medal label.
 				if(statNumber > 999)
@@ -26,10 +26,10 @@ public class StatGUI : MonoBehaviour
 			}
 			else
 			{
-				TextMesh theText = (TextMesh)this.transform.Find("Text").GetComponent<TextMesh>();
+				TextMesh theText = this.transform.Find("Text").GetComponent<TextMesh>();
 				// Play time is saved as float seconds and rounded to whole seconds before
 				// formatting.
-				int timeSeconds = (int)Mathf.RoundToInt(PlayerPrefs.GetFloat(StatToLift, 0.0f));
+				int timeSeconds = Mathf.RoundToInt(PlayerPrefs.GetFloat(StatToLift, 0.0f));
 				theText.text = "" + timeSeconds;
 				
 				// Overwrites the plain seconds text; TimeSpan formats as hh:mm:ss, so 3725 seconds
