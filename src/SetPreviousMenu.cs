@@ -18,7 +18,7 @@ public class SetPreviousMenu : MonoBehaviour
 	public void SetAsPreviousMenu()
 	{
 		//disable level pack button
-		if((bool)ButtonToSetPreviousLevelPack)
+		if(ButtonToSetPreviousLevelPack)
 		{
 			ButtonToSetPreviousLevelPack.enabled = false;
 			ButtonToSetPreviousMenu.enabled = true;
@@ -35,7 +35,7 @@ public class SetPreviousMenu : MonoBehaviour
 	public void SetAsPreviousMenuPack()
 	{
 		//disable menu section button
-		if((bool)ButtonToSetPreviousMenu)
+		if(ButtonToSetPreviousMenu)
 		{
 			ButtonToSetPreviousMenu.enabled = false;
 			ButtonToSetPreviousLevelPack.enabled = true;			

@@ -106,13 +106,13 @@ public class ToggleButton : MonoBehaviour
 		//change texture
 		if(currentValue)
 		{
-			if((bool)toggleOnTexture)
+			if(toggleOnTexture)
 				this.renderer.material.mainTexture = toggleOnTexture;
 		}		
 		//else off texture
 		else
 		{
-			if((bool)toggleOffTexture)
+			if(toggleOffTexture)
 				this.renderer.material.mainTexture = toggleOffTexture;
 		}
 		
