@@ -83,18 +83,18 @@ public class MenuButton : MonoBehaviour {
 			if(this.locked)
 			{
 				GetComponentInChildren<MeshRenderer>().material.color=new Color(0.25f,0.25f,0.25f,1);
-				foreach (TextMesh y in this.GetComponentsInChildren<TextMesh>())
+				foreach (TextMesh textMesh in this.GetComponentsInChildren<TextMesh>())
 				{
-					y.renderer.material.color = new Color(originalTextColor.r/2, originalTextColor.g/2, originalTextColor.b/2, 1);
+					textMesh.renderer.material.color = new Color(originalTextColor.r/2, originalTextColor.g/2, originalTextColor.b/2, 1);
 				}
 				
 			}
 			else
 			{
 				GetComponentInChildren<MeshRenderer>().material.color=originalColor;
-				foreach (TextMesh y in this.GetComponentsInChildren<TextMesh>())
+				foreach (TextMesh textMesh in this.GetComponentsInChildren<TextMesh>())
 				{
-					y.renderer.material.color = originalTextColor;
+					textMesh.renderer.material.color = originalTextColor;
 				}
 			}
 		}
@@ -123,11 +123,11 @@ public class MenuButton : MonoBehaviour {
 		
 		myRenderer = GetComponentInChildren<MeshRenderer>();
 		
-		foreach (TextMesh y in this.GetComponentsInChildren<TextMesh>())
+		foreach (TextMesh textMesh in this.GetComponentsInChildren<TextMesh>())
 		{
 			// With several TextMesh children, only the last one's colour is kept and later
 			// restored on all of them.
-			this.originalTextColor = y.renderer.material.color;
+			this.originalTextColor = textMesh.renderer.material.color;
 		}
 		
 		if(this.type == MenuButtonType.LoadLevelCinematic || this.type == MenuButtonType.GoBackToMainMenu) {
@@ -360,22 +360,22 @@ public class MenuButton : MonoBehaviour {
 					
 					
 					int counter=0;
-					string previousTheme=string.Empty;
-					string nextTheme=string.Empty;
+					string previousPackName=string.Empty;
+					string nextPackName=string.Empty;
 					foreach (Transform child in menu.transform)
 					{
 						if(child.CompareTag("LevelPack"))
 						{
 							if(child.name==typeParameters)
 							{
-								LevelPacksGenerator pack=(LevelPacksGenerator)FindObjectOfType(typeof(LevelPacksGenerator));
-								pack.UnlockPack01PackSelect.GetComponent<BoxCollider>().enabled=false;
-								foreach(Renderer renderer in pack.UnlockPack01PackSelect.GetComponentsInChildren<Renderer>())
+								LevelPacksGenerator packsGenerator=(LevelPacksGenerator)FindObjectOfType(typeof(LevelPacksGenerator));
+								packsGenerator.UnlockPack01PackSelect.GetComponent<BoxCollider>().enabled=false;
+								foreach(Renderer renderer in packsGenerator.UnlockPack01PackSelect.GetComponentsInChildren<Renderer>())
 								{
 									renderer.enabled=false;
 								}
-								pack.UnlockPack02PackSelect.GetComponent<BoxCollider>().enabled=false;
-								foreach(Renderer renderer in pack.UnlockPack02PackSelect.GetComponentsInChildren<Renderer>())
+								packsGenerator.UnlockPack02PackSelect.GetComponent<BoxCollider>().enabled=false;
+								foreach(Renderer renderer in packsGenerator.UnlockPack02PackSelect.GetComponentsInChildren<Renderer>())
 								{
 									renderer.enabled=false;
 								}
@@ -440,7 +440,7 @@ public class MenuButton : MonoBehaviour {
 									menu.transform.FindChild("PreviousButton").GetComponentInChildren<MeshRenderer>().enabled=true;
 									menu.transform.FindChild("PreviousButton").GetComponent<BoxCollider>().enabled=true;
 									
-									previousTheme="Pack"+(counter-1);
+									previousPackName="Pack"+(counter-1);
 								}
 								else
 								{
@@ -453,7 +453,7 @@ public class MenuButton : MonoBehaviour {
 									menu.transform.FindChild("NextButton").GetComponentInChildren<MeshRenderer>().enabled=true;
 									menu.transform.FindChild("NextButton").GetComponent<BoxCollider>().enabled=true;
 									
-									nextTheme="Pack"+(counter+1);
+									nextPackName="Pack"+(counter+1);
 								}
 								else
 								{
@@ -556,8 +556,8 @@ public class MenuButton : MonoBehaviour {
 					// Blocks taps for 0.55 s while the slide runs.
 					this.StartCoroutine( this.DisableButtons());
 					
-					menu.transform.FindChild("PreviousButton").GetComponentInChildren<MenuButton>().TypeParameters=previousTheme;
-					menu.transform.FindChild("NextButton").GetComponentInChildren<MenuButton>().TypeParameters=nextTheme;
+					menu.transform.FindChild("PreviousButton").GetComponentInChildren<MenuButton>().TypeParameters=previousPackName;
+					menu.transform.FindChild("NextButton").GetComponentInChildren<MenuButton>().TypeParameters=nextPackName;
 				}
 				else
 				{
@@ -618,9 +618,9 @@ public class MenuButton : MonoBehaviour {
 		}
 		else if(type==MenuButtonType.ReloadLevel) 
 		{
-			Dictionary<string, string> articleParams = new Dictionary<string, string>();
-			articleParams.Add("LevelName", Application.loadedLevelName);
-			FlurryAnalyticsBinding.LogEventWithParameters("ReloadLevel", 1, articleParams, false);
+			Dictionary<string, string> eventParams = new Dictionary<string, string>();
+			eventParams.Add("LevelName", Application.loadedLevelName);
+			FlurryAnalyticsBinding.LogEventWithParameters("ReloadLevel", 1, eventParams, false);
 			
 			GA.API.Design.NewEvent("ReloadLevel_" + Application.loadedLevel);
 			
@@ -977,9 +977,9 @@ public class MenuButton : MonoBehaviour {
 		
 		GetComponentInChildren<MeshRenderer>().material.color=new Color(0.25f,0.25f,0.25f,1);
 		
-		foreach (TextMesh y in this.GetComponentsInChildren<TextMesh>())
+		foreach (TextMesh textMesh in this.GetComponentsInChildren<TextMesh>())
 		{
-			y.renderer.material.color = new Color(originalTextColor.r/2, originalTextColor.g/2, originalTextColor.b/2, 1);
+			textMesh.renderer.material.color = new Color(originalTextColor.r/2, originalTextColor.g/2, originalTextColor.b/2, 1);
 		}
 	}
 	
@@ -1034,9 +1034,9 @@ public class MenuButton : MonoBehaviour {
 						{
 							GetComponentInChildren<MeshRenderer>().material.color=originalColor;
 							
-							foreach (TextMesh y in this.GetComponentsInChildren<TextMesh>())
+							foreach (TextMesh textMesh in this.GetComponentsInChildren<TextMesh>())
 							{
-								y.renderer.material.color = originalTextColor;
+								textMesh.renderer.material.color = originalTextColor;
 							}
 						}
 					}
@@ -1079,9 +1079,9 @@ public class MenuButton : MonoBehaviour {
 					if(!this.locked)
 					{
 						GetComponentInChildren<MeshRenderer>().material.color=originalColor;
-						foreach (TextMesh y in this.GetComponentsInChildren<TextMesh>())
+						foreach (TextMesh textMesh in this.GetComponentsInChildren<TextMesh>())
 						{
-							y.renderer.material.color = originalTextColor;
+							textMesh.renderer.material.color = originalTextColor;
 						}
 					}
 				}
