@@ -15,33 +15,33 @@ public class CreditsMenuGUI : MonoBehaviour {
 	public void StartCredits()
 	{
 		StringReader reader = new StringReader(credits.text);
-	    string aux = reader.ReadLine();
+	    string line = reader.ReadLine();
 
-        while (aux != null)
+        while (line != null)
         {
-			if(aux.StartsWith("//")){
-				aux = reader.ReadLine();
+			if(line.StartsWith("//")){
+				line = reader.ReadLine();
 				continue;
 			}
 			
-            Credit tmp = new Credit();
+            Credit credit = new Credit();
 			
-			if(aux.StartsWith("-"))
+			if(line.StartsWith("-"))
 			{
-				tmp.Type = CreditType.Title;
-				tmp.Text = aux.Substring(1);
+				credit.Type = CreditType.Title;
+				credit.Text = line.Substring(1);
 			}
 			else
 			{
-				tmp.Type = CreditType.Normal;
-				tmp.Text = aux;
+				credit.Type = CreditType.Normal;
+				credit.Text = line;
 			}
 			
-			tmp.Time = 0.6f;
+			credit.Time = 0.6f;
 			
-			creditsList.Add(tmp);
+			creditsList.Add(credit);
 			
-            aux = reader.ReadLine();
+            line = reader.ReadLine();
         }
 		
 		// A blank closing entry spawns nothing but adds a 5 s pause before the list loops again.
@@ -74,12 +74,12 @@ public class CreditsMenuGUI : MonoBehaviour {
 			{
 				if(creditsList[i].Text != string.Empty)
 				{
-					GameObject tmp = (GameObject)Instantiate(creditPrefab);
-					tmp.GetComponent<CreditGUI>().Type = creditsList[i].Type;
-					tmp.GetComponent<TextMesh>().text = creditsList[i].Text;
-					tmp.transform.parent = transform;
-					tmp.transform.localPosition = new Vector3(0, -180, 0);
-					tmp.GetComponent<CreditGUI>().StartMoving();
+					GameObject creditLine = (GameObject)Instantiate(creditPrefab);
+					creditLine.GetComponent<CreditGUI>().Type = creditsList[i].Type;
+					creditLine.GetComponent<TextMesh>().text = creditsList[i].Text;
+					creditLine.transform.parent = transform;
+					creditLine.transform.localPosition = new Vector3(0, -180, 0);
+					creditLine.GetComponent<CreditGUI>().StartMoving();
 				}
 				
 				yield return new WaitForSeconds(creditsList[i].Time);
@@ -92,9 +92,9 @@ public class CreditsMenuGUI : MonoBehaviour {
 		// Clears spawned lines tagged SingleCreditGUI after one second.
 		yield return new WaitForSeconds(1);
 		
-		GameObject[] credits;
-		credits = GameObject.FindGameObjectsWithTag("SingleCreditGUI");
-		foreach(GameObject go in credits)
+		GameObject[] creditLines;
+		creditLines = GameObject.FindGameObjectsWithTag("SingleCreditGUI");
+		foreach(GameObject go in creditLines)
 			Destroy(go);
 	}
 }
