@@ -15,25 +15,25 @@ public class GalleryMenuGUI : MonoBehaviour
 	
 	public void Awake ()
 	{
-		int rest = 0;
+		int row = 0;
 		for(int i = 0; i < galleryItems; i++){
 			if(i >= 40){
-				rest = 4;
+				row = 4;
 			}else if(i >= 30){
-				rest = 3;
+				row = 3;
 			}else if(i >= 20){
-				rest = 2;
+				row = 2;
 			}else if(i >= 10){
-				rest = 1;
+				row = 1;
 			}else{
-				rest = 0;
+				row = 0;
 			}
 			GameObject newButton = (GameObject)Instantiate(galleryButton);
             newButton.transform.parent = transform;
 			newButton.GetComponent<GalleryButton>().ButtonNumber = i;
 			newButton.GetComponent<GalleryButton>().Start();
 			// Example: i = 23 gives column 3, row 2, local position (-190, 45).
-			newButton.transform.localPosition = new Vector3(-460 + (90 * (i % 10)), 325 - 140 * rest, 0);
+			newButton.transform.localPosition = new Vector3(-460 + (90 * (i % 10)), 325 - 140 * row, 0);
 			// Thresholds stack: each later set is also gated by every earlier one, so button 20
 			// needs Level021, Level031, Level041 and Level051 all open.
 			if(i > 4){
