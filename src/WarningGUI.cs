@@ -6,9 +6,9 @@ public class WarningGUI : MonoBehaviour
 	public void DeleteAllStats()
 	{
 		//keep the session number and the settings
-		int getCurrentSession = StatsManager.GetCurrentSessionNumber();
-		int sMusicOn = PlayerPrefs.GetInt("MusicON", 1);
-		int sSoundOn = PlayerPrefs.GetInt("SoundON", 1);
+		int currentSession = StatsManager.GetCurrentSessionNumber();
+		int musicOn = PlayerPrefs.GetInt("MusicON", 1);
+		int soundOn = PlayerPrefs.GetInt("SoundON", 1);
 
 		//delete stats
 		PlayerPrefs.DeleteAll();
@@ -18,8 +18,8 @@ public class WarningGUI : MonoBehaviour
 		// Not a first run: the packs' rebuild must not put the settings back to their defaults.
 		StatsManager.SetIsFirstTimePlaying(false);
 		
-		PlayerPrefs.SetInt("MusicON", sMusicOn);
-		PlayerPrefs.SetInt("SoundON", sSoundOn);
+		PlayerPrefs.SetInt("MusicON", musicOn);
+		PlayerPrefs.SetInt("SoundON", soundOn);
 		
 		// Purchase state is rewritten from StoreKitManager so bought packs stay unlocked after the
 		// reset.
@@ -28,15 +28,15 @@ public class WarningGUI : MonoBehaviour
 		
 		// Continues the session count instead of restarting it, counting the reset as a new
 		// session.
-		StatsManager.SetCurrentSessionNumber(getCurrentSession+1);
+		StatsManager.SetCurrentSessionNumber(currentSession+1);
 		
 		//reset packs
-		LevelPacksGenerator theScript = (LevelPacksGenerator)FindObjectOfType(typeof(LevelPacksGenerator));
-		theScript.ResetPacks();
+		LevelPacksGenerator packsGenerator = (LevelPacksGenerator)FindObjectOfType(typeof(LevelPacksGenerator));
+		packsGenerator.ResetPacks();
 		
 		//reload menu
-		NewGameCheckData theScript2 = (NewGameCheckData)FindObjectOfType(typeof(NewGameCheckData));
-		theScript2.SetMenu();
+		NewGameCheckData newGameCheckData = (NewGameCheckData)FindObjectOfType(typeof(NewGameCheckData));
+		newGameCheckData.SetMenu();
 		
 		return;
 	}
