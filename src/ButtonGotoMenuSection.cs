@@ -182,13 +182,13 @@ public class ButtonGotoMenuSection : GeneralButton
 			}
 			
 			// Always remove level packs.
-			foreach(Transform children in menuObj.transform)
-				if(children.CompareTag("LevelPack")) 
+			foreach(Transform child in menuObj.transform)
+				if(child.CompareTag("LevelPack")) 
 				{
 					// A pack sitting at exactly -centerPosition stays put; any other pack is
 					// pushed 10000 units to the right.
-					if( children.transform.localPosition != -centerPosition)
-						children.transform.localPosition = new Vector3 (10000, 0, 0);
+					if( child.transform.localPosition != -centerPosition)
+						child.transform.localPosition = new Vector3 (10000, 0, 0);
 				}
 			
 			// Fix Background
