@@ -56,10 +56,6 @@ public class ButtonGotoMenuSection : GeneralButton
 	protected override void OnExecuteMouseButtonUp()
 	{
 		base.OnExecuteMouseButtonUp();
-		int achievements = StatsManager.AllObtainedMedals;
-		
-		int totalAchievements = StatsManager.TotalMedals;
-
 		
 		// These cases only log analytics; the section switch below runs for every tag, including
 		// the default case.
