@@ -17,15 +17,15 @@ public class LocaleManager : MonoBehaviour
 			// Dictionary i holds the entries of localeFiles[i].
 			localeDictionary.Add( new Dictionary<string, string>( ) );
 			StringReader reader = new StringReader( localeFiles[ i ].text );
-			string tmp = reader.ReadLine( );
-			while( tmp != null )
+			string line = reader.ReadLine( );
+			while( line != null )
 			{
-				string[] tmp2 = tmp.Split( "|".ToCharArray( ) );
+				string[] fields = line.Split( "|".ToCharArray( ) );
 				// A line without '|', even an empty one, is skipped; a repeated key keeps the later
 				// text; text after a second '|' is dropped.
-				if( tmp2.Length > 1 )
-					localeDictionary[ i ][ tmp2[ 0 ] ] = tmp2[ 1 ];
-				tmp = reader.ReadLine( );
+				if( fields.Length > 1 )
+					localeDictionary[ i ][ fields[ 0 ] ] = fields[ 1 ];
+				line = reader.ReadLine( );
 			}
 		}
 	}
