@@ -21,24 +21,24 @@ public class LevelPackManager : MonoBehaviour
 		if(levelList != null) {
 			//Loads the name
 			StringReader reader = new StringReader(levelList.text);
-			string levelName = reader.ReadLine();
+			string line = reader.ReadLine();
 			int levelArea = -1;
-			while(levelName != null) {
+			while(line != null) {
 				// Any line containing "-" starts a new pack, so a level title with a hyphen would
 				// be taken as a header. A level line before the first header indexes
 				// levelPacks[-1] and throws.
-				if(levelName.Contains("-")) {
+				if(line.Contains("-")) {
 					levelArea++;
 					LevelPackManager.levelPacks.Add(new System.Collections.Generic.List<string>());
-					levelName = reader.ReadLine();
+					line = reader.ReadLine();
 				}
 				else {
-					string[] splited = levelName.Split(','); //First is level title, second the most likely medal
+					string[] fields = line.Split(','); //First is level title, second the most likely medal
 					// Keeps only the first two fields, so any extra comma-separated fields on a
-					// level line are dropped. A line without a comma makes splited[1] throw
+					// level line are dropped. A line without a comma makes fields[1] throw
 					// IndexOutOfRangeException.
-					LevelPackManager.levelPacks[levelArea].Add(splited[0] + "," + splited[1]); 
-					levelName = reader.ReadLine();
+					LevelPackManager.levelPacks[levelArea].Add(fields[0] + "," + fields[1]); 
+					line = reader.ReadLine();
 				}
 			}
 		}
@@ -66,51 +66,51 @@ public class LevelPackManager : MonoBehaviour
 		// counted.
 		for(int i=0;i<LevelPackManager.levelPacks[0].Count;i++)
 		{
-			string[] splited = LevelPackManager.levelPacks[0][i].Split(',');
-			StatsManager.ObtainedMedalsEden += StatsManager.GetNumberOfMedalsLevel(splited[0]);
-			recalculatedMedalNumber += StatsManager.GetNumberOfMedalsLevel(splited[0]);
+			string[] fields = LevelPackManager.levelPacks[0][i].Split(',');
+			StatsManager.ObtainedMedalsEden += StatsManager.GetNumberOfMedalsLevel(fields[0]);
+			recalculatedMedalNumber += StatsManager.GetNumberOfMedalsLevel(fields[0]);
 		}
 		
 		for(int i=0;i<LevelPackManager.levelPacks[1].Count;i++)
 		{
-			string[] splited = LevelPackManager.levelPacks[1][i].Split(',');
-			StatsManager.ObtainedMedalsCaves += StatsManager.GetNumberOfMedalsLevel(splited[0]);
-			recalculatedMedalNumber += StatsManager.GetNumberOfMedalsLevel(splited[0]);
+			string[] fields = LevelPackManager.levelPacks[1][i].Split(',');
+			StatsManager.ObtainedMedalsCaves += StatsManager.GetNumberOfMedalsLevel(fields[0]);
+			recalculatedMedalNumber += StatsManager.GetNumberOfMedalsLevel(fields[0]);
 		}
 		
 		for(int i=0;i<LevelPackManager.levelPacks[2].Count;i++)
 		{
-			string[] splited = LevelPackManager.levelPacks[2][i].Split(',');
-			StatsManager.ObtainedMedalsMines += StatsManager.GetNumberOfMedalsLevel(splited[0]);
-			recalculatedMedalNumber += StatsManager.GetNumberOfMedalsLevel(splited[0]);
+			string[] fields = LevelPackManager.levelPacks[2][i].Split(',');
+			StatsManager.ObtainedMedalsMines += StatsManager.GetNumberOfMedalsLevel(fields[0]);
+			recalculatedMedalNumber += StatsManager.GetNumberOfMedalsLevel(fields[0]);
 		}
 		
 		for(int i=0;i<LevelPackManager.levelPacks[3].Count;i++)
 		{
-			string[] splited = LevelPackManager.levelPacks[3][i].Split(',');
-			StatsManager.ObtainedMedalsAqua += StatsManager.GetNumberOfMedalsLevel(splited[0]);
-			recalculatedMedalNumber += StatsManager.GetNumberOfMedalsLevel(splited[0]);
+			string[] fields = LevelPackManager.levelPacks[3][i].Split(',');
+			StatsManager.ObtainedMedalsAqua += StatsManager.GetNumberOfMedalsLevel(fields[0]);
+			recalculatedMedalNumber += StatsManager.GetNumberOfMedalsLevel(fields[0]);
 		}
 		
 		for(int i=0;i<LevelPackManager.levelPacks[4].Count;i++)
 		{
-			string[] splited = LevelPackManager.levelPacks[4][i].Split(',');
-			StatsManager.ObtainedMedalsPsycho += StatsManager.GetNumberOfMedalsLevel(splited[0]);
-			recalculatedMedalNumber += StatsManager.GetNumberOfMedalsLevel(splited[0]);
+			string[] fields = LevelPackManager.levelPacks[4][i].Split(',');
+			StatsManager.ObtainedMedalsPsycho += StatsManager.GetNumberOfMedalsLevel(fields[0]);
+			recalculatedMedalNumber += StatsManager.GetNumberOfMedalsLevel(fields[0]);
 		}
 		
 		for(int i=0;i<LevelPackManager.levelPacks[5].Count;i++)
 		{
-			string[] splited = LevelPackManager.levelPacks[5][i].Split(',');
-			StatsManager.ObtainedMedalsDark += StatsManager.GetNumberOfMedalsLevel(splited[0]);
-			recalculatedMedalNumber += StatsManager.GetNumberOfMedalsLevel(splited[0]);
+			string[] fields = LevelPackManager.levelPacks[5][i].Split(',');
+			StatsManager.ObtainedMedalsDark += StatsManager.GetNumberOfMedalsLevel(fields[0]);
+			recalculatedMedalNumber += StatsManager.GetNumberOfMedalsLevel(fields[0]);
 		}
 		
 		for(int i=0;i<LevelPackManager.levelPacks[6].Count;i++)
 		{
-			string[] splited = LevelPackManager.levelPacks[6][i].Split(',');
-			StatsManager.ObtainedMedalsCenter += StatsManager.GetNumberOfMedalsLevel(splited[0]);
-			recalculatedMedalNumber += StatsManager.GetNumberOfMedalsLevel(splited[0]);
+			string[] fields = LevelPackManager.levelPacks[6][i].Split(',');
+			StatsManager.ObtainedMedalsCenter += StatsManager.GetNumberOfMedalsLevel(fields[0]);
+			recalculatedMedalNumber += StatsManager.GetNumberOfMedalsLevel(fields[0]);
 		}
 
 		// The total is written once at the end from the local sum, so it always equals the seven
