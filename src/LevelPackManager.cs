@@ -33,7 +33,7 @@ public class LevelPackManager : MonoBehaviour
 					line = reader.ReadLine();
 				}
 				else {
-					string[] fields = line.Split(','); //First is level title, second the most likely medal
+					string[] fields = line.Split(','); //First is level title, second its theme
 					// Keeps only the first two fields, so any extra comma-separated fields on a
 					// level line are dropped. A line without a comma makes fields[1] throw
 					// IndexOutOfRangeException.
