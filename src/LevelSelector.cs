@@ -81,23 +81,23 @@ public class LevelSelector : MonoBehaviour
 	{		
 		string line = string.Empty;
 		
-		StringReader r = null;
+		StringReader reader = null;
 		
 		if (!StatsManager.IsSavedLevelListData())
 		{
-			r = new StringReader(levels.text);
+			reader = new StringReader(levels.text);
 		}
 		else
 		{
-			r = new StringReader(StatsManager.GetSavedListData());
+			reader = new StringReader(StatsManager.GetSavedListData());
 		}
 			
-		line = r.ReadLine();
+		line = reader.ReadLine();
 		while (line != null)
 		{
 			if (line.Contains("-"))
 			{
-				line = r.ReadLine();
+				line = reader.ReadLine();
 				continue;
 			}
 			
@@ -110,7 +110,7 @@ public class LevelSelector : MonoBehaviour
 				levelsDecoType.Add( LevelDecoType.Mine);
 			
 			levelsList.Add(levelName);
-			line = r.ReadLine();
+			line = reader.ReadLine();
 		}
 		
 		GameManager gameManagerInScene = (GameManager) FindObjectOfType( typeof(GameManager) );
