@@ -93,7 +93,7 @@ public class GameManager : MonoBehaviour {
 		// -1 means the loaded scene is not in the level list; Start shows it as level 0 via
 		// myLevel + 1.
 		myLevel = -1;
-		int packCounter = 0;
+		int levelCounter = 0;
 		int packNumberCounter = -1;
 		while(myLine != null) {
 			// A line containing "-" starts a new pack and adds no level, so level indexes count
@@ -108,11 +108,11 @@ public class GameManager : MonoBehaviour {
 			} else {
 				// Level line format is "name[,decoType[,replacementName]]". A decoType not in
 				// LevelDecoType makes Enum.Parse throw; a missing one defaults to Mine.
-				string[] res = myLine.Split(new char[]{ ',' });
+				string[] fields = myLine.Split(new char[]{ ',' });
 
-				string levelName = res[0];
-				if(res.Length > 1) {
-					levelsDecoType.Add((LevelDecoType)System.Enum.Parse(typeof(LevelDecoType), res[1]));
+				string levelName = fields[0];
+				if(fields.Length > 1) {
+					levelsDecoType.Add((LevelDecoType)System.Enum.Parse(typeof(LevelDecoType), fields[1]));
 				} else {
 					levelsDecoType.Add(LevelDecoType.Mine);
 				}
@@ -123,16 +123,16 @@ public class GameManager : MonoBehaviour {
 				if(Application.loadedLevelName == levelName) {
 					StatsManager.SetCurrentLevelPackToShow("Pack" + packNumberCounter);
 					StatsManager.SetCurrentLevelPackNumber(packNumberCounter);
-					myLevel = packCounter;
+					myLevel = levelCounter;
 					StatsManager.SetLevelLocked(Application.loadedLevelName, false);
 				}
-				packCounter++;
+				levelCounter++;
                 
 				// With a third field, levelsList holds that scene instead of the level itself
 				// unless the loaded scene is the level or that scene; linearLevels always keeps
 				// the level name, so the two lists stay the same length and share indexes.
-				if(res.Length > 2 && Application.loadedLevelName != res[2] && Application.loadedLevelName != levelName) { // is ending level
-					levelsList.Add(res[2]);
+				if(fields.Length > 2 && Application.loadedLevelName != fields[2] && Application.loadedLevelName != levelName) { // is ending level
+					levelsList.Add(fields[2]);
 				} else {
 					levelsList.Add(levelName);
 				}
