@@ -436,54 +436,42 @@ public class GameManager : MonoBehaviour {
 			// Leaving these cutscenes loads the next entry only if the total medals reach that
 			// region's requirement, otherwise the NeedMoreMedals scene.
 			if(Application.loadedLevelName == "Cutscene_2") {
-				int requiredMedals = StatsManager.RequiredMedalsEden;
-				
-				if(StatsManager.AllObtainedMedals >= requiredMedals) {
+				if(StatsManager.AllObtainedMedals >= StatsManager.RequiredMedalsEden) {
 					Application.LoadLevel(LevelsList[StatsManager.GetCurrentLevel()]);
 				} else {
 					Application.LoadLevel("NeedMoreMedals");
 				}
 
 			} else if(Application.loadedLevelName == "Cutscene_3") {
-				int requiredMedals = StatsManager.RequiredMedalsCaves;
-				
-				if(StatsManager.AllObtainedMedals >= requiredMedals) {
+				if(StatsManager.AllObtainedMedals >= StatsManager.RequiredMedalsCaves) {
 					Application.LoadLevel(LevelsList[StatsManager.GetCurrentLevel()]);
 				} else {
 					Application.LoadLevel("NeedMoreMedals");
 				}
 
 			} else if(Application.loadedLevelName == "Cutscene_4") {
-				int requiredMedals = StatsManager.RequiredMedalsMines;
-				
-				if(StatsManager.AllObtainedMedals >= requiredMedals) {
+				if(StatsManager.AllObtainedMedals >= StatsManager.RequiredMedalsMines) {
 					Application.LoadLevel(LevelsList[StatsManager.GetCurrentLevel()]);
 				} else {
 					Application.LoadLevel("NeedMoreMedals");
 				}
 
 			} else if(Application.loadedLevelName == "Cutscene_4b") {
-				int requiredMedals = StatsManager.RequiredMedalsAqua;
-				
-				if(StatsManager.AllObtainedMedals >= requiredMedals) {
+				if(StatsManager.AllObtainedMedals >= StatsManager.RequiredMedalsAqua) {
 					Application.LoadLevel(LevelsList[StatsManager.GetCurrentLevel()]);
 				} else {
 					Application.LoadLevel("NeedMoreMedals");
 				}
 
 			} else if(Application.loadedLevelName == "Cutscene_5") {
-				int requiredMedals = StatsManager.RequiredMedalsPsycho;
-				
-				if(StatsManager.AllObtainedMedals >= requiredMedals) {
+				if(StatsManager.AllObtainedMedals >= StatsManager.RequiredMedalsPsycho) {
 					Application.LoadLevel(LevelsList[StatsManager.GetCurrentLevel()]);
 				} else {
 					Application.LoadLevel("NeedMoreMedals");
 				}
 
 			} else if(Application.loadedLevelName == "Cutscene_6") {
-				int requiredMedals = StatsManager.RequiredMedalsDark;
-				
-				if(StatsManager.AllObtainedMedals >= requiredMedals) {
+				if(StatsManager.AllObtainedMedals >= StatsManager.RequiredMedalsDark) {
 					Application.LoadLevel(LevelsList[StatsManager.GetCurrentLevel()]);
 				} else {
 					Application.LoadLevel("NeedMoreMedals");
@@ -502,54 +490,42 @@ public class GameManager : MonoBehaviour {
 			yield return new WaitForSeconds(0.99f);
 
 			if(Application.loadedLevelName == "Cutscene_2") {
-				int requiredMedals = StatsManager.RequiredMedalsEden;
-				
-				if(StatsManager.AllObtainedMedals >= requiredMedals) {
+				if(StatsManager.AllObtainedMedals >= StatsManager.RequiredMedalsEden) {
 					Application.LoadLevel(LevelsList[StatsManager.GetCurrentLevel()]);
 				} else {
 					Application.LoadLevel("NeedMoreMedals");
 				}
 
 			} else if(Application.loadedLevelName == "Cutscene_3") {
-				int requiredMedals = StatsManager.RequiredMedalsCaves;
-				
-				if(StatsManager.AllObtainedMedals >= requiredMedals) {
+				if(StatsManager.AllObtainedMedals >= StatsManager.RequiredMedalsCaves) {
 					Application.LoadLevel(LevelsList[StatsManager.GetCurrentLevel()]);
 				} else {
 					Application.LoadLevel("NeedMoreMedals");
 				}
 
 			} else if(Application.loadedLevelName == "Cutscene_4") {
-				int requiredMedals = StatsManager.RequiredMedalsMines;
-				
-				if(StatsManager.AllObtainedMedals >= requiredMedals) {
+				if(StatsManager.AllObtainedMedals >= StatsManager.RequiredMedalsMines) {
 					Application.LoadLevel(LevelsList[StatsManager.GetCurrentLevel()]);
 				} else {
 					Application.LoadLevel("NeedMoreMedals");
 				}
 
 			} else if(Application.loadedLevelName == "Cutscene_4b") {
-				int requiredMedals = StatsManager.RequiredMedalsAqua;
-				
-				if(StatsManager.AllObtainedMedals >= requiredMedals) {
+				if(StatsManager.AllObtainedMedals >= StatsManager.RequiredMedalsAqua) {
 					Application.LoadLevel(LevelsList[StatsManager.GetCurrentLevel()]);
 				} else {
 					Application.LoadLevel("NeedMoreMedals");
 				}
 
 			} else if(Application.loadedLevelName == "Cutscene_5") {
-				int requiredMedals = StatsManager.RequiredMedalsPsycho;
-				
-				if(StatsManager.AllObtainedMedals >= requiredMedals) {
+				if(StatsManager.AllObtainedMedals >= StatsManager.RequiredMedalsPsycho) {
 					Application.LoadLevel(LevelsList[StatsManager.GetCurrentLevel()]);
 				} else {
 					Application.LoadLevel("NeedMoreMedals");
 				}
 
 			} else if(Application.loadedLevelName == "Cutscene_6") {
-				int requiredMedals = StatsManager.RequiredMedalsDark;
-				
-				if(StatsManager.AllObtainedMedals >= requiredMedals) {
+				if(StatsManager.AllObtainedMedals >= StatsManager.RequiredMedalsDark) {
 					Application.LoadLevel(LevelsList[StatsManager.GetCurrentLevel()]);
 				} else {
 					Application.LoadLevel("NeedMoreMedals");
