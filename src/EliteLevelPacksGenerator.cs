@@ -63,7 +63,7 @@ public class EliteLevelPacksGenerator : MonoBehaviour
 			int levelNumber = 0;
 			// Only the first level line in the file is written as unlocked; every later lock comes
 			// from saved stats.
-			bool level = true;//unlock the first level!
+			bool isFirstLevel = true;//unlock the first level!
 			int currentPackNumber = -1;
 			
 			LevelLockedDecoType = LevelDecoType.Eden;
@@ -99,10 +99,10 @@ public class EliteLevelPacksGenerator : MonoBehaviour
 					linearLevels.Add(levelName);
 					
 					//the first level will be unlocked by default
-					if(level)
+					if(isFirstLevel)
 					{
 						StatsManager.SetLevelLocked(levelName, false);
-						level = false;
+						isFirstLevel = false;
 					}
 					
 		            levelNumber++;
@@ -111,7 +111,7 @@ public class EliteLevelPacksGenerator : MonoBehaviour
 	        }
 		}
 		
-		float layerIncrement = 1;
+		float textureScaleX = 1;
 		//Special levels
 		specialStarsLevels = new List<string>();
 		
@@ -221,9 +221,9 @@ public class EliteLevelPacksGenerator : MonoBehaviour
 					slot.GetComponentInChildren<TextMesh>().text = string.Empty + (slot.GetComponent<ButtonDoLevelAction>().LevelNumber+1);
 					slot.GetComponent<ButtonDoLevelAction>().Locked = false;
 					slot.transform.FindChild("Model").GetComponent<MeshRenderer>().material.mainTexture = elitePackPlayedLevelTexture;
-					// layerIncrement flips between 1 and -1 per slot, mirroring the texture
+					// textureScaleX flips between 1 and -1 per slot, mirroring the texture
 					// horizontally on alternate slots.
-					slot.transform.FindChild("Model").GetComponent<MeshRenderer>().material.mainTextureScale = new Vector2(layerIncrement, 1);//This is here so that the uvs get repeated on level packs
+					slot.transform.FindChild("Model").GetComponent<MeshRenderer>().material.mainTextureScale = new Vector2(textureScaleX, 1);//This is here so that the uvs get repeated on level packs
 					slot.transform.FindChild("Model").GetComponent<MeshRenderer>().material.shader = Shader.Find("RGB -> Grey Texture");
 				}
 				
@@ -247,9 +247,9 @@ public class EliteLevelPacksGenerator : MonoBehaviour
 					bool showBigTrophy = false;
 					// Substring match, so a name contained in a longer listed name also counts as
 					// special.
-					foreach(string aux in specialStarsLevels)
+					foreach(string specialStarsLevel in specialStarsLevels)
 					{
-						if(aux.Contains(slot.name))
+						if(specialStarsLevel.Contains(slot.name))
 						{
 							showBigTrophy = true;
 						}
@@ -303,7 +303,7 @@ public class EliteLevelPacksGenerator : MonoBehaviour
 				}
 				
 				//We need to do all this because a single placeholder image is used when the level pack is locked
-				layerIncrement *= -1;
+				textureScaleX *= -1;
 			}
 		}
 		
