@@ -496,7 +496,7 @@ public class LevelPacksGenerator : MonoBehaviour
         }
             
 
-        int xOffset = 1;
+        int textureScaleX = 1;
         specialStarsLevels = new List<string>();
         if(specialStarsLevelList != null)
         {
@@ -569,27 +569,27 @@ public class LevelPacksGenerator : MonoBehaviour
                     yPos += 0.5f;
                 
                 // create level slot based on prefab
-                GameObject gameobject = (GameObject) Instantiate(levelSlotPrefab);
-                gameobject.transform.parent = packParent.transform;
+                GameObject slot = (GameObject) Instantiate(levelSlotPrefab);
+                slot.transform.parent = packParent.transform;
 
                 // set up level slot information
                 string[] parts = levelPacks[pack][j].Split(new char[]{','});
-                gameobject.name = parts[1];
+                slot.name = parts[1];
                 if(parts.Length > 3)
-                    gameobject.GetComponent<ButtonDoLevelAction>().SpecificLevelNameToLoad = parts[3];
+                    slot.GetComponent<ButtonDoLevelAction>().SpecificLevelNameToLoad = parts[3];
                 else
-                    gameobject.GetComponent<ButtonDoLevelAction>().SpecificLevelNameToLoad = parts[1];
-                gameobject.GetComponent<ButtonDoLevelAction>().LevelNumber = int.Parse(parts[0]);
+                    slot.GetComponent<ButtonDoLevelAction>().SpecificLevelNameToLoad = parts[1];
+                slot.GetComponent<ButtonDoLevelAction>().LevelNumber = int.Parse(parts[0]);
                 // Column x = 162 + 150 * (j % 5), so the five columns sit at 162, 312, 462, 612
                 // and 762.
-                gameobject.transform.localPosition = new Vector3(162 + 150*(j%5), -80 -140*yPos, 0);
+                slot.transform.localPosition = new Vector3(162 + 150*(j%5), -80 -140*yPos, 0);
 
                 // set up texture for level slots
                 if(StatsManager.IsLevelLocked(parts[1]) && overrideLocks == false)
                 {
-                    gameobject.GetComponentInChildren<TextMesh>().text = string.Empty;
-                    gameobject.GetComponent<ButtonDoLevelAction>().Locked = true;
-                    gameobject.transform.FindChild("Model").GetComponent<MeshRenderer>().material.mainTexture = packLockedLevelTexture[pack];
+                    slot.GetComponentInChildren<TextMesh>().text = string.Empty;
+                    slot.GetComponent<ButtonDoLevelAction>().Locked = true;
+                    slot.transform.FindChild("Model").GetComponent<MeshRenderer>().material.mainTexture = packLockedLevelTexture[pack];
                 }
                 else
                 {
@@ -603,38 +603,38 @@ public class LevelPacksGenerator : MonoBehaviour
                    
                     // The label shown is the global index plus one, so numbering continues across
                     // packs instead of restarting at 1.
-                    gameobject.GetComponentInChildren<TextMesh>().text = string.Empty + (gameobject.GetComponent<ButtonDoLevelAction>().LevelNumber+1);
-                    gameobject.GetComponent<ButtonDoLevelAction>().Locked = false;
+                    slot.GetComponentInChildren<TextMesh>().text = string.Empty + (slot.GetComponent<ButtonDoLevelAction>().LevelNumber+1);
+                    slot.GetComponent<ButtonDoLevelAction>().Locked = false;
                     
-                    gameobject.transform.FindChild("Model").GetComponent<MeshRenderer>().material.mainTexture = packPlayedLevelTexture[pack];
-                    // xOffset flips between 1 and -1 for each slot, so the texture on every other
+                    slot.transform.FindChild("Model").GetComponent<MeshRenderer>().material.mainTexture = packPlayedLevelTexture[pack];
+                    // textureScaleX flips between 1 and -1 for each slot, so the texture on every other
                     // slot is mirrored horizontally.
-                    gameobject.transform.FindChild("Model").GetComponent<MeshRenderer>().material.mainTextureScale = new Vector2(xOffset, 1);
+                    slot.transform.FindChild("Model").GetComponent<MeshRenderer>().material.mainTextureScale = new Vector2(textureScaleX, 1);
                 }
                 
                 // disable medals for locked levels or set them up appropriately
-                if(StatsManager.IsLevelLocked(gameobject.name))
+                if(StatsManager.IsLevelLocked(slot.name))
                 {
-                    gameobject.transform.FindChild("Trophy1").GetComponent<Renderer>().enabled = false;
-                    gameobject.transform.FindChild("Trophy2").GetComponent<Renderer>().enabled = false;
-                    gameobject.transform.FindChild("Trophy3").GetComponent<Renderer>().enabled = false;
-                    gameobject.transform.FindChild("Trophy4").GetComponent<Renderer>().enabled = false;
+                    slot.transform.FindChild("Trophy1").GetComponent<Renderer>().enabled = false;
+                    slot.transform.FindChild("Trophy2").GetComponent<Renderer>().enabled = false;
+                    slot.transform.FindChild("Trophy3").GetComponent<Renderer>().enabled = false;
+                    slot.transform.FindChild("Trophy4").GetComponent<Renderer>().enabled = false;
                 }
                 else
                 {
-                    gameobject.transform.FindChild("Trophy1").GetComponent<Renderer>().enabled = true;
-                    gameobject.transform.FindChild("Trophy2").GetComponent<Renderer>().enabled = true;
-                    gameobject.transform.FindChild("Trophy3").GetComponent<Renderer>().enabled = true;
-                    gameobject.transform.FindChild("Trophy1").GetComponent<Renderer>().material.color = Color.gray;
-                    gameobject.transform.FindChild("Trophy2").GetComponent<Renderer>().material.color = Color.gray;
-                    gameobject.transform.FindChild("Trophy3").GetComponent<Renderer>().material.color = Color.gray;
+                    slot.transform.FindChild("Trophy1").GetComponent<Renderer>().enabled = true;
+                    slot.transform.FindChild("Trophy2").GetComponent<Renderer>().enabled = true;
+                    slot.transform.FindChild("Trophy3").GetComponent<Renderer>().enabled = true;
+                    slot.transform.FindChild("Trophy1").GetComponent<Renderer>().material.color = Color.gray;
+                    slot.transform.FindChild("Trophy2").GetComponent<Renderer>().material.color = Color.gray;
+                    slot.transform.FindChild("Trophy3").GetComponent<Renderer>().material.color = Color.gray;
                     bool isBigStarLevel = false;
                     foreach(string id in specialStarsLevels)
                     {
                         // Here a level counts as a big-star level when any entry in the special
                         // list contains its id. The medal totals elsewhere require an exact match
                         // instead.
-                        if(id.Contains(gameobject.name))
+                        if(id.Contains(slot.name))
                         {
                             isBigStarLevel = true;
                         }
@@ -642,48 +642,48 @@ public class LevelPacksGenerator : MonoBehaviour
                     
                     if(isBigStarLevel)
                     {
-                        gameobject.transform.FindChild("Trophy4").GetComponent<Renderer>().enabled = true;
-                        gameobject.transform.FindChild("Trophy4").GetComponent<Renderer>().material.color = Color.gray;
+                        slot.transform.FindChild("Trophy4").GetComponent<Renderer>().enabled = true;
+                        slot.transform.FindChild("Trophy4").GetComponent<Renderer>().material.color = Color.gray;
                     }
                     else
-                        gameobject.transform.FindChild("Trophy4").GetComponent<Renderer>().enabled = false;
+                        slot.transform.FindChild("Trophy4").GetComponent<Renderer>().enabled = false;
                 }
 
                 // set up medal textures
-                int medalCount = StatsManager.GetNumberOfMedalsLevel(gameobject.name);
+                int medalCount = StatsManager.GetNumberOfMedalsLevel(slot.name);
                 // The stored medal count includes the big-coin medal. Trophy4 shows the big coin,
                 // and the remaining count fills Trophy1 to Trophy3 in order.
                 if(medalCount != 0)
                 {
-                    if(StatsManager.GetHasMedalBigCoinLevel(gameobject.name))
+                    if(StatsManager.GetHasMedalBigCoinLevel(slot.name))
                     {   
                         // The big coin is taken out of the count, so a level with the big coin and
                         // two regular medals (count 3) lights Trophy4, Trophy1 and Trophy2.
                         medalCount--;
-                        gameobject.transform.FindChild("Trophy4").GetComponent<Renderer>().enabled = true;
-                        gameobject.transform.FindChild("Trophy4").GetComponent<Renderer>().material.mainTexture = medalsTextures[1];
-                        gameobject.transform.FindChild("Trophy4").GetComponent<Renderer>().material.color = Color.gray;
+                        slot.transform.FindChild("Trophy4").GetComponent<Renderer>().enabled = true;
+                        slot.transform.FindChild("Trophy4").GetComponent<Renderer>().material.mainTexture = medalsTextures[1];
+                        slot.transform.FindChild("Trophy4").GetComponent<Renderer>().material.color = Color.gray;
                     }
                     
                     if(medalCount >= 1)
                     {
-                        gameobject.transform.FindChild("Trophy1").GetComponent<Renderer>().enabled = true;
-                        gameobject.transform.FindChild("Trophy1").GetComponent<Renderer>().material.mainTexture = medalsTextures[1];
-                        gameobject.transform.FindChild("Trophy1").GetComponent<Renderer>().material.color = Color.gray;
+                        slot.transform.FindChild("Trophy1").GetComponent<Renderer>().enabled = true;
+                        slot.transform.FindChild("Trophy1").GetComponent<Renderer>().material.mainTexture = medalsTextures[1];
+                        slot.transform.FindChild("Trophy1").GetComponent<Renderer>().material.color = Color.gray;
                     }
                     
                     if(medalCount >= 2)
                     {
-                        gameobject.transform.FindChild("Trophy2").GetComponent<Renderer>().enabled = true;
-                        gameobject.transform.FindChild("Trophy2").GetComponent<Renderer>().material.mainTexture = medalsTextures[1];
-                        gameobject.transform.FindChild("Trophy2").GetComponent<Renderer>().material.color = Color.gray;
+                        slot.transform.FindChild("Trophy2").GetComponent<Renderer>().enabled = true;
+                        slot.transform.FindChild("Trophy2").GetComponent<Renderer>().material.mainTexture = medalsTextures[1];
+                        slot.transform.FindChild("Trophy2").GetComponent<Renderer>().material.color = Color.gray;
                     }
                     
                     if(medalCount >= 3)
                     {
-                        gameobject.transform.FindChild("Trophy3").GetComponent<Renderer>().enabled = true;
-                        gameobject.transform.FindChild("Trophy3").GetComponent<Renderer>().material.mainTexture = medalsTextures[1];
-                        gameobject.transform.FindChild("Trophy3").GetComponent<Renderer>().material.color = Color.gray;
+                        slot.transform.FindChild("Trophy3").GetComponent<Renderer>().enabled = true;
+                        slot.transform.FindChild("Trophy3").GetComponent<Renderer>().material.mainTexture = medalsTextures[1];
+                        slot.transform.FindChild("Trophy3").GetComponent<Renderer>().material.color = Color.gray;
                     }
                 }
                 else
@@ -695,18 +695,18 @@ public class LevelPacksGenerator : MonoBehaviour
                 if(pack == 1 || pack == 2 || pack == 3 || pack == 4 || pack == 5 || pack == 6)
                 {                   
                     if (getStatePlayThisLevel(pack)) 
-                        gameobject.transform.FindChild("Model").GetComponent<Renderer>().enabled = true;
+                        slot.transform.FindChild("Model").GetComponent<Renderer>().enabled = true;
                     else
                     {
-                        gameobject.transform.FindChild("Model").GetComponent<Renderer>().enabled = false;
-                        gameobject.transform.FindChild("LevelNumber").GetComponent<Renderer>().enabled = false;
-                        gameobject.SetActive(false);
+                        slot.transform.FindChild("Model").GetComponent<Renderer>().enabled = false;
+                        slot.transform.FindChild("LevelNumber").GetComponent<Renderer>().enabled = false;
+                        slot.SetActive(false);
                     }
                 }
 
-                // xOffset is not reset between packs, so the mirroring pattern carries on from
+                // textureScaleX is not reset between packs, so the mirroring pattern carries on from
                 // where the previous pack ended.
-                xOffset *= -1;
+                textureScaleX *= -1;
             }
         }
         
