@@ -91,7 +91,7 @@ public class LevelPacksGenerator : MonoBehaviour
     /// <summary>
     /// Root object representing the visual bits of the eden theme indication.
     /// </summary>
-    private GameObject tiles1;
+    private GameObject combinedTiles;
     
     [SerializeField]
     private GameObject unlockPack01ThemeSelect, // no longer used. Intended for transitioning to elite level pack
@@ -300,15 +300,15 @@ public class LevelPacksGenerator : MonoBehaviour
     /// <summary>
     /// Object that represents the theme being used by all levels in the level pack.
     /// </summary>
-    public GameObject Tiles1 
+    public GameObject CombinedTiles 
     {
         get
         {
-            return tiles1;
+            return combinedTiles;
         }
         set
         {
-            tiles1 = value;
+            combinedTiles = value;
         }
     }
     
@@ -1352,40 +1352,40 @@ public class LevelPacksGenerator : MonoBehaviour
     {
         // Start runs after Awake, so the medal totals shown here are already computed.
         MusicManager.PlayMusic(MusicType.Main);
-        tiles1 = GameObject.FindGameObjectWithTag("CombinedTiles");	
+        combinedTiles = GameObject.FindGameObjectWithTag("CombinedTiles");	
         GameObject.FindGameObjectWithTag("TotalScore").GetComponent<TextMesh>().text = string.Empty + this.allObtainedMedals.ToString("D3") + "/" + this.totalMedals.ToString("D3");
         
-        if(tiles1 != null)
+        if(combinedTiles != null)
         {
             // Elite has no case here, so an Elite theme leaves the existing texture unchanged.
             switch(LevelLockedDecoType)
             {
                 case LevelDecoType.Mine:
-                    tiles1.renderer.material.mainTexture = tilesMine;	
+                    combinedTiles.renderer.material.mainTexture = tilesMine;	
                 break;
                     
                 case LevelDecoType.Eden:
-                    tiles1.renderer.material.mainTexture = tilesEden;
+                    combinedTiles.renderer.material.mainTexture = tilesEden;
                 break;
                     
                 case LevelDecoType.Cave:
-                    tiles1.renderer.material.mainTexture = tilesCave;
+                    combinedTiles.renderer.material.mainTexture = tilesCave;
                 break;
                     
                 case LevelDecoType.Psycho:
-                    tiles1.renderer.material.mainTexture = tilesPsycho;
+                    combinedTiles.renderer.material.mainTexture = tilesPsycho;
                 break;
                     
                 case LevelDecoType.Dark:
-                    tiles1.renderer.material.mainTexture = tilesDark;
+                    combinedTiles.renderer.material.mainTexture = tilesDark;
                 break;
 
                 case LevelDecoType.Center:
-                    tiles1.renderer.material.mainTexture = tilesCenter;	
+                    combinedTiles.renderer.material.mainTexture = tilesCenter;	
                 break;
 
                 case LevelDecoType.Mantle:
-                    tiles1.renderer.material.mainTexture = tilesMantle;
+                    combinedTiles.renderer.material.mainTexture = tilesMantle;
                 break;
             }
         }
@@ -1624,7 +1624,7 @@ public class LevelPacksGenerator : MonoBehaviour
         // If the type has no case, tiles stays null and the texture is cleared.
         Texture2D tiles = null;
         
-        tiles1 = GameObject.FindGameObjectWithTag("CombinedTiles");
+        combinedTiles = GameObject.FindGameObjectWithTag("CombinedTiles");
         switch(type)
         {
             case LevelDecoType.Mine:
@@ -1664,7 +1664,7 @@ public class LevelPacksGenerator : MonoBehaviour
             break;
         }      
         
-        if(tiles1 == null)
+        if(combinedTiles == null)
         {
             GameObject[] walls = GameObject.FindGameObjectsWithTag("Wall");
             foreach(GameObject wall in walls)
@@ -1690,14 +1690,14 @@ public class LevelPacksGenerator : MonoBehaviour
         {                
             if(type == LevelDecoType.Elite)
             {
-                tiles1.renderer.material.shader = Shader.Find("RGB -> Grey Texture");
-                tiles1.renderer.material.SetColor("_GrayColor", Color.black);
+                combinedTiles.renderer.material.shader = Shader.Find("RGB -> Grey Texture");
+                combinedTiles.renderer.material.SetColor("_GrayColor", Color.black);
             }
             else
             {
-                tiles1.renderer.material.shader = Shader.Find("Mobile/Transparent/Vertex Color");
+                combinedTiles.renderer.material.shader = Shader.Find("Mobile/Transparent/Vertex Color");
             }    
-            tiles1.renderer.material.mainTexture = tiles;
+            combinedTiles.renderer.material.mainTexture = tiles;
         }
     }
 }
