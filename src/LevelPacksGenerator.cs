@@ -1322,23 +1322,23 @@ public class LevelPacksGenerator : MonoBehaviour
         // A menu section counts as open when it sits at (512, -384). Every other section is scaled
         // away.
         Vector3 midScreenWorldPoint = new Vector3(512, -384, 0); 
-        GameObject[] units = GameObject.FindGameObjectsWithTag("MenuSection");
-        foreach(GameObject unit in units)
+        GameObject[] menuSections = GameObject.FindGameObjectsWithTag("MenuSection");
+        foreach(GameObject menuSection in menuSections)
         {
-            if(unit.name == "StoreMenuGUI")
+            if(menuSection.name == "StoreMenuGUI")
             {
-                if(unit.transform.position != midScreenWorldPoint)
+                if(menuSection.transform.position != midScreenWorldPoint)
                 {
                     // default
-                    unit.transform.position = midScreenWorldPoint;
+                    menuSection.transform.position = midScreenWorldPoint;
                     
-                    unit.transform.localScale = Vector3.one;
-                    iTween.ScaleFrom(unit, iTween.Hash("scale", Vector3.zero, "time", 0.4f, "delay", 0.5f, "easetype", iTween.EaseType.easeOutBack));
+                    menuSection.transform.localScale = Vector3.one;
+                    iTween.ScaleFrom(menuSection, iTween.Hash("scale", Vector3.zero, "time", 0.4f, "delay", 0.5f, "easetype", iTween.EaseType.easeOutBack));
                 }
             }
             else
             {
-                iTween.ScaleTo(unit, iTween.Hash("scale", Vector3.zero, "time", 0.4f,  "easetype", iTween.EaseType.easeInBack));
+                iTween.ScaleTo(menuSection, iTween.Hash("scale", Vector3.zero, "time", 0.4f,  "easetype", iTween.EaseType.easeInBack));
             }	
         }
     }
@@ -1489,18 +1489,18 @@ public class LevelPacksGenerator : MonoBehaviour
     public void GotoLevelSelect()
     {
         Vector3 midScreenWorldPoint = new Vector3(512, -384, 0); 
-        GameObject[] units = GameObject.FindGameObjectsWithTag("MenuSection");
-        foreach(GameObject unit in units)
+        GameObject[] menuSections = GameObject.FindGameObjectsWithTag("MenuSection");
+        foreach(GameObject menuSection in menuSections)
         {
-            if(unit.name == "ThemeLevelsMenu")
+            if(menuSection.name == "ThemeLevelsMenu")
             {
-                if(unit.transform.position != midScreenWorldPoint)
+                if(menuSection.transform.position != midScreenWorldPoint)
                 {
                     // default
-                    unit.transform.position = midScreenWorldPoint;
+                    menuSection.transform.position = midScreenWorldPoint;
                     
-                    unit.transform.localScale = Vector3.one;
-                    iTween.ScaleFrom(unit, iTween.Hash("scale", Vector3.zero, "time", 0.4f, "delay", 0.5f, "easetype", iTween.EaseType.easeOutBack));
+                    menuSection.transform.localScale = Vector3.one;
+                    iTween.ScaleFrom(menuSection, iTween.Hash("scale", Vector3.zero, "time", 0.4f, "delay", 0.5f, "easetype", iTween.EaseType.easeOutBack));
                 }
                 
                 int idx = 0;
@@ -1508,7 +1508,7 @@ public class LevelPacksGenerator : MonoBehaviour
                 // packSelectedIndex is the pack whose name matches the requested one. Both count
                 // only children tagged LevelPack, in child order.
                 int packDefaultIndex = 0, packSelectedIndex = 0;
-                foreach(Transform child in unit.transform)
+                foreach(Transform child in menuSection.transform)
                 {
                     if(child.CompareTag("LevelPack"))
                     {
@@ -1525,7 +1525,7 @@ public class LevelPacksGenerator : MonoBehaviour
                 
                 int j = 0;
                 string nextIdPack = string.Empty, prevIdPack = string.Empty;
-                foreach(Transform child in unit.transform)
+                foreach(Transform child in menuSection.transform)
                 {
                     if(child.CompareTag("LevelPack"))
                     {
@@ -1560,28 +1560,28 @@ public class LevelPacksGenerator : MonoBehaviour
                             // in index order under this transform.
                             if(j > 0)
                             {
-                                unit.transform.FindChild("PreviousButton").GetComponentInChildren<MeshRenderer>().enabled = true;
-                                unit.transform.FindChild("PreviousButton").GetComponent<BoxCollider>().enabled = true;
+                                menuSection.transform.FindChild("PreviousButton").GetComponentInChildren<MeshRenderer>().enabled = true;
+                                menuSection.transform.FindChild("PreviousButton").GetComponent<BoxCollider>().enabled = true;
                                 prevIdPack = "Pack" + (j-1);
                             }
                             else
                             {
-                                unit.transform.FindChild("PreviousButton").GetComponentInChildren<MeshRenderer>().enabled = false;
-                                unit.transform.FindChild("PreviousButton").GetComponent<BoxCollider>().enabled = false;
+                                menuSection.transform.FindChild("PreviousButton").GetComponentInChildren<MeshRenderer>().enabled = false;
+                                menuSection.transform.FindChild("PreviousButton").GetComponent<BoxCollider>().enabled = false;
                             }
                             
                             // idx is the number of LevelPack children, so the last pack gets no
                             // Next button.
                             if(j < idx-1)
                             {	
-                                unit.transform.FindChild("NextButton").GetComponentInChildren<MeshRenderer>().enabled = true;
-                                unit.transform.FindChild("NextButton").GetComponent<BoxCollider>().enabled = true;
+                                menuSection.transform.FindChild("NextButton").GetComponentInChildren<MeshRenderer>().enabled = true;
+                                menuSection.transform.FindChild("NextButton").GetComponent<BoxCollider>().enabled = true;
                                 nextIdPack = "Pack" + (j+1);
                             }
                             else
                             {
-                                unit.transform.FindChild("NextButton").GetComponentInChildren<MeshRenderer>().enabled = false;
-                                unit.transform.FindChild("NextButton").GetComponent<BoxCollider>().enabled = false;
+                                menuSection.transform.FindChild("NextButton").GetComponentInChildren<MeshRenderer>().enabled = false;
+                                menuSection.transform.FindChild("NextButton").GetComponent<BoxCollider>().enabled = false;
                             }
                         }
                         else if(Vector3.Distance(child.localPosition, -midScreenWorldPoint) < 1)
@@ -1605,12 +1605,12 @@ public class LevelPacksGenerator : MonoBehaviour
                 
                 // An empty name is written when there is no neighbour, which clears any target
                 // left from a previous selection.
-                unit.transform.FindChild("PreviousButton").GetComponentInChildren<ButtonGotoLevelPack>().LevelPackName = prevIdPack;
-                unit.transform.FindChild("NextButton").GetComponentInChildren<ButtonGotoLevelPack>().LevelPackName = nextIdPack;
+                menuSection.transform.FindChild("PreviousButton").GetComponentInChildren<ButtonGotoLevelPack>().LevelPackName = prevIdPack;
+                menuSection.transform.FindChild("NextButton").GetComponentInChildren<ButtonGotoLevelPack>().LevelPackName = nextIdPack;
             }
             else
             {
-                iTween.ScaleTo(unit, iTween.Hash("scale", Vector3.zero, "time", 0.4f,  "easetype", iTween.EaseType.easeInBack));
+                iTween.ScaleTo(menuSection, iTween.Hash("scale", Vector3.zero, "time", 0.4f,  "easetype", iTween.EaseType.easeInBack));
             }
         }
     }
