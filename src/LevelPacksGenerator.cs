@@ -796,52 +796,38 @@ public class LevelPacksGenerator : MonoBehaviour
         bool result = false;
         if(pageLevels == 1) 
         {
-            int levelLock = requiredMedalsEden;
-                
-            if(allObtainedMedals >= levelLock)
+            if(allObtainedMedals >= requiredMedalsEden)
                 result = true;
         } 
         else if (pageLevels == 2) 
         {
-            int levelLock = this.requiredMedalsCaves;
-            
-            if(allObtainedMedals >= levelLock)
+            if(allObtainedMedals >= this.requiredMedalsCaves)
                 result = true;
 
         } 
         else if (pageLevels == 3) 
         {
-            int levelLock = this.requiredMedalsMines;
-            
-            if(allObtainedMedals >= levelLock)
+            if(allObtainedMedals >= this.requiredMedalsMines)
                 result = true;
         } 
         else if (pageLevels == 4) 
         {
-            int levelLock = this.requiredMedalsAqua;
-            
-            if(allObtainedMedals >= levelLock)
+            if(allObtainedMedals >= this.requiredMedalsAqua)
                 result = true;
         } 
         else if (pageLevels == 5) 
         {
-            int levelLock = this.requiredMedalsPsycho;
-            
-            if(allObtainedMedals >= levelLock)
+            if(allObtainedMedals >= this.requiredMedalsPsycho)
                 result = true;
         } 
         else if (pageLevels == 6) 
         {
-            int levelLock = this.requiredMedalsDark;
-            
-            if(allObtainedMedals >= levelLock)
+            if(allObtainedMedals >= this.requiredMedalsDark)
                 result = true;
         } 
         else if (pageLevels == 7) 
         {
-            int levelLock = this.requiredMedalsCenter;
-            
-            if(allObtainedMedals >= levelLock)
+            if(allObtainedMedals >= this.requiredMedalsCenter)
                 result = true;
         } 
         else 
@@ -877,8 +863,7 @@ public class LevelPacksGenerator : MonoBehaviour
             roundUpPercent = System.Convert.ToInt32(this.totalMedalsEden * minimunPercentRequired);
             aggregate += (roundUpPercent);
             
-            int levelLock = aggregate;
-            this.requiredMedalsEden = levelLock;
+            this.requiredMedalsEden = aggregate;
             
             if(this.allObtainedMedals < this.requiredMedalsEden) 
             {
@@ -902,8 +887,7 @@ public class LevelPacksGenerator : MonoBehaviour
         {
             roundUpPercent = System.Convert.ToInt32(this.totalMedalsCaves * minimunPercentRequired);
             aggregate += (roundUpPercent);
-            int levelLock = aggregate;
-            this.requiredMedalsCaves = levelLock;
+            this.requiredMedalsCaves = aggregate;
             
             if(this.allObtainedMedals < this.requiredMedalsCaves)
             {
@@ -924,8 +908,7 @@ public class LevelPacksGenerator : MonoBehaviour
             aggregate += (roundUpPercent);
             // The fixed extra grows by 10 for each pack from Mines onward (10, 20, 30, 40, 50), on
             // top of the running aggregate.
-            int levelLock = aggregate + 10;
-            this.requiredMedalsMines = levelLock;
+            this.requiredMedalsMines = aggregate + 10;
             
             if(this.allObtainedMedals < this.requiredMedalsMines)
             {
@@ -944,8 +927,7 @@ public class LevelPacksGenerator : MonoBehaviour
         {
             roundUpPercent = System.Convert.ToInt32(this.totalMedalsAqua * minimunPercentRequired);
             aggregate += (roundUpPercent);
-            int levelLock = aggregate + 20;
-            this.requiredMedalsAqua = levelLock;
+            this.requiredMedalsAqua = aggregate + 20;
             
             if(this.allObtainedMedals < this.requiredMedalsAqua)
             {
@@ -964,8 +946,7 @@ public class LevelPacksGenerator : MonoBehaviour
         {
             roundUpPercent = System.Convert.ToInt32(this.totalMedalsPsycho * minimunPercentRequired);
             aggregate += (roundUpPercent);
-            int levelLock = aggregate + 30;
-            this.requiredMedalsPsycho = levelLock;
+            this.requiredMedalsPsycho = aggregate + 30;
             
             if(this.allObtainedMedals < this.requiredMedalsPsycho)
             {
@@ -984,8 +965,7 @@ public class LevelPacksGenerator : MonoBehaviour
         {
             roundUpPercent = System.Convert.ToInt32(this.totalMedalsDark * minimunPercentRequired);
             aggregate += (roundUpPercent);
-            int levelLock = aggregate + 40;
-            this.requiredMedalsDark = levelLock;
+            this.requiredMedalsDark = aggregate + 40;
             
             if(this.allObtainedMedals < this.requiredMedalsDark)
             {
@@ -1004,8 +984,7 @@ public class LevelPacksGenerator : MonoBehaviour
         {
             roundUpPercent = System.Convert.ToInt32(this.totalMedalsCenter * minimunPercentRequired);
             aggregate += (roundUpPercent);
-            int levelLock = aggregate + 50;
-            this.requiredMedalsCenter = levelLock;
+            this.requiredMedalsCenter = aggregate + 50;
             
             if(this.allObtainedMedals < this.requiredMedalsCenter)
             {
