@@ -851,8 +851,6 @@ public class LevelPacksGenerator : MonoBehaviour
         // carries a TextMesh.
         GameObject scoreField = nagScreen.transform.FindChild("ScoreText").gameObject.transform.FindChild("Score").gameObject;
         
-        int obtainedMedals = 0;
-        int totalMedals = 0;
         int roundUpPercent = 0;
         if(pageLevels == 1) 
         {
@@ -867,8 +865,6 @@ public class LevelPacksGenerator : MonoBehaviour
             
             if(this.allObtainedMedals < this.requiredMedalsEden) 
             {
-                obtainedMedals = this.obtainedMedalsEden;
-                totalMedals = this.totalMedalsEden;
                 // "D3" pads to three digits, so 7 earned out of 34 required shows as "007/034".
                 scoreField.GetComponent<TextMesh>().text = string.Empty + allObtainedMedals.ToString("D3") + "/" + this.requiredMedalsEden.ToString("D3");
                 nagScreen.SetActive(true);
@@ -891,8 +887,6 @@ public class LevelPacksGenerator : MonoBehaviour
             
             if(this.allObtainedMedals < this.requiredMedalsCaves)
             {
-                obtainedMedals = this.obtainedMedalsCaves;
-                totalMedals = this.totalMedalsCaves;
                 scoreField.GetComponent<TextMesh>().text = string.Empty + allObtainedMedals.ToString("D3") + "/" +  this.requiredMedalsCaves.ToString("D3");
                 nagScreen.SetActive(true);
             }
@@ -912,8 +906,6 @@ public class LevelPacksGenerator : MonoBehaviour
             
             if(this.allObtainedMedals < this.requiredMedalsMines)
             {
-                obtainedMedals = this.obtainedMedalsMines;
-                totalMedals = this.totalMedalsMines;
                 scoreField.GetComponent<TextMesh>().text = string.Empty + allObtainedMedals.ToString("D3") + "/" +  this.requiredMedalsMines.ToString("D3");
                 nagScreen.SetActive(true);
             }
@@ -931,8 +923,6 @@ public class LevelPacksGenerator : MonoBehaviour
             
             if(this.allObtainedMedals < this.requiredMedalsAqua)
             {
-                obtainedMedals = this.obtainedMedalsAqua;
-                totalMedals = this.totalMedalsAqua;
                 scoreField.GetComponent<TextMesh>().text = string.Empty + allObtainedMedals.ToString("D3") + "/" +  this.requiredMedalsAqua.ToString("D3");
                 nagScreen.SetActive(true);
             }
@@ -950,8 +940,6 @@ public class LevelPacksGenerator : MonoBehaviour
             
             if(this.allObtainedMedals < this.requiredMedalsPsycho)
             {
-                obtainedMedals = this.obtainedMedalsPsycho;
-                totalMedals = this.totalMedalsPsycho;
                 scoreField.GetComponent<TextMesh>().text = string.Empty + allObtainedMedals.ToString("D3") + "/" +  this.requiredMedalsPsycho.ToString("D3");
                 nagScreen.SetActive(true);
             }
@@ -969,8 +957,6 @@ public class LevelPacksGenerator : MonoBehaviour
             
             if(this.allObtainedMedals < this.requiredMedalsDark)
             {
-                obtainedMedals = this.obtainedMedalsDark;
-                totalMedals = this.totalMedalsDark;
                 scoreField.GetComponent<TextMesh>().text = string.Empty + allObtainedMedals.ToString("D3") + "/" +  this.requiredMedalsDark.ToString("D3");
                 nagScreen.SetActive(true);
             }
@@ -988,8 +974,6 @@ public class LevelPacksGenerator : MonoBehaviour
             
             if(this.allObtainedMedals < this.requiredMedalsCenter)
             {
-                obtainedMedals = this.obtainedMedalsCenter;
-                totalMedals = this.totalMedalsCenter;
                 scoreField.GetComponent<TextMesh>().text = string.Empty + allObtainedMedals.ToString("D3") + "/" +  this.requiredMedalsCenter.ToString("D3");
                 nagScreen.SetActive(true);
             }
