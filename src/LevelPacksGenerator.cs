@@ -1495,8 +1495,6 @@ public class LevelPacksGenerator : MonoBehaviour
                         // for the selected pack, bring it into view immediately
                         if(child.name == StatsManager.GetCurrentLevelPackToShow())
                         {
-                            // Entering any pack hides both pack purchase popups and turns off
-                            // their colliders.
                             LevelPacksGenerator levelPacksGenerator = (LevelPacksGenerator)FindObjectOfType(typeof(LevelPacksGenerator));
                             
                             // Entering any pack hides both pack purchase popups and turns off
