@@ -136,7 +136,7 @@ public class WinGUI : MonoBehaviour
 		} else {
 			// Integer division already drops the seconds, so 125 gives "02:" and 125 % 60 gives
 			// "05". Values of 6000 or more print three digits for minutes.
-			bestTimeMinutes = string.Empty + Mathf.RoundToInt ((int)(bestTime / 60)).ToString ("D2") + ":";
+			bestTimeMinutes = string.Empty + Mathf.RoundToInt (bestTime / 60).ToString ("D2") + ":";
 			bestTimeSeconds = string.Empty + (bestTime % 60).ToString ("D2");
 		}
 		bestTimeAmount.text = bestTimeMinutes + bestTimeSeconds;
@@ -163,7 +163,7 @@ public class WinGUI : MonoBehaviour
 			timeAmountMinutes = "00:";
 			timeAmountSeconds = string.Empty + time.ToString ("D2");
 		} else {
-			timeAmountMinutes = string.Empty + Mathf.RoundToInt ((int)(time / 60)).ToString ("D2") + ":";
+			timeAmountMinutes = string.Empty + Mathf.RoundToInt (time / 60).ToString ("D2") + ":";
 			timeAmountSeconds = string.Empty + (time % 60).ToString ("D2");
 		}
 		timeAmountStr = timeAmountMinutes + timeAmountSeconds;
