@@ -210,49 +210,43 @@ public class WinGUI : MonoBehaviour
 		string lvl_pack_name = "none";
 		int lastTheme = StatsManager.GetCurrentPageTheme ();
 		if (lastTheme == 0) {
-			int minimumARequiredMedalsForNextPack = StatsManager.RequiredMedalsEden;
 			int hasMessage = PlayerPrefs.GetInt ("MessageUnlockedEnden", 0);
-			if (StatsManager.AllObtainedMedals >= minimumARequiredMedalsForNextPack && hasMessage == 0) {
+			if (StatsManager.AllObtainedMedals >= StatsManager.RequiredMedalsEden && hasMessage == 0) {
 				lvl_pack_name = "theme_caves";
 				StatsManager.SetCurrentPageTheme (1);
 				PlayerPrefs.SetInt ("MessageUnlockedEnden", 1);
 			}
 		} else if (lastTheme == 1) {
-			int minimumARequiredMedalsForNextPack = StatsManager.RequiredMedalsCaves;
 			int hasMessage = PlayerPrefs.GetInt ("MessageUnlockedCaves", 0);
-			if (StatsManager.AllObtainedMedals >= minimumARequiredMedalsForNextPack && hasMessage == 0) {
+			if (StatsManager.AllObtainedMedals >= StatsManager.RequiredMedalsCaves && hasMessage == 0) {
 				lvl_pack_name = "theme_mines";
 				StatsManager.SetCurrentPageTheme (2);
 				PlayerPrefs.SetInt ("MessageUnlockedCaves", 1);
 			}
 		} else if (lastTheme == 2) {
-			int minimumARequiredMedalsForNextPack = StatsManager.RequiredMedalsMines;
 			int hasMessage = PlayerPrefs.GetInt ("MessageUnlockedMines", 0);
-			if (StatsManager.AllObtainedMedals >= minimumARequiredMedalsForNextPack && hasMessage == 0) {
+			if (StatsManager.AllObtainedMedals >= StatsManager.RequiredMedalsMines && hasMessage == 0) {
 				lvl_pack_name = "theme_aqua";
 				StatsManager.SetCurrentPageTheme (3);
 				PlayerPrefs.SetInt ("MessageUnlockedMines", 1);
 			}
 		} else if (lastTheme == 3) {
-			int minimumARequiredMedalsForNextPack = StatsManager.RequiredMedalsAqua;
 			int hasMessage = PlayerPrefs.GetInt ("MessageUnlockedAqua", 0);
-			if (StatsManager.AllObtainedMedals >= minimumARequiredMedalsForNextPack && hasMessage == 0) {
+			if (StatsManager.AllObtainedMedals >= StatsManager.RequiredMedalsAqua && hasMessage == 0) {
 				lvl_pack_name = "theme_physcho";
 				StatsManager.SetCurrentPageTheme (4);
 				PlayerPrefs.SetInt ("MessageUnlockedAqua", 1);
 			}
 		} else if (lastTheme == 4) {
-			int minimumARequiredMedalsForNextPack = StatsManager.RequiredMedalsPsycho;
 			int hasMessage = PlayerPrefs.GetInt ("MessageUnlockedPsycho", 0);
-			if (StatsManager.AllObtainedMedals >= minimumARequiredMedalsForNextPack && hasMessage == 0) {
+			if (StatsManager.AllObtainedMedals >= StatsManager.RequiredMedalsPsycho && hasMessage == 0) {
 				lvl_pack_name = "theme_dark";
 				StatsManager.SetCurrentPageTheme (5);
 				PlayerPrefs.SetInt ("MessageUnlockedPsycho", 1);
 			}
 		} else if (lastTheme == 5) {
-			int minimumARequiredMedalsForNextPack = StatsManager.RequiredMedalsDark;
 			int hasMessage = PlayerPrefs.GetInt ("MessageUnlockedDark", 0);
-			if (StatsManager.AllObtainedMedals >= minimumARequiredMedalsForNextPack && hasMessage == 0) {
+			if (StatsManager.AllObtainedMedals >= StatsManager.RequiredMedalsDark && hasMessage == 0) {
 				lvl_pack_name = "theme_center";
 				StatsManager.SetCurrentPageTheme (6);
 				PlayerPrefs.SetInt ("MessageUnlockedDark", 1);
@@ -274,8 +268,7 @@ public class WinGUI : MonoBehaviour
 		// The three notices sit at x = 512, 1024 and 2048 so each button goes to its own copy.
 		nagObj.transform.localPosition = new Vector3 (512, -330, this.transform.localPosition.z);
 		ContinueButton.GetComponent<ButtonGotoMenuSection> ().enabled = true;
-		ButtonGotoMenuSection bgms = ContinueButton.GetComponent<ButtonGotoMenuSection> ();
-		bgms.MenuSectionToGo = nagObj;
+		ContinueButton.GetComponent<ButtonGotoMenuSection> ().MenuSectionToGo = nagObj;
 		// Swaps the button's action: while the notice exists, the button opens it instead of
 		// running its level action.
 		ContinueButton.GetComponent<ButtonDoLevelAction> ().enabled = false;
@@ -294,8 +287,7 @@ public class WinGUI : MonoBehaviour
 		nagObj.transform.parent = this.transform.parent;
 		nagObj.transform.localPosition = new Vector3 (1024, -330, this.transform.localPosition.z);
 		MainMenuButton.GetComponent<ButtonGotoMenuSection> ().enabled = true;
-		ButtonGotoMenuSection bgms = MainMenuButton.GetComponent<ButtonGotoMenuSection> ();
-		bgms.MenuSectionToGo = nagObj;
+		MainMenuButton.GetComponent<ButtonGotoMenuSection> ().MenuSectionToGo = nagObj;
 		MainMenuButton.GetComponent<ButtonDoLevelAction> ().enabled = false;
 		nagObj.transform.FindChild (namePrefab).gameObject.SetActive (true);
 		nagObj.transform.localScale = new Vector3 (0.9f, .9f, 1);
@@ -309,8 +301,7 @@ public class WinGUI : MonoBehaviour
 		nagObj.transform.parent = this.transform.parent;
 		nagObj.transform.localPosition = new Vector3 (2048, -330, this.transform.localPosition.z);
 		ReplayButton.GetComponent<ButtonGotoMenuSection> ().enabled = true;
-		ButtonGotoMenuSection bgms = ReplayButton.GetComponent<ButtonGotoMenuSection> ();
-		bgms.MenuSectionToGo = nagObj;
+		ReplayButton.GetComponent<ButtonGotoMenuSection> ().MenuSectionToGo = nagObj;
 		ReplayButton.GetComponent<ButtonDoLevelAction> ().enabled = false;
 		nagObj.transform.FindChild (namePrefab).gameObject.SetActive (true);
 		nagObj.transform.localScale = new Vector3 (0.9f, .9f, 1);
@@ -623,10 +614,8 @@ public class WinGUI : MonoBehaviour
 			        
 
 			//Send score to Facebook
-			int level = StatsManager.GetCurrentLevel ();
-			FacebookManager.CurrentLevel = level;
-			int score = grabbedCoins;
-			FacebookManager.CurrentScore = score;
+			FacebookManager.CurrentLevel = StatsManager.GetCurrentLevel ();
+			FacebookManager.CurrentScore = grabbedCoins;
 			FacebookManager.CurrentBestTime = besttime;
 			FacebookManager.CurrentTotalTime = totalTime;
 
@@ -769,10 +758,8 @@ public class WinGUI : MonoBehaviour
 			AdsChartboostManager.Instance.createInterstitialAd ();
 		}
 		//Send score to Facebook
-		int currentLevel = StatsManager.GetCurrentLevel ();
-		FacebookManager.CurrentLevel = currentLevel;		
-		int score = grabbedCoins;
-		FacebookManager.CurrentScore = score;
+		FacebookManager.CurrentLevel = StatsManager.GetCurrentLevel ();
+		FacebookManager.CurrentScore = grabbedCoins;
 		FacebookManager.CurrentBestTime = besttime;
 		FacebookManager.CurrentTotalTime = totalTime;
 		//Send level data
