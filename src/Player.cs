@@ -159,24 +159,24 @@ public class Player : MonoBehaviour {
 		Vector3 gravVecNorm = Physics.gravity.normalized;
 		// Angle of gravity measured from straight down, in degrees. For example, gravity (0,
 		// -9.81) gives 0, and gravity (-9.81, 0) gives -90.
-		float pAngle = Mathf.Atan2(gravVecNorm.x , - gravVecNorm.y) * Mathf.Rad2Deg;
+		float gravityAngle = Mathf.Atan2(gravVecNorm.x , - gravVecNorm.y) * Mathf.Rad2Deg;
 		
 		// While grabbing, the hero keeps the rotation set by the grab, so it does not turn back
 		// toward gravity.
 		if(!isGrabbing)
-			transform.localRotation = Quaternion.Lerp(transform.localRotation, Quaternion.Euler(0f, 0f, pAngle),  Time.deltaTime * 9.5f);
+			transform.localRotation = Quaternion.Lerp(transform.localRotation, Quaternion.Euler(0f, 0f, gravityAngle),  Time.deltaTime * 9.5f);
 		
 		RaycastHit theHit;
 		// True when any collider lies within 1 unit along gravity. So the branch below runs when
 		// the hero is near ground, or during the first 0.2 s after leaving it.
-		bool inTheAir = Physics.Raycast( new Ray(transform.position, Physics.gravity.normalized), out theHit, 1f );
+		bool nearGround = Physics.Raycast( new Ray(transform.position, Physics.gravity.normalized), out theHit, 1f );
 		
 		// onAirTime under 0.2 is a grace window: a jump still counts for 0.2 s after the ground
 		// ray stops hitting anything.
-		if( inTheAir || onAirTime < 0.2f   ){
+		if( nearGround || onAirTime < 0.2f   ){
 			// The last valid ground hit is kept so that a jump during the grace window can still
 			// push off that surface's normal.
-			if(inTheAir && theHit.collider != null){
+			if(nearGround && theHit.collider != null){
 				oldHit = theHit;
 			}
 			// Control logic
@@ -224,7 +224,7 @@ public class Player : MonoBehaviour {
 		    		onAir = true;
 		    		// With no hit this frame, theHit holds nothing useful, so the stored oldHit
 		    		// normal is used.
-		    		if(!inTheAir){
+		    		if(!nearGround){
 		    			rigidbody.AddForce(oldHit.normal * jumpForce, ForceMode.Impulse);
 		    		}else{
 		    			rigidbody.AddForce(theHit.normal * jumpForce, ForceMode.Impulse);
@@ -540,15 +540,15 @@ public class Player : MonoBehaviour {
                     	Stun ();
             }
         
-	        GameObject slippaObj = null;
+	        GameObject slipperyObj = null;
 	        GameObject stickyObj = null;
 	        GameObject dustObj = null;
 	        
 	        if(slipperyParticles != null){
 	        	if(rigidbody.velocity.magnitude > runSpeed || onAir){
 			        if(onSlipperySurface){
-			        	slippaObj = (GameObject)Instantiate(slipperyParticles,transform.position, transform.rotation);
-			        	slippaObj.transform.Translate(new Vector3(0f,-0.5f,0f), Space.Self);
+			        	slipperyObj = (GameObject)Instantiate(slipperyParticles,transform.position, transform.rotation);
+			        	slipperyObj.transform.Translate(new Vector3(0f,-0.5f,0f), Space.Self);
 			        }
 	            }
 	        }
@@ -662,8 +662,8 @@ float maxPlayerStuckTolerance = 2f;
         
         RaycastHit hit;
         // The Lerp result always points along gravity; only the ray direction matters to the cast.
-        Vector3 vec = Vector3.Lerp(Physics.gravity, Physics.gravity.normalized, Time.deltaTime);
-        Ray ray = new Ray(transform.position, vec);
+        Vector3 gravityDirection = Vector3.Lerp(Physics.gravity, Physics.gravity.normalized, Time.deltaTime);
+        Ray ray = new Ray(transform.position, gravityDirection);
         if (Physics.Raycast(ray, out hit)) { 
             // you'll need the plane's axis vector
             Vector3 axis = Vector3.Cross(ray.direction, hit.normal);
