@@ -741,8 +741,7 @@ public class Enemy : MonoBehaviour
                 // Tilts the enemy so its up axis matches the wall normal, keeping its yaw, so
                 // Patrol types can walk on walls and ceilings.
                 Quaternion rot = Quaternion.FromToRotation(Vector3.up, hit.normal);
-                Quaternion result = rot * Quaternion.AngleAxis(transform.rotation.eulerAngles.y, Vector3.up);
-                transform.rotation = result;
+                transform.rotation = rot * Quaternion.AngleAxis(transform.rotation.eulerAngles.y, Vector3.up);
 
                 Vector3 pos = hit.point;
                 // All enemies are kept on the 2D play plane at z = 0.2.

@@ -808,8 +808,7 @@ float maxPlayerStuckTolerance = 2f;
             
             #region Report Level Result
 			if(OnlineService.Instance != null){
-				string deathReason = reason.ToString();
-				OnlineService.Instance.SetLevelResultDeath(OnlineService.Instance.UserId, StatsManager.GetCurrentLevel(), StatsManager.GetCurrentSessionNumber(), deathReason, setLevelResultDeathsCallback);
+				OnlineService.Instance.SetLevelResultDeath(OnlineService.Instance.UserId, StatsManager.GetCurrentLevel(), StatsManager.GetCurrentSessionNumber(), reason.ToString(), setLevelResultDeathsCallback);
 			}
 			#endregion
         }
@@ -1339,8 +1338,7 @@ float maxPlayerStuckTolerance = 2f;
     		float yAngle = transform.rotation.eulerAngles.y;
     		if(Physics.Linecast(transform.position, closestWall.transform.position, out info)){
     			Quaternion surfRot = Quaternion.FromToRotation(Vector3.up, info.normal);
-            	Quaternion first = surfRot * Quaternion.AngleAxis(transform.rotation.eulerAngles.y, Vector3.up);
-            	transform.rotation = first;
+            	transform.rotation = surfRot * Quaternion.AngleAxis(transform.rotation.eulerAngles.y, Vector3.up);
             	// Only the surface tilt is taken from the wall normal; the previous y angle is
             	// kept.
             	transform.rotation = Quaternion.Euler(transform.rotation.eulerAngles.x,yAngle,transform.rotation.eulerAngles.z);
