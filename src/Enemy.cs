@@ -689,10 +689,10 @@ public class Enemy : MonoBehaviour
         //gravity based movement is very basic
         if (!dead && enemyType == EnemyType.GravityBased)
         {
-            Vector3 v = Physics.gravity.normalized;
+            Vector3 gravityDirection = Physics.gravity.normalized;
             // This is the roll angle that lines the enemy's down with gravity. For example,
             // gravity (1, 0, 0) gives Atan2(1, 0) = 90 degrees.
-            float angle = Mathf.Atan2(v.x, -v.y) * Mathf.Rad2Deg;
+            float angle = Mathf.Atan2(gravityDirection.x, -gravityDirection.y) * Mathf.Rad2Deg;
 
             transform.localRotation = Quaternion.Lerp(transform.localRotation, Quaternion.Euler(0, 0, angle), Time.deltaTime * 9.5f);
 
@@ -1036,21 +1036,22 @@ public class Enemy : MonoBehaviour
 
     private void DecideCourseOfAction(Collision col)
     {
-        // d1 is measured from half a unit behind the enemy and d2 from 2 units above it. After a
-        // wall hit, d1 < d2 means the player is behind rather than over the wall. If col is null,
-        // d2 is measured from 2 units ahead and 2 units down instead, which is the ledge below.
-        float d1 = Vector3.Distance(transform.TransformPoint(new Vector3(-0.5f, 0, 0)), player.transform.position);
-        float d2 = Vector3.Distance(transform.TransformPoint(new Vector3(0, 2, 0)), player.transform.position);
+        // distanceBehind is measured from half a unit behind the enemy and distanceBeyond from 2
+        // units above it. After a wall hit, distanceBehind < distanceBeyond means the player is
+        // behind rather than over the wall. If col is null, distanceBeyond is measured from 2 units
+        // ahead and 2 units down instead, which is the ledge below.
+        float distanceBehind = Vector3.Distance(transform.TransformPoint(new Vector3(-0.5f, 0, 0)), player.transform.position);
+        float distanceBeyond = Vector3.Distance(transform.TransformPoint(new Vector3(0, 2, 0)), player.transform.position);
 
         if (col == null)
         {
-            d2 = Vector3.Distance(transform.TransformPoint(new Vector3(2, -2, 0)), player.transform.position);
+            distanceBeyond = Vector3.Distance(transform.TransformPoint(new Vector3(2, -2, 0)), player.transform.position);
         }
 
         // When the player is behind, the enemy turns back or jumps over with even odds. A jump
         // over only happens if the space ahead is clear and there is a ceiling within 3 units
         // above.
-        if (d1 < d2)
+        if (distanceBehind < distanceBeyond)
         {
             if (Random.value > 0.5f)
             {
