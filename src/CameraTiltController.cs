@@ -92,8 +92,8 @@ public class CameraTiltController : MonoBehaviour
 				mainCamera.transform.Rotate(Time.deltaTime * dragRotationSpeed * Vector3.forward * mouseDT.x); // Rotate the camera by the AMOUNT of mouse movement in the X Axis
 				// Unit vector at the camera's z angle: 0° gives (0, -1), 90° gives (1, 0), so the
 				// pointer sits below the centre when unrotated.
-				Vector3 AuxPos = new Vector3(Mathf.Sin(mainCamera.transform.rotation.eulerAngles.z * Mathf.Deg2Rad), -Mathf.Cos(mainCamera.transform.rotation.eulerAngles.z * Mathf.Deg2Rad), 0); // Create a direction vector based on the current rotation of the camera
-				transform.localPosition = (initialPosition) + AuxPos;//Move the pointer, so that the FQ moves according to the rotation
+				Vector3 pointerDirection = new Vector3(Mathf.Sin(mainCamera.transform.rotation.eulerAngles.z * Mathf.Deg2Rad), -Mathf.Cos(mainCamera.transform.rotation.eulerAngles.z * Mathf.Deg2Rad), 0); // Create a direction vector based on the current rotation of the camera
+				transform.localPosition = (initialPosition) + pointerDirection;//Move the pointer, so that the FQ moves according to the rotation
 				
 			}
 			else
@@ -136,19 +136,19 @@ public class CameraTiltController : MonoBehaviour
 		}
 		
     
-	    Vector2 d = new Vector2(transform.localPosition.x - initialPosition.x, transform.localPosition.y - initialPosition.y); // Apply a very similar transform to the one used in the update phase of the FQ to assure the same alignment of angles
+	    Vector2 pointerOffset = new Vector2(transform.localPosition.x - initialPosition.x, transform.localPosition.y - initialPosition.y); // Apply a very similar transform to the one used in the update phase of the FQ to assure the same alignment of angles
 	
 	    // Compute angle
-	    float angle = Mathf.Atan2(d.x, -d.y) * Mathf.Rad2Deg; // When we receive the input of the controller, translate that into an angle
+	    float angle = Mathf.Atan2(pointerOffset.x, -pointerOffset.y) * Mathf.Rad2Deg; // When we receive the input of the controller, translate that into an angle
 	   
 	    // Apply rotation
 	    mainCamera.transform.localRotation = Quaternion.Lerp(mainCamera.transform.localRotation,  Quaternion.Euler(0, 0, angle), Time.deltaTime * 9.5f);
 	    
 		// Clamps to unit length so gravity stays at most 9.81; it scales down when the pointer is
 		// closer than one unit.
-		if(d.sqrMagnitude > 1)
-		d.Normalize();
-		Physics.gravity = Vector3.Lerp(Physics.gravity, (Vector3)(d * 9.81f), 0.95f);
+		if(pointerOffset.sqrMagnitude > 1)
+		pointerOffset.Normalize();
+		Physics.gravity = Vector3.Lerp(Physics.gravity, (Vector3)(pointerOffset * 9.81f), 0.95f);
     }
 	
 	public void OnMouseUp()
@@ -168,18 +168,18 @@ public class CameraTiltController : MonoBehaviour
 		lastMousePosition = Vector3.zero;
         mainCamera.transform.rotation = Quaternion.Euler(new Vector3(0,0,0));
 		
-		Vector3 AuxPos = new Vector3(Mathf.Sin(mainCamera.transform.rotation.eulerAngles.z * Mathf.Deg2Rad), -Mathf.Cos(mainCamera.transform.rotation.eulerAngles.z * Mathf.Deg2Rad), 0); // Create a direction vector based on the current rotation of the camera
-		transform.localPosition = (initialPosition) + AuxPos;//Move the pointer, so that the FQ moves according to the rotation
+		Vector3 pointerDirection = new Vector3(Mathf.Sin(mainCamera.transform.rotation.eulerAngles.z * Mathf.Deg2Rad), -Mathf.Cos(mainCamera.transform.rotation.eulerAngles.z * Mathf.Deg2Rad), 0); // Create a direction vector based on the current rotation of the camera
+		transform.localPosition = (initialPosition) + pointerDirection;//Move the pointer, so that the FQ moves according to the rotation
 		
-	    Vector2 d = new Vector2(transform.localPosition.x - initialPosition.x, transform.localPosition.y - initialPosition.y); // Apply a very similar transform to the one used in the update phase of the FQ to assure the same alignment of angles
+	    Vector2 pointerOffset = new Vector2(transform.localPosition.x - initialPosition.x, transform.localPosition.y - initialPosition.y); // Apply a very similar transform to the one used in the update phase of the FQ to assure the same alignment of angles
 	
 	    // Compute angle
-	    float angle = Mathf.Atan2(d.x, -d.y) * Mathf.Rad2Deg; // When we receive the input of the controller, translate that into an angle
+	    float angle = Mathf.Atan2(pointerOffset.x, -pointerOffset.y) * Mathf.Rad2Deg; // When we receive the input of the controller, translate that into an angle
 	   
 	    // Apply rotation
 	    mainCamera.transform.localRotation = Quaternion.Lerp(mainCamera.transform.localRotation,  Quaternion.Euler(0, 0, angle), Time.deltaTime * 9.5f);
-		if(d.sqrMagnitude > 1)
-		d.Normalize();
-		Physics.gravity = Vector3.Lerp(Physics.gravity, (Vector3)(d * 9.81f), 0.95f);
+		if(pointerOffset.sqrMagnitude > 1)
+		pointerOffset.Normalize();
+		Physics.gravity = Vector3.Lerp(Physics.gravity, (Vector3)(pointerOffset * 9.81f), 0.95f);
 	}
 }
