@@ -97,29 +97,29 @@ public class AccelerometerHandler : MonoBehaviour
 			
 			// Smoothed by frame time and used only for the flat-device check, so brief jolts do
 			// not trigger the warning.
-			Vector3 nAcc = Vector3.Lerp(acc, Input.acceleration, Time.deltaTime);
-			Vector3 N = Vector3.zero;
+			Vector3 dampedAcc = Vector3.Lerp(acc, Input.acceleration, Time.deltaTime);
+			Vector3 tiltDirection = Vector3.zero;
 			
 			// A dead zone of 0.1 on each axis keeps small hand tremor from moving gravity.
 			if(Mathf.Abs(acc.x) > 0.1f)
 			{
 				if(acc.x > 0)
-					N.x = (Mathf.Abs(acc.x) + Mathf.Abs(acc.z)); // acc.z is porportional to either one of the axes when the iPhone is on a horizontal plane
+					tiltDirection.x = (Mathf.Abs(acc.x) + Mathf.Abs(acc.z)); // acc.z is porportional to either one of the axes when the iPhone is on a horizontal plane
 				else
-					N.x = -1f * (Mathf.Abs(acc.x) + Mathf.Abs(acc.z));
+					tiltDirection.x = -1f * (Mathf.Abs(acc.x) + Mathf.Abs(acc.z));
 			}
 			else
-				N.x = 0;
+				tiltDirection.x = 0;
 			
 			if(Mathf.Abs(acc.y) > 0.1f)
 			{
 				if(acc.y > 0)
-					N.y = (Mathf.Abs(acc.y) + Mathf.Abs(acc.z)); // acc.z is porportional to either one of the axes when the iPhone is on a horizontal plane
+					tiltDirection.y = (Mathf.Abs(acc.y) + Mathf.Abs(acc.z)); // acc.z is porportional to either one of the axes when the iPhone is on a horizontal plane
 				else
-					N.y = -1f * (Mathf.Abs(acc.y) + Mathf.Abs(acc.z));
+					tiltDirection.y = -1f * (Mathf.Abs(acc.y) + Mathf.Abs(acc.z));
 			}
 			else
-				N.y = 0;
+				tiltDirection.y = 0;
 			
 			
 			
@@ -127,7 +127,7 @@ public class AccelerometerHandler : MonoBehaviour
 			// a fade chain is running.
 			if(!hiding &&canShowOrHide && Application.loadedLevelName != StatsManager.GetMainMenuLevelName())
 			{
-				if(Mathf.Abs(nAcc.z) > 0.6f && player != null && player.CanBeControlled)
+				if(Mathf.Abs(dampedAcc.z) > 0.6f && player != null && player.CanBeControlled)
 				{
 					hideTimer += Time.deltaTime;
 					if(hideTimer >= hideMaxTimer )
@@ -139,7 +139,7 @@ public class AccelerometerHandler : MonoBehaviour
 			else if(canShowOrHide && Application.loadedLevelName != StatsManager.GetMainMenuLevelName())
 			{
 				// Counts down in real time because the game may be frozen at this point.
-				if(Mathf.Abs(nAcc.z) <= 0.6f)
+				if(Mathf.Abs(dampedAcc.z) <= 0.6f)
 				{
 					hideTimer -= realTimeDelta;
 					if(hideTimer <= 0f)
@@ -151,12 +151,12 @@ public class AccelerometerHandler : MonoBehaviour
 		
 			// Clamps to unit length so gravity never exceeds 9.81; adding |z| to x and y can push
 			// the magnitude to about 2.
-			if(N.sqrMagnitude > 1f)
-				N.Normalize();
+			if(tiltDirection.sqrMagnitude > 1f)
+				tiltDirection.Normalize();
 			
 			// t = 0.95 moves gravity almost all the way to the target each frame, leaving a slight
 			// smoothing.
-			Physics.gravity = Vector3.Lerp(Physics.gravity, N * 9.81f, 0.95f);
+			Physics.gravity = Vector3.Lerp(Physics.gravity, tiltDirection * 9.81f, 0.95f);
 		} 
 	}
 	
