@@ -54,21 +54,21 @@ internal class ParallaxScrollRotation : MonoBehaviour
 		}
 		else
 		{
-			Vector3 r = myCamera.transform.rotation.eulerAngles;
+			Vector3 cameraAngles = myCamera.transform.rotation.eulerAngles;
 			
 			// Halved like the tilt path, so the planes turn half as far as the camera.
-			r *= 0.5f;
+			cameraAngles *= 0.5f;
 		
 			foreach (GameObject go in planes)
 			{
-				if (Mathf.Abs(r.z - previousZAngle) > 170)
+				if (Mathf.Abs(cameraAngles.z - previousZAngle) > 170)
 				{
 					go.transform.localScale = new Vector3(go.transform.localScale.x * -1, go.transform.localScale.y * -1, 1);
 				}
 				
-				go.transform.localRotation = Quaternion.Euler(new Vector3(0,0,r.z));
+				go.transform.localRotation = Quaternion.Euler(new Vector3(0,0,cameraAngles.z));
 			}
-			previousZAngle = r.z;
+			previousZAngle = cameraAngles.z;
 		}
 	}
 }
