@@ -1225,7 +1225,7 @@ public class Enemy : MonoBehaviour
         }
     }
     
-    //play a growling sound
+    //play a step sound
     public void PlayBlueStepSound()
     {
         if (PlayerPrefs.GetInt("SoundON", 1) == 1 && Player.CurrentArea == area && blueStepSounds != null && NumberOfEnemyBlueStepSounds < AudioManager.Instance.MaxNumberOfEnemyBlueStepSounds)
