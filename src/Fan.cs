@@ -48,12 +48,12 @@ public class Fan : MonoBehaviour {
 	GameObject			fanFlat = null;
 	bool				playingFanLoopSound = false;
 		
-	float				speed			= 0;
+	float				scrollTimer			= 0;
 	/// <summary>
 	/// Seconds between texture scroll steps; each step shifts the flat texture by offset, so 0.125
 	/// gives eight frames per cycle.
 	/// </summary>
-	float				maxSpeed		= 0.0168f;
+	float				scrollInterval		= 0.0168f;
 	float				offset			= 0.125f;
 
 	AudioSource myAudio;
@@ -110,9 +110,9 @@ public class Fan : MonoBehaviour {
 			model.transform.RotateAroundLocal(Vector3.forward, fanSpeed * Time.deltaTime);
 			
 			if(fanFlat != null) {
-				speed += Time.deltaTime;
-				if(speed > maxSpeed) {
-					speed = 0;
+				scrollTimer += Time.deltaTime;
+				if(scrollTimer > scrollInterval) {
+					scrollTimer = 0;
 					
 					if(pull) {
 						// The modulo keeps the offset inside (-1, 1); on the pull side it can go
