@@ -85,9 +85,9 @@ public class Fan : MonoBehaviour {
 			particles.transform.Translate(new Vector3(0,0,-particles.GetComponent<ParticleEmitter>().maxEnergy*5.5f), Space.Self);
 			
 			// Invertiendo los colores
-			System.Collections.Generic.List<Color> l = new System.Collections.Generic.List<Color>(particles.GetComponent<ParticleAnimator>().colorAnimation);		
-			l.Reverse();
-			particles.GetComponent<ParticleAnimator>().colorAnimation = l.ToArray();
+			System.Collections.Generic.List<Color> colors = new System.Collections.Generic.List<Color>(particles.GetComponent<ParticleAnimator>().colorAnimation);		
+			colors.Reverse();
+			particles.GetComponent<ParticleAnimator>().colorAnimation = colors.ToArray();
 
 		}
 
