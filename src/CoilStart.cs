@@ -23,7 +23,7 @@ public class CoilStart : MonoBehaviour {
 
   private LineRenderer lineRender;
   private int vertexCount;
-  private float textureSpeed;
+  private float textureTimer;
   private Renderer myRenderer;
   private bool playingLoop = false;
 
@@ -75,9 +75,9 @@ public class CoilStart : MonoBehaviour {
 
   public void Update(){
     if(lineRender != null && lineRender.enabled){
-      textureSpeed += Time.deltaTime;
-      if(textureSpeed > 0.07f) {
-        textureSpeed = 0f;
+      textureTimer += Time.deltaTime;
+      if(textureTimer > 0.07f) {
+        textureTimer = 0f;
         // Steps the texture a quarter every 0.07 s, wrapping at 1, which cycles four frames.
         myRenderer.material.mainTextureOffset = new Vector2(0,(myRenderer.material.mainTextureOffset.y + 0.25f)%1);
       }
