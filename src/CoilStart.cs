@@ -93,17 +93,15 @@ public class CoilStart : MonoBehaviour {
 
           float displacement = transform.localScale.x/20 * arcScale;
 
-          Vector3 dir = pos; 
-
           // Jitter is applied at right angles to the arc: vertical for horizontal arcs, otherwise
           // horizontal.
           if(Mathf.Approximately(startDrawPont.y, endDrawPoint.y) ){
-            dir += new Vector3(0, Random.Range(-displacement, displacement), 0);
+            pos += new Vector3(0, Random.Range(-displacement, displacement), 0);
           }else{
-            dir += new Vector3(Random.Range(-displacement, displacement), 0, 0);
+            pos += new Vector3(Random.Range(-displacement, displacement), 0, 0);
           }
 
-          lineRender.SetPosition(i, dir);
+          lineRender.SetPosition(i, pos);
         }
       }
 
