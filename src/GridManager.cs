@@ -121,12 +121,12 @@ public class GridManager : MonoBehaviour {
 			if (combineTiles) {
 				Material material = null;
 				List<MeshFilter> components = new List<MeshFilter>();
-				foreach (MeshFilter i in GetComponentsInChildren<MeshFilter>()) {
+				foreach (MeshFilter meshFilter in GetComponentsInChildren<MeshFilter>()) {
 	                // Only Wall-tagged children are merged. The last wall's material ends up on
 	                // the whole combined mesh.
-	                if (i.CompareTag("Wall")) { // only enable combine walls only
-	                	material = i.renderer.material;
-	                	components.Add(i);                
+	                if (meshFilter.CompareTag("Wall")) { // only enable combine walls only
+	                	material = meshFilter.renderer.material;
+	                	components.Add(meshFilter);                
 	                }
 				}
 				
@@ -134,13 +134,13 @@ public class GridManager : MonoBehaviour {
 				// material stays null.
 				CombineInstance[] combine = new CombineInstance[components.Count];
 				for (int i=0; i<components.Count; i++) {
-					Transform transform = components[i].transform;
+					Transform wallTransform = components[i].transform;
 					
 					combine[i].mesh = components[i].mesh;
 					
 					// Check if any of the scales are negative, and if so,
 					// reverse the triangles so they aren't inside out.
-	                if (transform.transform.localScale.y < 0 || transform.transform.localScale.x < 0) {
+	                if (wallTransform.transform.localScale.y < 0 || wallTransform.transform.localScale.x < 0) {
 	                    List<int> triangles = new List<int>();
 	                    triangles.AddRange(combine[i].mesh.triangles);
 	                    triangles.Reverse(); // just reverse the triangle order
@@ -149,7 +149,7 @@ public class GridManager : MonoBehaviour {
 	                
 					// Bakes each wall's world pose into its vertices, so the merged mesh is in
 					// world space.
-					combine[i].transform = transform.localToWorldMatrix;
+					combine[i].transform = wallTransform.localToWorldMatrix;
 	                
 	               // Walls with a collider keep their GameObject for collision and lose only their
 	               // visuals. The others remove their parent and everything under it, so each such
