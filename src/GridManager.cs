@@ -201,10 +201,10 @@ public class GridManager : MonoBehaviour {
 	public void Update() {
 		// Edit mode only: pushes the waypoint toggle to every PathNode each frame.
 		if (!Application.isPlaying) {
-			PathNode[] go = (PathNode[]) GameObject.FindObjectsOfType(typeof(PathNode));
+			PathNode[] pathNodes = (PathNode[]) GameObject.FindObjectsOfType(typeof(PathNode));
 			
-			foreach (PathNode i in go) {
-				i.drawGizmos = showWaypoints;
+			foreach (PathNode pathNode in pathNodes) {
+				pathNode.drawGizmos = showWaypoints;
 			}
 		}
 	}
