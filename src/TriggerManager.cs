@@ -98,8 +98,8 @@ public class TriggerManager : MonoBehaviour {
 		// must carry CanSendAndRecieveEvents.
 		if (TriggerType == TriggerType.MonitorComplete) {
 	       numberOfEventsToMonitor = ObjectsToMonitor.Count;
-	       foreach (GameObject i in objectsToMonitor) {
-				if (i != null) i.GetComponent<CanSendAndRecieveEvents>().TriggerToProcess = this;
+	       foreach (GameObject monitored in objectsToMonitor) {
+				if (monitored != null) monitored.GetComponent<CanSendAndRecieveEvents>().TriggerToProcess = this;
 			}
 		}
 	}
@@ -142,8 +142,8 @@ public class TriggerManager : MonoBehaviour {
 	
 	//process events
 	private void ProcessEvent() {
-			foreach (BaseEventReciever i in objectsToExecute) {
-				i.Execute();
+			foreach (BaseEventReciever receiver in objectsToExecute) {
+				receiver.Execute();
 			}
 	}
 	
