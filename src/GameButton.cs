@@ -61,7 +61,7 @@ public class GameButton : MonoBehaviour {
 
 	private AudioSource myAudio;
 	AudioSource myOtherAudio;
-	AudioSource myThirdAudio;
+	AudioSource myTimerAudio;
 	Material myMaterial;
 
 	#endregion
@@ -72,7 +72,7 @@ public class GameButton : MonoBehaviour {
 	{
 		myAudio = audio;
 		myOtherAudio = gameObject.AddComponent<AudioSource>();
-		myThirdAudio = gameObject.AddComponent<AudioSource>();
+		myTimerAudio = gameObject.AddComponent<AudioSource>();
 		model = transform.FindChild("Model").gameObject;
 		initPos = model.transform.position;
 
@@ -364,8 +364,8 @@ public class GameButton : MonoBehaviour {
 		SetPressed(false, true, false);
 
 		StopCoroutine("PlayGameButtonTimerSound");
-		myThirdAudio.loop = false;
-		myThirdAudio.Stop();
+		myTimerAudio.loop = false;
+		myTimerAudio.Stop();
 		
 		PlayGameButtonReleasedSound();
 	}
@@ -422,17 +422,17 @@ public class GameButton : MonoBehaviour {
 			CurrentPlayingTimer.Stop();
 		}
 		
-		CurrentPlayingTimer = myThirdAudio;
-		myThirdAudio.clip = buttonTimerSound;
-		myThirdAudio.volume = AudioManager.Instance.ButtonTimerSoundVolume;
+		CurrentPlayingTimer = myTimerAudio;
+		myTimerAudio.clip = buttonTimerSound;
+		myTimerAudio.volume = AudioManager.Instance.ButtonTimerSoundVolume;
 
 		while (true)
 		{
 			if (PlayerPrefs.GetInt("SoundON", 1) == 1 && area == Player.CurrentArea && !StatsManager.IsGamePausedInPrefs())
 			{
-				if (!myThirdAudio.isPlaying)
+				if (!myTimerAudio.isPlaying)
 				{
-					myThirdAudio.Play();
+					myTimerAudio.Play();
 				}
 			}
 
