@@ -196,37 +196,37 @@ public class GameButton : MonoBehaviour {
 
 		// The timer prefab is a 16-frame strip: one frame shown first, then 15 steps of 1/16
 		// offset, spread evenly over pressTimer.
-		int timeInt = 15;
+		int stepsLeft = 15;
 		
-		GameObject obj = (GameObject)Instantiate (timerPrefab, root.transform.position, Quaternion.identity);
-		iTween.FadeFrom(obj, 0f, 0.25f);
+		GameObject timer = (GameObject)Instantiate (timerPrefab, root.transform.position, Quaternion.identity);
+		iTween.FadeFrom(timer, 0f, 0.25f);
 
-		obj.name = "Timer";
-		obj.transform.parent = root.transform;
-		obj.transform.localRotation = Quaternion.Euler(270,90,90);
-		obj.renderer.enabled = true;
+		timer.name = "Timer";
+		timer.transform.parent = root.transform;
+		timer.transform.localRotation = Quaternion.Euler(270,90,90);
+		timer.renderer.enabled = true;
 		// With pressTimer 8, each frame lasts 0.5 seconds, 8 seconds in all.
 		yield return new WaitForSeconds (pressTimer / 16f);
 		
-		while (timeInt > 0) {
-			timeInt--;
+		while (stepsLeft > 0) {
+			stepsLeft--;
 			
-			if(obj != null){
-				obj.renderer.material.mainTextureOffset -= new Vector2(1f/16f,0f);
+			if(timer != null){
+				timer.renderer.material.mainTextureOffset -= new Vector2(1f/16f,0f);
 			}
 			
 			yield return new WaitForSeconds (pressTimer / 16f);
 		}
 
-		if (obj != null)
+		if (timer != null)
 		{
-			iTween.FadeTo(obj, 0f, 0.25f);	
+			iTween.FadeTo(timer, 0f, 0.25f);	
 		}
 		yield return new WaitForSeconds (0.25f);
 
-		if (obj != null)
+		if (timer != null)
 		{
-			Destroy(obj);	
+			Destroy(timer);	
 		}
 	}
 	
