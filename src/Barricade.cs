@@ -153,7 +153,7 @@ public class Barricade : MonoBehaviour
 					model,
 					iTween.Hash(
 					"islocal", true,
-					"position", new Vector3(model.transform.localPosition.x, model.transform.localPosition.y, (1.0f)),
+					"position", new Vector3(model.transform.localPosition.x, model.transform.localPosition.y, 1.0f),
 					"time", openTime, 
 					"easetype", iTween.EaseType.easeOutSine,
 					"oncomplete", "DisableCollider",

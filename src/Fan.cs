@@ -198,7 +198,7 @@ public class Fan : MonoBehaviour {
 
 		// Rotamos haca atras el ventilador
 		if(model != null) {
-			iTween.RotateTo(model.gameObject, originalRotation.eulerAngles, 1);
+			iTween.RotateTo(model, originalRotation.eulerAngles, 1);
 		}
 
 		if(particles != null) {

@@ -255,7 +255,7 @@ public class GameButton : MonoBehaviour {
 	{
 		// Any pending timed release is cancelled so a new press or release is not undone by an
 		// older timer.
-		StopCoroutine(("PressedTimer"));
+		StopCoroutine("PressedTimer");
 		myAudio.loop = false;
 		myAudio.Stop();
 		

@@ -140,7 +140,7 @@ public class GridManager : MonoBehaviour {
 					
 					// Check if any of the scales are negative, and if so,
 					// reverse the triangles so they aren't inside out.
-	                if (wallTransform.transform.localScale.y < 0 || wallTransform.transform.localScale.x < 0) {
+	                if (wallTransform.localScale.y < 0 || wallTransform.localScale.x < 0) {
 	                    List<int> triangles = new List<int>();
 	                    triangles.AddRange(combine[i].mesh.triangles);
 	                    triangles.Reverse(); // just reverse the triangle order
