@@ -29,7 +29,6 @@ public class ButtonShareFacebook : GeneralButton
 	{
 		base.OnExecuteMouseButtonUp ();
 		StartCoroutine(ShowLoading(messageLoading));
-		FacebookManager FB_Manager = new FacebookManager();
 		
 		// Each tap moves one step forward: init, then login, then posting; after init completes,
 		// the user must tap again.
@@ -63,7 +62,6 @@ public class ButtonShareFacebook : GeneralButton
 		} else {
 		
 			FacebookManager.IsLogin = true;
-			FacebookManager FB_Manager = new FacebookManager();
 			// Posts as soon as login succeeds, without waiting for another tap.
 			StartCoroutine(TakeScreenshot());
 			
