@@ -14,7 +14,7 @@ public class ButtonShareFacebook : GeneralButton
 	public string ApiQuery = string.Empty;
 	
 	private Vector3 centerPosition = new Vector3(8, -6.5f, -30);
-	private Vector3 localScale = new Vector3(1.2f, 0.24f, 1);
+	private Vector3 panelScale = new Vector3(1.2f, 0.24f, 1);
 	
 	protected override void OnButtonInitialize()
 	{
@@ -96,7 +96,7 @@ public class ButtonShareFacebook : GeneralButton
 		
 		// Restores the scale after ScaleTo shrank it to zero, so the next ScaleFrom has a non-zero
 		// size to grow to.
-		menu.transform.localScale = localScale;
+		menu.transform.localScale = panelScale;
 		transform.GetComponent<BoxCollider>().enabled = true;
 		menu.SetActive(false);
 	}
@@ -124,7 +124,7 @@ public class ButtonShareFacebook : GeneralButton
 		iTween.ScaleTo(error, iTween.Hash("scale", Vector3.zero, "time", 0.4f, "easetype", iTween.EaseType.easeInBack));
 			
 		yield return new WaitForSeconds(0.4f);
-		error.transform.localScale = localScale;
+		error.transform.localScale = panelScale;
 		transform.GetComponent<BoxCollider>().enabled = true;
 		error.SetActive(false);
 	}
@@ -135,7 +135,7 @@ public class ButtonShareFacebook : GeneralButton
 			
 		yield return new WaitForSeconds(0.4f);
 		
-		messageLoading.transform.localScale = localScale;
+		messageLoading.transform.localScale = panelScale;
 		// A result panel still shown keeps the button off; it turns it back on when it closes.
 		transform.GetComponent<BoxCollider>().enabled = !menumi.activeSelf && !errorMessage.activeSelf;
 		messageLoading.SetActive(false);
