@@ -65,7 +65,7 @@ public class InitOnlineService : MonoBehaviour {
 	
 	private void updateLevelResultsNewVersion() {
         List<string> levelsNameList = new List<string>();
-        List<string> levelsNumberList = new List<string>();
+        List<string> newLevelNamesList = new List<string>();
         List<bool> hasMedalCoinsList = new List<bool>();
         List<bool> hasMedalTimeList = new List<bool>();
         List<bool> hasMedalBigCoinList  = new List<bool>();
@@ -86,7 +86,7 @@ public class InitOnlineService : MonoBehaviour {
 					
                     if (StatsManager.IsLevelLocked(_levelName) == false) {
                         levelsNameList.Add(levelData[0]);
-                        levelsNumberList.Add(levelData[2]);
+                        newLevelNamesList.Add(levelData[2]);
                         hasMedalCoinsList.Add(StatsManager.GetHasMedalCoinsLevel(_levelName));
                         hasMedalTimeList.Add(StatsManager.GetHasMedalTimeLevel(_levelName));
                         hasMedalBigCoinList.Add(StatsManager.GetHasMedalBigCoinLevel(_levelName));
@@ -104,7 +104,7 @@ public class InitOnlineService : MonoBehaviour {
         }
 
         //set old level PP up date with the new ones.
-        if (levelsNameList != null && levelsNumberList != null)
+        if (levelsNameList != null && newLevelNamesList != null)
         {
             foreach (String _levelName in levelsNameList)
             {
@@ -117,14 +117,14 @@ public class InitOnlineService : MonoBehaviour {
             }
 
             int index = 0;
-            foreach (String _levelName in levelsNumberList)
+            foreach (String newLevelName in newLevelNamesList)
             {
-				StatsManager.SetLevelLocked(_levelName , false);
-				StatsManager.SetHasMedalCoins(_levelName , hasMedalCoinsList[index]);
-				StatsManager.SetHasMedalTime(_levelName , hasMedalTimeList[index]);
-				StatsManager.SetHasMedalBigCoin(_levelName , hasMedalBigCoinList[index]);
-				StatsManager.SetDeathsLevel(_levelName , deathsList[index]);
-				StatsManager.SetNumberOfMedalsLevel(_levelName , numberOfMedalsList[index]);
+				StatsManager.SetLevelLocked(newLevelName , false);
+				StatsManager.SetHasMedalCoins(newLevelName , hasMedalCoinsList[index]);
+				StatsManager.SetHasMedalTime(newLevelName , hasMedalTimeList[index]);
+				StatsManager.SetHasMedalBigCoin(newLevelName , hasMedalBigCoinList[index]);
+				StatsManager.SetDeathsLevel(newLevelName , deathsList[index]);
+				StatsManager.SetNumberOfMedalsLevel(newLevelName , numberOfMedalsList[index]);
 
                 index++;
             }
