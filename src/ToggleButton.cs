@@ -30,11 +30,11 @@ public class ToggleButton : MonoBehaviour
 		if(boolKeyValue != string.Empty)
 		{
 			// A missing key defaults to 1, so music and sound start on for a new player.
-			currentValue = (PlayerPrefs.GetInt(boolKeyValue, 1) == 1) ? true : false ;
+			currentValue = PlayerPrefs.GetInt(boolKeyValue, 1) == 1;
 		}
 		else
 		{
-			currentValue = true;;
+			currentValue = true;
 		}
 		//change texture
 		ChangeTexture();
