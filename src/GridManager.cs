@@ -115,7 +115,7 @@ public class GridManager : MonoBehaviour {
 		// value; the pref only records it.
 		PlayerPrefs.SetInt("CombinedTiles",(combineTiles?1:0));
 		
-		combineTiles = PlayerPrefs.GetInt("CombinedTiles",0) == 1?true:false;
+		combineTiles = PlayerPrefs.GetInt("CombinedTiles",0) == 1;
 		
 		if (Application.isPlaying) {
 			if (combineTiles) {
