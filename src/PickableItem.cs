@@ -58,8 +58,6 @@ public class PickableItem : MonoBehaviour
 
 	public void PickItem(Player player)
 	{
-		scoreValue = scoreValue + 1 - 1;
-		
 		// Restorable items are only hidden so Reset can bring them back; others are destroyed,
 		// though the rest of this method still runs in this frame.
 		if (restoreOnDeath)
